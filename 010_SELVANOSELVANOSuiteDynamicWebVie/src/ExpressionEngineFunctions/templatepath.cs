@@ -1,0 +1,33 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+using SELVANO.SELVANOSuite.ExpressionLanguage.Core;
+using SELVANO.SELVANOSuite.ExpressionLanguage;
+using SELVANO.SELVANOSuite.ExpressionLanguage.Functions;
+using SELVANO.SELVANOSuite.WebServicesExtensions.ExpressionEngineFunctions;
+using SELVANO.SELVANOSuite.DynamicWebViews;
+using SELVANO.SELVANOSuite.WebServicesExtensions;
+
+namespace SELVANO.SELVANOSuite.DynamicWebViews.ExpressionEngineFunctions
+{
+    public class templatepath : ExpressionFunctionBase
+    {
+        public templatepath(IFunctionArguments args, IContextManager context, IDictionary<string, object> contextArguments)
+            : base(args, context, contextArguments, 0, 0)
+        {
+        }
+
+        /// <summary>
+        /// Returns the path of the current template
+        /// </summary>
+        public override object evaluate()
+        {
+            string templateName = ((DynamicWebViewsContext)context).currentTemplate.templateName;
+            int lastSlashPosition = templateName.Replace("\\", "/").IndexOf("/");
+            if (lastSlashPosition == -1) return "/";
+
+            return templateName.Substring(0, lastSlashPosition);
+        }
+    }
+}

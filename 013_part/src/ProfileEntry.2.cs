@@ -1,0 +1,8 @@
+/// <summary>
+/// Both strings start as null, so check them before use.
+/// </summary>
+public class ProfileEntry
+{
+    public string Name;
+    public string Value;
+}

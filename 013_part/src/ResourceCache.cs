@@ -1,0 +1,7 @@
+internal class ResourceCache
+{
+    /// <summary>
+    /// The names array is static and shared across the process.
+    /// </summary>
+    private static string[] names;
+}

@@ -1,0 +1,9 @@
+namespace GARTEBEX.Imaging.Model
+{
+    public class OperationsModel
+    {
+        public OperationsModel()
+        {
+        }
+    }
+}

@@ -1,0 +1,31 @@
+using System;
+using System.Collections.Generic;
+using System.Linq.Expressions;
+using SELVANO.SELVANOSuite.WebServicesExtensions;
+using SELVANO.SELVANOSuite.ExpressionLanguage.Data;
+
+namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
+{
+    public class arrayexcept : ExpressionFunctionBase
+    {
+        public arrayexcept(IFunctionArguments args, IContextManager context, IDictionary<string, object> contextArguments) : base(args, context, contextArguments, 2, 2) { }
+
+        public override Object evaluate()
+        {
+            DataArray arr1 = getMandatoryArrayParameter(0, true);
+            DataArray arr2 = getMandatoryArrayParameter(1, true);
+
+            // A null on one side gives back the other array unchanged; both null gives null.
+            if (arr1 == null)
+            {
+                return arr2;
+            }
+            if (arr2 == null)
+            {
+                return arr1;
+            }
+
+            return arr1.except(arr2);
+        }
+    }
+}

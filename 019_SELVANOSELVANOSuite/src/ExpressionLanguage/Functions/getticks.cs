@@ -1,0 +1,23 @@
+using System;
+using System.Collections.Generic;
+
+
+namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
+{
+	public class getticks : ExpressionFunctionBase
+	{
+		public getticks(IFunctionArguments args, WebServicesExtensions.IContextManager context, IDictionary<string, object> contextArguments)
+			: base(args, context, contextArguments, 1, 1)
+		{
+		}
+
+		public override object evaluate()
+		{
+			DateTime time = getMandatoryParameter<DateTime>(0, true, true);
+			if (time == DateTime.MinValue)
+				return null;
+
+			return time.Ticks;
+		}
+	}
+}

@@ -1,0 +1,27 @@
+using System;
+using System.Collections.Generic;
+using System.Xml;
+using System.Xml.Linq;
+
+namespace SELVANO.SELVANOSuite.ScriptLanguage
+{
+    public interface IScriptEngine
+    {
+        object exucuteFunction(string functionName, object[] parameters);
+        XmlNamespaceManager getNamespaceManager();
+        Type findClass(string className);
+    }
+
+    public interface IScriptFunction
+    {
+        object exucuteFunction(object[] parameters);
+        void executeSubBlock(XElement parentBlock, Dictionary<string, object> additionalVariables = null);
+        void addStackLevel();
+        void removeStackLevel();
+        bool existsVariable(string name);
+        void addVariable(string name, object value);
+        void setVariableValue(string name, object value);
+        Dictionary<string, object> getVariablesInScope();
+        string getFunctionName();
+    }
+}
