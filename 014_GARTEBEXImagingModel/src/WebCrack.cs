@@ -42,10 +42,10 @@ namespace GARTEBEX.Imaging.Model
 
             if (other.Path != null)
             {
-                // The array is copied shallowly, and Point is a class, so the clone's Path shares
-                // the same Point objects with the source.
+                // Point is a class, so each point is copied too; the clone's Path shares none of them.
                 Path = new Point[other.Path.Length];
-                Array.Copy(other.Path, Path, Path.Length);
+                for (var i = 0; i < Path.Length; i++)
+                    if (other.Path[i] != null) Path[i] = new Point(other.Path[i].X, other.Path[i].Y);
             }
         }
     }
