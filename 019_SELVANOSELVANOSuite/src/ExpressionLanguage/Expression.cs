@@ -17,7 +17,7 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage {
             this.expressionEngine = expressionEngine;
             // Every function NCalc does not know is routed to the engine through this handler. It
             // is hooked here so the handler is in place before any evaluation.
-            EvaluateFunction += evaluateAdditionalFunction;
+            EvaluateFunction += (name, args) => evaluateAdditionalFunction(name, args, Parameters);
         }
 
         /// <summary>

@@ -63,7 +63,7 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage
         /// <param name="parameterNumber"></param>
         /// <param name="allowNullValue"> </param>
         /// <returns></returns>
-        public Object getMandatoryParameter(int parameterNumber, bool allowNullValue)
+        public Object getMandatoryParameter(int parameterNumber, bool allowNullValue = false)
         {
             if (parameterNumber >= parameters.Length)
             {
@@ -93,7 +93,7 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage
         /// </summary>
         /// <param name="parameterNumber"></param>
         /// <returns></returns>
-        public T getMandatoryParameter<T>(int parameterNumber, bool allowNullValue, bool allowEmptyStringValue = true)
+        public T getMandatoryParameter<T>(int parameterNumber, bool allowNullValue = false, bool allowEmptyStringValue = true)
         {
             if(parameterNumber >= parameters.Length)
             {
@@ -191,7 +191,7 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage
             return getMandatoryParameter<T>(parameterNumber, allowNullValue, allowEmptyStringValue);
         }
 
-        public DataArray getMandatoryArrayParameter(int parameterNumber, bool allowNullValue)
+        public DataArray getMandatoryArrayParameter(int parameterNumber, bool allowNullValue = false)
         {
             if (parameterNumber >= parameters.Length)
             {
@@ -216,7 +216,7 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage
             return (DataArray)result;
         }
 
-        public T[] getMandatoryArrayParameter<T>(int parameterNumber, bool allowNullValue, bool allowEmptyStringValue = true)
+        public T[] getMandatoryArrayParameter<T>(int parameterNumber, bool allowNullValue = false, bool allowEmptyStringValue = true)
         {
             DataArray resultArray = getMandatoryArrayParameter(parameterNumber, allowNullValue);
             if(resultArray == null)

@@ -79,7 +79,7 @@ namespace SELVANO.SELVANOSuite.WebServicesExtensions
 			return message.Substring( 0, maxNumberOfChars ) + "...";
 		}
 
-		public static string convertToSimplifiedTypes( string inputType )
+		public static string convertToSimplifiedTypes( this string inputType )
 		{
 			if( string.IsNullOrEmpty( inputType ) )
 			{
@@ -635,7 +635,7 @@ namespace SELVANO.SELVANOSuite.WebServicesExtensions
 		/// <summary>
 		/// Returns the object written as code that could be used to define it. For example arrays and strings are put into quotation marks.
 		/// </summary>
-		public static string presentObjectAsString( object input, string dateFormat = "yyyy-MM-dd" )
+		public static string presentObjectAsString( this object input, string dateFormat = "yyyy-MM-dd" )
 		{
 			if( input == null )
 			{
@@ -707,7 +707,7 @@ namespace SELVANO.SELVANOSuite.WebServicesExtensions
 			return input.ToString();
 		}
 
-		public static string convertToJSON( object input )
+		public static string convertToJSON( this object input )
 		{
 			if( input == null )
 			{
@@ -775,7 +775,7 @@ namespace SELVANO.SELVANOSuite.WebServicesExtensions
 		/// <summary>
 		/// Converts KPA object to JSON which can be used as Javascript's straight object.
 		/// </summary>
-		public static string convertToJavascript( object input )
+		public static string convertToJavascript( this object input )
 		{
 			if( input == null )
 			{

@@ -391,7 +391,7 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
 				if (rowCountToTake > 0 && i >= startRow + rowCountToTake)
 					break;
 
-				Row inputRow = inputData.getRow(i);
+				DataSetRow inputRow = inputData.getRow(i);
 				inputRow.copyRow(returnData);
 			}
 

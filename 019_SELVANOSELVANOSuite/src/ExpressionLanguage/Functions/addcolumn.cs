@@ -7,7 +7,7 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
 {
     public class addcolumn : ExpressionFunctionBase
     {
-        public addcolumn(IFunctionArguments args, IContextManager context, IDictionary<string, object> contextArguments) : base(args, context, contextArguments, minArgCount: 3, maxArgCount: 4) { }
+        public addcolumn(IFunctionArguments args, IContextManager context, IDictionary<string, object> contextArguments) : base(args, context, contextArguments, minimumNumberOfParameters: 3, maximumNumberOfParameters: 4) { }
 
         public override object evaluate()
         {

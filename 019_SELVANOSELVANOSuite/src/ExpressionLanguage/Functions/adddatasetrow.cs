@@ -8,7 +8,7 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
 {
     public class adddatasetrow : ExpressionFunctionBase
     {
-        public adddatasetrow(IFunctionArguments args, IContextManager context, IDictionary<string, object> contextArguments) : base(args, context, contextArguments, minArgCount: 2, maxArgCount: int.MaxValue) { }
+        public adddatasetrow(IFunctionArguments args, IContextManager context, IDictionary<string, object> contextArguments) : base(args, context, contextArguments, minimumNumberOfParameters: 2, maximumNumberOfParameters: int.MaxValue) { }
 
         public override Object evaluate()
         {

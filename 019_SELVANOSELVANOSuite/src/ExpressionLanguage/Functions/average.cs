@@ -8,7 +8,7 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
 {
     public class average : ExpressionFunctionBase
     {
-        public average(IFunctionArguments arguments, IContextManager context, IDictionary<string, Object> contextArguments) : base(arguments, context, contextArguments, minArgCount: 1, maxArgCount: 1)
+        public average(IFunctionArguments arguments, IContextManager context, IDictionary<string, Object> contextArguments) : base(arguments, context, contextArguments, minimumNumberOfParameters: 1, maximumNumberOfParameters: 1)
         {
         }
 

@@ -1,0 +1,5 @@
+// Namespaces that files of this library import but that hold none of its types.
+namespace SELVANO.Common { }
+namespace SELVANO.SELVANOSuite.ExpressionLanguage.Data { }
+namespace SELVANO.SELVANOSuite.Utilities { }
+namespace SELVANO.WebPortal.Core.src.WebPortalExpressionFunctions { }
