@@ -249,9 +249,7 @@ namespace SELVANO.SELVANOSuite.WebServicesExtensions
         private bool existsFileInOriginalSource(string filePath)
         {
             foreach (var suffix in fileSuffixes) { 
-                // The path already starts with a backslash, so the root and path are joined with a
-                // doubled separator, for example "C:\root\\a.txt".
-                if (System.IO.File.Exists(rootPath + "\\" + filePath + suffix))
+                if (System.IO.File.Exists(toDiskPath(filePath + suffix)))
                 {
                     return true;
                 }
@@ -283,7 +281,7 @@ namespace SELVANO.SELVANOSuite.WebServicesExtensions
         private byte[] getFileFromOriginalSource(string filePath)
         {
             foreach (var suffix in fileSuffixes) {
-                string fullPath = rootPath + "\\" + filePath + suffix;
+                string fullPath = toDiskPath(filePath + suffix);
 
                 // Requests that reference a parent folder are rejected only on this disk-read
                 // path. The existence checks above do not apply this rule.
@@ -310,7 +308,15 @@ namespace SELVANO.SELVANOSuite.WebServicesExtensions
             }
 
             // Reached when none of the suffixed candidates exists on disk.
-            throw new Exception("File \"" + rootPath + "\\" + filePath + "\" with any of suffixes "+string.Join(", ", fileSuffixes.ToArray())+" was not found from the original source (e.g. disk)");
+            throw new Exception("File \"" + toDiskPath(filePath) + "\" with any of suffixes "+string.Join(", ", fileSuffixes.ToArray())+" was not found from the original source (e.g. disk)");
+        }
+
+        /// <summary>
+        /// The disk path of a file path given in the "\\relative\\path" form of the cache keys.
+        /// </summary>
+        private string toDiskPath(string filePath)
+        {
+            return Path.Combine(rootPath, filePath.TrimStart('\\').Replace('\\', Path.DirectorySeparatorChar));
         }
 
         /// <summary>
@@ -365,7 +371,7 @@ namespace SELVANO.SELVANOSuite.WebServicesExtensions
                     string relativePath = file.Substring(filesRootPath.Length + 1);
                     // Add throws if the same key appears twice; such a failure stops the whole
                     // cache build.
-                    filesCache.Add("\\" + relativePath, byteArray);
+                    filesCache.Add("\\" + relativePath.Replace(Path.DirectorySeparatorChar, '\\'), byteArray);
                 }
             }
 

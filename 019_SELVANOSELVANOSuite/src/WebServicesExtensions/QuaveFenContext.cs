@@ -54,7 +54,7 @@ namespace SELVANO.SELVANOSuite.WebServicesExtensions
         public static readonly string[,] DEFAULT_PARAMETERS = new string[,]
         {
             {"wcfsecuritymode", "none"},
-            {"qprauthenticationmode", "password"},
+            {"qprauthenticationmode", "passedsession"},
             {"applicationexpressionfunctionsnamespace", ""},
             {"username", ""},
             {"password", ""},
@@ -222,11 +222,11 @@ namespace SELVANO.SELVANOSuite.WebServicesExtensions
             {
                 expressionEngine = new SELVANO.SELVANOSuite.ExpressionLanguage.ExpressionEngine(this,
                     getMandatoryApplicationSetting(APPLICATION_EXPRESSION_FUNCTIONS_NAMESPACE_SETTING_NAME),
-                    getOptionalApplicationSetting(DISALLOWED_FUNCTIONS_SETTING_NAME, "").Split(new char[] { ',' }));
+                    getOptionalApplicationSetting(DISALLOWED_FUNCTIONS_SETTING_NAME, "").Split(new char[] { ',' }).Select(f => f.Trim()).ToArray());
             }
 
-            // Create logger
-            if (enabledContextServices.Contains(ContextService.Logger))
+            // Create logger; the expression engine writes to it on every call
+            if (enabledContextServices.Contains(ContextService.Logger) || enabledContextServices.Contains(ContextService.ExpressionEngine))
             {
                 // The logger is created after the other clients, so they find no logger if they
                 // request one while being constructed.

@@ -8,7 +8,7 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
 {
     public class usagelog : ExpressionFunctionBase
     {
-        public usagelog(IFunctionArguments args, IContextManager context, IDictionary<string, object> contextArguments) : base(args, context, contextArguments, 2, 2)
+        public usagelog(IFunctionArguments args, IContextManager context, IDictionary<string, object> contextArguments) : base(args, context, contextArguments, 2, 3)
         {
         }
 

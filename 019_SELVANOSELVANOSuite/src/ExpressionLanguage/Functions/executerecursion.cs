@@ -39,8 +39,8 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
             newContextArguments["currentrecursionstep"] = initialValue;
 
             // Evaluate recursion expression
-            Object[] traverseItems = (Object[])context.getExpressionEngine().evaluateExpression<Object>(
-                        recursionExpression, newContextArguments);
+            Object[] traverseItems = context.getExpressionEngine().evaluateExpression<DataArray>(
+                        recursionExpression, newContextArguments).getData().ToArray();
 
             // Step 2: recurse all results
             for (int i = 0; i < traverseItems.Length; i++)
@@ -60,7 +60,7 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
             foreach (string caKey in this.contextArguments.Keys)
                 newContextArguments[caKey] = this.contextArguments[caKey];
             // Own stuff
-            newContextArguments["recursionresult"] = rsOutput.ToArray();
+            newContextArguments["recursionresult"] = new DataArray(rsOutput);
             newContextArguments["currentrecursionstep"] = initialValue;
 
             return context.getExpressionEngine().evaluateExpression<Object>(returnExpression, newContextArguments);

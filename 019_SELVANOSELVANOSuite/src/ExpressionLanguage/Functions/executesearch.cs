@@ -37,7 +37,7 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
 
             XElement baseCriteria = searchConfiguration.XPathSelectElement("/search:executesearch/search:criteria", namespaceManager);
 
-            Object[] objectIds = new string[] { };
+            DataArray objectIds = new DataArray();
 
             for (int i = 0; i < scopeParts.Length; i++)
             {
@@ -105,10 +105,10 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
 
 
                 if (String.IsNullOrEmpty(transformation))
-                    objectIds = (Object[])context.getExpressionEngine().evaluateExpression<object>(
+                    objectIds = (DataArray)context.getExpressionEngine().evaluateExpression<object>(
                         methodName + "([combinedObjects], DatasetColumnToArray([dataset], 'id'))", args);
                 else
-                    objectIds = (Object[])context.getExpressionEngine().evaluateExpression<object>(
+                    objectIds = (DataArray)context.getExpressionEngine().evaluateExpression<object>(
                         methodName + "([combinedObjects], QueryObjects('[' + Concatenate(DatasetColumnToArray([dataset], 'id'), ',') + ']." + transformation + "', '', '', 'id', ''))", args);
             }
 

@@ -22,7 +22,7 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions{
             } else if (sources is string) {
                 return new ScriptEngine(new string[] { (string)sources }, context);
             } else if (sources is System.Xml.Linq.XDocument[]) {
-                return new ScriptEngine((string[])sources, context);
+                return new ScriptEngine(Array.ConvertAll((System.Xml.Linq.XDocument[])sources, source => source.ToString()), context);
             } else {
                 throw new Exception("Script engine sources type was not XML document or array of XML documents");
             }
