@@ -1,5 +1,6 @@
 using System.ComponentModel;
 using System.Windows.Forms;
+using System.Drawing;
 
 public class ChoiceForm : Form
 {
@@ -13,4 +14,26 @@ public class ChoiceForm : Form
     private ComboBox choiceComboBox;
     private Button okButton;
     private Button cancelButton;
+
+    public ChoiceForm()
+    {
+        InitializeComponent();
+    }
+
+    private void InitializeComponent()
+    {
+        promptLabel = new Label { Text = "Choose:", Location = new Point(12, 15), AutoSize = true };
+        choiceComboBox = new ComboBox { Location = new Point(80, 12), Size = new Size(192, 21), DropDownStyle = ComboBoxStyle.DropDownList };
+        okButton = new Button { Text = "OK", Location = new Point(116, 48), Size = new Size(75, 23), DialogResult = DialogResult.OK };
+        cancelButton = new Button { Text = "Cancel", Location = new Point(197, 48), Size = new Size(75, 23), DialogResult = DialogResult.Cancel };
+        Controls.AddRange(new Control[] { promptLabel, choiceComboBox, okButton, cancelButton });
+        AcceptButton = okButton;
+        CancelButton = cancelButton;
+        ClientSize = new Size(284, 83);
+        FormBorderStyle = FormBorderStyle.FixedDialog;
+        MaximizeBox = false;
+        MinimizeBox = false;
+        StartPosition = FormStartPosition.CenterParent;
+        Text = "Choose";
+    }
 }

@@ -33,4 +33,36 @@ public class EditorForm : Form
     private Button clearButton;
 
     private delegate void Callback();
+
+    public EditorForm()
+    {
+        InitializeComponent();
+    }
+
+    private void InitializeComponent()
+    {
+        editor = new Scintilla { Dock = DockStyle.Fill };
+        browser = new WebBrowser { Dock = DockStyle.Right, Width = 240 };
+        editorPanel = new Panel { Dock = DockStyle.Fill };
+        editorPanel.Controls.Add(editor);
+        editorPanel.Controls.Add(browser);
+        saveButton = new Button { Text = "Save", Location = new Point(6, 6), Size = new Size(75, 23) };
+        runButton = new Button { Text = "Run", Location = new Point(87, 6), Size = new Size(75, 23) };
+        closeButton = new Button { Text = "Close", Location = new Point(168, 6), Size = new Size(75, 23) };
+        buttonPanel = new Panel { Dock = DockStyle.Left, Width = 250 };
+        buttonPanel.Controls.AddRange(new Control[] { saveButton, runButton, closeButton });
+        toolPanel = new Panel { Dock = DockStyle.Top, Height = 35 };
+        toolPanel.Controls.Add(buttonPanel);
+        outputTextBox = new TextBox { Dock = DockStyle.Fill, Multiline = true, ReadOnly = true, ScrollBars = ScrollBars.Vertical };
+        clearButton = new Button { Text = "Clear", Dock = DockStyle.Right };
+        outputPanel = new Panel { Dock = DockStyle.Bottom, Height = 120 };
+        outputPanel.Controls.Add(outputTextBox);
+        outputPanel.Controls.Add(clearButton);
+        Controls.Add(editorPanel);
+        Controls.Add(outputPanel);
+        Controls.Add(toolPanel);
+        ClientSize = new Size(800, 560);
+        StartPosition = FormStartPosition.CenterScreen;
+        Text = "Editor";
+    }
 }

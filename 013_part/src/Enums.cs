@@ -24,14 +24,6 @@ public enum Level
     High = 1
 }
 
-public enum Category
-{
-    Beginner = 0,
-    Intermediate = 1,
-    Advanced = 2,
-    Expert = 3
-}
-
 public enum Priority
 {
     Low = 0,

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Forms;
+using System.Drawing;
 
 public class ListForm2 : Form
 {
@@ -19,4 +20,24 @@ public class ListForm2 : Form
     /// columnWidths holds plain ints, one per entry assigned.
     /// </summary>
     private int[] columnWidths;
+
+    public ListForm2()
+    {
+        InitializeComponent();
+    }
+
+    private void InitializeComponent()
+    {
+        columnHeader1 = new ColumnHeader { Text = "No.", Width = 50 };
+        columnHeader2 = new ColumnHeader { Text = "Name", Width = 200 };
+        columnHeader3 = new ColumnHeader { Text = "Count", Width = 80 };
+        columnHeader4 = new ColumnHeader { Text = "Score", Width = 80 };
+        columnHeader5 = new ColumnHeader { Text = "Remark", Width = 150 };
+        listView1 = new ListView { Dock = DockStyle.Fill, View = View.Details, FullRowSelect = true };
+        listView1.Columns.AddRange(new ColumnHeader[] { columnHeader1, columnHeader2, columnHeader3, columnHeader4, columnHeader5 });
+        Controls.Add(listView1);
+        ClientSize = new Size(584, 361);
+        StartPosition = FormStartPosition.CenterParent;
+        Text = "List";
+    }
 }

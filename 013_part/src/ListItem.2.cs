@@ -1,7 +1,7 @@
 /// <summary>
 /// Index defaults to 0, which is also a valid first position.
 /// </summary>
-public class ListItem
+public partial class ListItem
 {
     public int Index;
     public Item Item;

@@ -1,7 +1,7 @@
 /// <summary>
 /// Score is a float here, and Priority defaults to its zero value.
 /// </summary>
-public class ListItem
+public partial class ListItem
 {
     public int Id;
     public string Name;

@@ -73,7 +73,7 @@ public partial class SettingsForm2 : Form
     private List<string> ResultDetails;
     private bool RunningTime;
     private bool checkBoxPass;
-    private ViewMode2 secondaryMode;
+    private ViewMode secondaryMode;
     private string activeKey;
     /// <summary>
     /// This field named Alignment is typed ViewMode, not Alignment2.
