@@ -1,4 +1,4 @@
-using System;
+﻿using System;
 using System.Drawing;
 using System.Text;
 using System.Windows.Forms;
@@ -275,8 +275,8 @@ namespace AutoUpgrade
             ZipFile zip_file = null;
             try
             {
-                zip_file = ZipFile.Read(strFile, Encoding.GetEncoding("GBK"));
-                zip_file.ExtractAll(strPath, true);
+                zip_file = ZipFile.Read(strFile, new ReadOptions { Encoding = Encoding.GetEncoding("GBK") });
+                zip_file.ExtractAll(strPath, ExtractExistingFileAction.OverwriteSilently);
 
             }
             catch (ZipException e)

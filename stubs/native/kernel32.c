@@ -28,8 +28,15 @@ int64_t GetPrivateProfileString(const char *section, const char *key, const char
                                 char *out, int size, const char *file)
 {
     char line[4096];
+    char path[4096], *p;
     int in_section = 0;
-    FILE *f = file ? fopen(file, "r") : NULL;
+    FILE *f;
+    if (!file) return copy_out(def, out, size);
+    /* Windows callers join paths with backslashes; MONO_IOMAP does not reach native code, so map them here. */
+    strncpy(path, file, sizeof path - 1);
+    path[sizeof path - 1] = 0;
+    for (p = path; *p; p++) if (*p == '\\') *p = '/';
+    f = fopen(path, "r");
     if (!f) return copy_out(def, out, size);
     while (fgets(line, sizeof line, f)) {
         char *s = trim(line), *eq;
