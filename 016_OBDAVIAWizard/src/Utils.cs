@@ -108,14 +108,14 @@ namespace OBDAVIAWizard
         public TestModel() { }
     }
 
-    class Utils
+    static class Utils
     {
         public static void ReportError(Exception e, string capt)
         {
             MessageBox.Show(string.Format("Message: \"{0}\"\nMethod: \"{1}\"", e.Message, e.TargetSite), capt, MessageBoxButton.OK, MessageBoxImage.Warning);
         }
 
-        public static string GetRegStringUtf8(RegistryKey rk, string valName)
+        public static string GetRegStringUtf8(this RegistryKey rk, string valName)
         {
             var val = rk.GetValue(valName);
             if (val == null)
@@ -136,7 +136,7 @@ namespace OBDAVIAWizard
             return Encoding.UTF8.GetString(buf);
         }
 
-        public static uint GetRegUint(RegistryKey rk, string valName, uint defVal = 0)
+        public static uint GetRegUint(this RegistryKey rk, string valName, uint defVal = 0)
         {
             var val = rk.GetValue(valName);
             if (val == null)
@@ -148,7 +148,7 @@ namespace OBDAVIAWizard
             return Convert.ToUInt32((int)val);
         }
 
-        public static ushort GetRegUshort(RegistryKey rk, string valName, ushort defVal = 0)
+        public static ushort GetRegUshort(this RegistryKey rk, string valName, ushort defVal = 0)
         {
             var val = GetRegUint(rk, valName, defVal);
             // The value is masked to its low 16 bits, so the conversion cannot overflow; 0x12345
@@ -389,8 +389,8 @@ namespace OBDAVIAWizard
             security.UserPassword = userPwd;
             security.OwnerPassword = ownerPwd;
             // Each permission is set explicitly from its flag, so any bit absent from perms is
-            // turned off, not left as it was in the file.
-            security.PermitAccessibilityExtractContent = perms.HasFlag(OBDAVIAPdfPermissionFlags.AccessibilityExtractContent);
+            // turned off, not left as it was in the file. PDFsharp 6 has no setting for
+            // AccessibilityExtractContent: that permission always stays granted.
             security.PermitAnnotations = perms.HasFlag(OBDAVIAPdfPermissionFlags.Annotations);
             security.PermitAssembleDocument = perms.HasFlag(OBDAVIAPdfPermissionFlags.AssembleDocument);
             security.PermitExtractContent = perms.HasFlag(OBDAVIAPdfPermissionFlags.ExtractContent);

@@ -39,7 +39,7 @@ namespace OBDAVIAWizard.View {
       /// and assigns only values that differ to avoid needless change notifications.
       /// </summary>
       protected override void OnClosed(EventArgs e) {
-         var othersPage = ((OthersPage)this.DataContext);
+         var othersPage = ((ViewModel.OthersPage)this.DataContext);
          var vm = othersPage.Results;
          if (vm.CurrentLangName != _langName) {
             vm.CurrentLangName = _langName;

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Interop;
 using OBDAVIAWizard.Properties;
 using OBDAVIAWizard.ViewModel;
-using WPFUtils;
 
 namespace OBDAVIAWizard.View
 {
