@@ -52,7 +52,7 @@ namespace SPListDb
         {
           var type = types[i];
           Types.Add(type);
-          Sheet.Column(i + 1).SetDataType(type);
+          Sheet.Column(i + 1).SetDataType((XLDataType)type);
         }
       }
 

@@ -28,20 +28,22 @@ namespace SPListDb
       
       Application.EnableVisualStyles();
       Application.SetCompatibleTextRenderingDefault(false);
-      // All four callbacks are empty here, so connecting, confirming, errors and log lines have no
-      // effect in the standalone run.
+      // Connecting shows the site's lists as in ListDataSaver, and errors are shown in a message box;
+      // confirming and log lines have no effect in the standalone run.
       Application.Run(new SPConnectDlg(args[0], DataSourceFormat.Xlsx
         , 1 < args.Length ? args[1] : ""
         , 2 < args.Length ? args[2] : ""
         , 3 < args.Length ? args[3] : ""
         , (dlg, url, user, pwd) =>
         {
+          dlg.ShowListsPreview(Utils.GetSPCredentials(user, pwd, (level, line) => { }));
         }
         , (path, url, user, list) =>
         {
         }
         , (e) =>
         {
+          Utils.ReportError(e, "SPListDb");
         }
         , (level, line) =>
         {

@@ -19,6 +19,7 @@ namespace SPListDb
 
 		Microsoft.SharePoint.Client.ClientContext m_clientCtx;
 		DataTable m_listData;
+		bool m_closed;
 
 		public SPListsDlg(
 			Form parent,
@@ -77,6 +78,13 @@ namespace SPListDb
 
 		void SPListsDlg_Closed(object sender, FormClosedEventArgs e)
 		{
+			// Mono raises FormClosed each time DialogResult is set on a modal dialog, the first time from the
+			// OK button before OK_Click has run: the checked list's data is taken here, and only the first call counts.
+			if (m_closed)
+				return;
+			m_closed = true;
+			if (DialogResult == DialogResult.OK && Lists.CheckedItems.Count > 0)
+				m_listData = ((Tuple<Microsoft.SharePoint.Client.List, DataTable>)Lists.CheckedItems[0].Tag).Item2;
 			// A false return from the caller turns an OK close into Cancel.
 			if (!m_onClosed(m_listData, DialogResult == DialogResult.OK, CachePath.Text))
 			{
