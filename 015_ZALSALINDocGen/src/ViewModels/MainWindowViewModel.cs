@@ -15,7 +15,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
-using static ZALSALIN.DocGen.Utility.Enumerators;
+using ZALSALIN.DocGen.Utility.Enumerators;
 
 namespace ZALSALIN.DocGen.ViewModels
 {
@@ -1740,7 +1740,7 @@ namespace ZALSALIN.DocGen.ViewModels
         /// </summary>
         /// <param name="windowType">The dialog windows type that you want to open</param>
         /// <param name="project">The project item that will be bound to the dialog window</param>
-        public void OpenDialog(DialogWindowType windowType, Models.Project project, Models.HelpDocument helpDocument, Models.TrashedItem trashedItem)
+        public void OpenDialog(DialogWindowType windowType, Models.Project project, Models.HelpDocument helpDocument = null, Models.TrashedItem trashedItem = null)
         {
             log.Info($"[MainWindow]: [Open Dialog Window]: Open dialog window");
 
