@@ -69,7 +69,7 @@ namespace SELVANO.SELVANOSuite.DynamicWebViews
         /// </summary>
         private static ContextService[] getEnabledContextServices()
         {
-            return (new List<ContextService>() { ContextService.WebServices, ContextService.ExpressionEngine, ContextService.StringUtils, ContextService.FileStore }).ToArray();
+            return (new List<ContextService>() { ContextService.WebServices, ContextService.ExpressionEngine, ContextService.Logger, ContextService.FileStore }).ToArray();
         }
     }
 }

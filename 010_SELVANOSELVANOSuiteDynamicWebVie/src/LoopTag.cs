@@ -1,4 +1,5 @@
 using SELVANO.SELVANOSuite.WebServicesExtensions;
+using SELVANOWebServices = SELVANO.SELVANOSuite.WebServicesExtensions.SELVANOWebServices;
 using System;
 using System.Collections.Generic;
 using SELVANO.SELVANOSuite.ExpressionLanguage;

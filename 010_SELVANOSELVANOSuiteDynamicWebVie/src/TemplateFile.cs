@@ -41,7 +41,7 @@ namespace SELVANO.SELVANOSuite.DynamicWebViews
                 inputParameters = new Dictionary<string, object>();
             }
             this.context = serviceContext;
-            context.getLogger().writeLog("Start template " + this.templateName + "(" + getTemplateParameters() + ")", LogLevel.LogLevelDebug);
+            context.getLogger().writeLog("Start template " + this.templateName + "(" + getTemplateParameters() + ")", LogLevel.Verbose);
             if (!string.IsNullOrEmpty(templateContents))
             {
                 this.templateContents = templateContents;
@@ -99,7 +99,7 @@ namespace SELVANO.SELVANOSuite.DynamicWebViews
             context.currentTemplate = originalTemplate;
 
 
-            serviceContext.getLogger().writeLog("End template " + this.templateName + "(" + getTemplateParameters() + ")", LogLevel.LogLevelDebug);
+            serviceContext.getLogger().writeLog("End template " + this.templateName + "(" + getTemplateParameters() + ")", LogLevel.Verbose);
 		}
 
 		public string getContents()

@@ -24,7 +24,7 @@ namespace SELVANO.SELVANOSuite.DynamicWebViews.ExpressionEngineFunctions
         public override object evaluate()
         {
             string templateName = ((DynamicWebViewsContext)context).currentTemplate.templateName;
-            int lastSlashPosition = templateName.Replace("\\", "/").IndexOf("/");
+            int lastSlashPosition = templateName.Replace("\\", "/").LastIndexOf("/");
             if (lastSlashPosition == -1) return templateName;
 
             return templateName.Substring(lastSlashPosition + 1);
