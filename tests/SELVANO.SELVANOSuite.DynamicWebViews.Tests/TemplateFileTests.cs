@@ -21,10 +21,10 @@ namespace SELVANO.SELVANOSuite.DynamicWebViews.Tests
             Directory.CreateDirectory(Path.Combine(root, "views"));
             write("page",
                 "<#parameter inputname=\"title\">\r\n" +
-                "<#par inputname=\"count\" datatype=\"integer\" defaultvalue=\"2\">\r\n" +
+                "<#par inputname=\"count\" datatype=\"integer\" defaultvalue=\"2\" validation=\"[value] > 0\" validationmessage=\"Give a positive count.\">\r\n" +
                 "<#variable name=\"letters\" value==\"Array('a', 'b', 'c')\">\r\n" +
-                "<h1><#title></h1><p><#exp value==\"[count] * 21\"></p>\r\n" +
-                "<ul><#loop list==\"[letters]\" loopparameter=\"letter\" tpl=\"views/item\" filter=\"[letter] != 'b'\"></ul>\r\n" +
+                "<h1><#title></h1><p><#exp value==\"[count] * 21\"><#exp visible==\"[count] > 5\" value=\"many\"></p>\r\n" +
+                "<ul><#loop list==\"[letters]\" loopparameter=\"letter\" tpl=\"views/item\" filter=\"[letter] != 'b'\" sortvalue=\"0 - [loopindex]\"></ul>\r\n" +
                 "<#template tpl=\"views/footer\" passallparameters=\"true\">");
             write("views/item", "<#templatesettings allinputdataasparameters=\"true\">\r\n<li><#loopindex>:<#letter></li>");
             write("views/footer", "<#parameter inputname=\"title\">\r\n<footer><#title> <#template tpl=\"sign\"></footer>");
@@ -74,7 +74,7 @@ namespace SELVANO.SELVANOSuite.DynamicWebViews.Tests
         public void RendersParametersVariablesLoopAndNestedTemplates()
         {
             TemplateFile page = render("page", new Dictionary<string, object> { { "title", "Hello" } });
-            Assert.Equal("<h1>Hello</h1><p>42</p>\r\n<ul><li>0:a</li><li>1:c</li></ul>\r\n<footer>Hello (/views|sign)</footer>", page.getContents());
+            Assert.Equal("<h1>Hello</h1><p>42</p>\r\n<ul><li>1:c</li><li>0:a</li></ul>\r\n<footer>Hello (/views|sign)</footer>", page.getContents());
             Assert.Equal("text/html", page.getContentType());
         }
 
@@ -116,6 +116,8 @@ namespace SELVANO.SELVANOSuite.DynamicWebViews.Tests
         {
             ContextException missingParameter = Assert.Throws<ContextException>(() => render("page", null));
             Assert.Contains("Parameter \"title\" is not provided", allMessages(missingParameter));
+            ContextException invalidParameter = Assert.Throws<ContextException>(() => render("page", new Dictionary<string, object> { { "title", "x" }, { "count", "-1" } }));
+            Assert.Contains("Parameter \"count\" value is not valid. Give a positive count.", allMessages(invalidParameter));
 
             ContextException missingTemplate = Assert.Throws<ContextException>(() => render("broken", null));
             Assert.Contains("<#template tpl=\"views/nosuch\">", allMessages(missingTemplate));
