@@ -1,6 +1,6 @@
 // Stand-in for Microsoft Word automation (the host program can't be had here): Application,
 // Documents and Document with the calls the callers make. A document is read with the Open XML SDK;
-// ExportAsFixedFormat writes its paragraph text as a plain PDF; showing a document does nothing.
+// ExportAsFixedFormat writes its paragraph text (merged altChunk documents included) as a plain PDF; showing a document does nothing.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -70,12 +70,25 @@ namespace Microsoft.Office.Interop.Word
                 throw new NotSupportedException("Only PDF export is provided.");
             List<string> lines;
             using (var doc = WordprocessingDocument.Open(FullName, false))
-            {
-                lines = doc.MainDocumentPart.Document.Body
-                    .Descendants<DocumentFormat.OpenXml.Wordprocessing.Paragraph>()
-                    .Select(p => p.InnerText).ToList();
-            }
+                lines = Lines(doc);
             File.WriteAllBytes(OutputFileName, PlainPdf.Write(lines));
+        }
+
+        /// <summary>The text of the body's paragraphs, with the paragraphs of merged (altChunk) documents in their place.</summary>
+        private static List<string> Lines(WordprocessingDocument doc)
+        {
+            var lines = new List<string>();
+            var main = doc.MainDocumentPart;
+            foreach (var element in main.Document.Body.Descendants())
+            {
+                if (element is DocumentFormat.OpenXml.Wordprocessing.Paragraph p)
+                    lines.Add(p.InnerText);
+                else if (element is DocumentFormat.OpenXml.Wordprocessing.AltChunk chunk)
+                    using (var stream = main.GetPartById(chunk.Id).GetStream())
+                    using (var inner = WordprocessingDocument.Open(stream, false))
+                        lines.AddRange(Lines(inner));
+            }
+            return lines;
         }
     }
 

@@ -14,7 +14,7 @@ namespace ZALSALIN.DocGen.Utility
     /// </summary>
     public static class FileControl
     {
-        private static readonly ILog log = LogManager.GetLogger(typeof(App));
+        private static readonly ILog log = LogManager.GetLogger(typeof(FileControl));
 
         /// <summary>The folders a package holds, shipped beside the program.</summary>
         private static readonly string[] PackageFolders = { "HelpPages", "TemplateDoc", "TemplateJSON", "AdditionalResources" };
