@@ -3,3 +3,4 @@ namespace SELVANO.Common { }
 namespace SELVANO.SELVANOSuite.ExpressionLanguage.Data { }
 namespace SELVANO.SELVANOSuite.Utilities { }
 namespace SELVANO.WebPortal.Core.src.WebPortalExpressionFunctions { }
+namespace SELVANO.SELVANOSuite.ScriptLanguage.Execution { }

@@ -222,11 +222,7 @@ namespace SELVANO.SELVANOSuite.ScriptLanguage.ScriptOperations
 	 */
 	public class variable : ScriptOperation
 	{
-		/// <summary>
-		/// The required-attribute list names "nane", but the value is read from
-		/// SCRIPTVARATTRIBUTE_NAME.
-		/// </summary>
-		public variable( XElement xmlElement, ScriptFunction scriptFunction ) : base( xmlElement, scriptFunction, false, new string[] { "nane", SCRIPTVARATTRIBUTE_VALUE }, new string[0] )
+		public variable( XElement xmlElement, ScriptFunction scriptFunction ) : base( xmlElement, scriptFunction, false, new string[] { SCRIPTVARATTRIBUTE_NAME, SCRIPTVARATTRIBUTE_VALUE }, new string[0] )
 		{
 		}
 
