@@ -6,6 +6,7 @@ using System.Globalization;
 using DocumentFormat.OpenXml;
 using SELVANO.SELVANOSuite.ExpressionLanguage;
 using SELVANO.SELVANOSuite.WebServicesExtensions;
+using SELVANOWebServices = SELVANO.SELVANOSuite.WebServicesExtensions.SELVANOWebServices;
 
 namespace SELVANO.SELVANOSuite.DynamicExcelReports{
     /// <summary>

@@ -133,7 +133,6 @@ namespace SELVANO.SELVANOSuite.DynamicExcelReports
                         }
 
                         ExcelWorkbook reportRowInstance = new ExcelWorkbook(worksheet.excelWorkbook.reportPath, null, arguments, context, rowSheet);
-                        WorksheetPart spreadsheetArgsDoc = WorksheetAccessor.GetWorksheet(reportRowInstance.document, rowSheet);
                         WorkSheet insertedRowSheet = reportRowInstance.getWorksheet(rowSheet);
 
                         // Steps must stay in this order: make room, clear the target row (the tag
@@ -289,7 +288,7 @@ namespace SELVANO.SELVANOSuite.DynamicExcelReports
             {
                 // Any failure is rethrown with the tag text, so the report error shows which tag
                 // caused it.
-                throw new ContextException(context: null, element: "Tag", content: tagContents, otherError: exc);
+                throw new ContextException(null, "Tag", tagContents, exc);
             }
         }
 

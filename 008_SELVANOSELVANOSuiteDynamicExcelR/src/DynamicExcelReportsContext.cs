@@ -39,7 +39,7 @@ namespace SELVANO.SELVANOSuite.DynamicExcelReports
 
             if (fileStore == null)
             {
-                this.fileStore = new FileStore(getMandatoryApplicationSetting(DER_TEMPLATES_PHYSICAL_PATH_SETTING, ""), derFileExtensions, FileStoreMode.FILE_TEMPLATES_ONLY, true);
+                this.fileStore = new FileStore(getMandatoryApplicationSetting(DER_TEMPLATES_PHYSICAL_PATH_SETTING, ""), derFileExtensions, FileStoreMode.NoCache, true);
             }
             else
             {
@@ -59,7 +59,7 @@ namespace SELVANO.SELVANOSuite.DynamicExcelReports
 
         private static ContextService[] getEnabledContextServices()
         {
-            return new List<ContextService>() { ContextService.EXPRESSION_ENGINE, ContextService.FILE_STORE, ContextService.IMAGE_FILE_STORE, ContextService.DATABASE }.ToArray();
+            return new List<ContextService>() { ContextService.ExpressionEngine, ContextService.FileStore, ContextService.WebServices, ContextService.Logger }.ToArray();
         }
 
         /// <summary>

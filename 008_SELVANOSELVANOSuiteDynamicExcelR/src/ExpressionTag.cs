@@ -47,7 +47,7 @@ namespace SELVANO.SELVANOSuite.DynamicExcelReports
             }
             catch (Exception exc)
             {
-                throw new ContextException(context: null, element: "Tag", content: tagContents, otherError: exc);
+                throw new ContextException(null, "Tag", tagContents, exc);
             }
         }
         public override void setInvisible()

@@ -38,7 +38,7 @@ namespace SELVANO.SELVANOSuite.DynamicExcelReports
                 if (String.IsNullOrEmpty(address))
                 {
                     this.setContents("", false);
-                    context.getLogger().writeLog("Attempted to set empty link address and thus the link it is not visible", LogLevel.ERROR);
+                    context.getLogger().writeLog("Attempted to set empty link address and thus the link it is not visible", LogLevel.Error);
                     return;
                 }
 
@@ -50,7 +50,7 @@ namespace SELVANO.SELVANOSuite.DynamicExcelReports
                 catch (UriFormatException)
                 {
                     this.setContents("", false);
-                    context.getLogger().writeLog("Attempted to set empty link address and thus the link it is not visible", LogLevel.ERROR);
+                    context.getLogger().writeLog("Attempted to set empty link address and thus the link it is not visible", LogLevel.Error);
                     return;
                 }
 
@@ -66,7 +66,7 @@ namespace SELVANO.SELVANOSuite.DynamicExcelReports
             }
             catch (Exception exc)
             {
-                throw new ContextException(context: null, element: "Tag", content: tagContents, otherError: exc);
+                throw new ContextException(null, "Tag", tagContents, exc);
             }
         }
 

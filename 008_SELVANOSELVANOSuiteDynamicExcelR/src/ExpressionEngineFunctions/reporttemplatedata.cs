@@ -15,7 +15,7 @@ namespace SELVANO.SELVANOSuite.DynamicExcelReports.ExpressionEngineFunctions
 
         public override object evaluate()
         {
-            var reportTemplateName = getMandatoryParameter<string>(0, emptyStringAsNull: true, trim: true);
+            var reportTemplateName = (getMandatoryParameter<string>(0, true) ?? "").Trim();
             // A blank or whitespace-only name gives empty file data instead of a store lookup.
             if (reportTemplateName == null || reportTemplateName == "")
             {
