@@ -28,7 +28,7 @@ namespace SELVANO.SELVANOSuite.DynamicPowerPointReports
 				validExtensions.Add("pptm");
 				// Templates are read from the folder given in the mandatory setting, and only
 				// .pptx and .pptm files are accepted.
-				this.fileStore=new FileStore(getMandatoryApplicationSetting(DPR_TEMPLATES_PHYSICAL_PATH_SETTING,""),validExtensions, FileStoreMode.source, true);			
+				this.fileStore=new FileStore(getMandatoryApplicationSetting(DPR_TEMPLATES_PHYSICAL_PATH_SETTING,""),validExtensions, FileStoreMode.NoCache, true);			
 			}
 			else
 			{
@@ -44,7 +44,7 @@ namespace SELVANO.SELVANOSuite.DynamicPowerPointReports
 		}
 		static ContextService[] getEnabledContextServices()
 		{
-			return new List<ContextService>{ContextService.esriGeoportal,ContextService.tableStorage,ContextService.privateWFS,ContextService.excelBuilder}.ToArray();
+			return new List<ContextService>{ContextService.WebServices,ContextService.ExpressionEngine,ContextService.Logger,ContextService.FileStore}.ToArray();
 		}
 	}
 }

@@ -39,7 +39,7 @@ namespace SELVANO.SELVANOSuite.DynamicPowerPointReports
             try
             {
                 //Converting value to a string that respects line breaks
-                string outputString = getParameterAsObject("value").convertObjectToString(slide.report.dateFormat);
+                string outputString = QPRWSECommonFunctions.convertObjectToString(getParameterAsObject("value"), slide.report.dateFormat);
                 // Only CRLF splits lines; a lone LF stays inside a line. Split always returns at
                 // least one element, so lines[0] exists.
                 string[] lines = outputString.Split(new string[] { "\r\n" }, StringSplitOptions.None);
@@ -64,7 +64,7 @@ namespace SELVANO.SELVANOSuite.DynamicPowerPointReports
 
                     // The new run has no run properties, so lines after the first do not inherit
                     // the first run's formatting.
-                    DocumentFormat.OpenXml.Drawing.Run rElement = new DocumentFormat.OpenXml.Drawing.Run(new DocumentFormat.OpenXml.Drawing.Text(lines[i].removeInvalidXMLChars()));
+                    DocumentFormat.OpenXml.Drawing.Run rElement = new DocumentFormat.OpenXml.Drawing.Run(new DocumentFormat.OpenXml.Drawing.Text(QPRWSECommonFunctions.removeInvalidXMLChars(lines[i])));
                     brElement.InsertAfterSelf(rElement);
 
                     newtextElement = rElement;

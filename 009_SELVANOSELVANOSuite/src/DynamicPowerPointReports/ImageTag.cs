@@ -90,7 +90,7 @@ namespace SELVANO.SELVANOSuite.DynamicPowerPointReports
                 if (imageBytes == null || imageBytes.size() == 0)
                 {
                     string message = "No image was fetched from attribute \"imagedata\"";
-                    context.getLogger().writeLog(message, LogLevel.WARNING);
+                    context.getLogger().writeLog(message, LogLevel.Error);
                     placeErrorMessage(message);
                     return;
                 }
@@ -120,7 +120,7 @@ namespace SELVANO.SELVANOSuite.DynamicPowerPointReports
                                     System.Globalization.NumberStyles.HexNumber));
                     // Saving into the same stream after resetting Position overwrites from the
                     // start; a shorter PNG would leave old trailing bytes.
-                    image = image.cropSingleColorMarginsFromImage(backgroundColor);
+                    image = QPRWSECommonFunctions.cropSingleColorMarginsFromImage(image, backgroundColor);
                     if (image == null)
                         return; //Image height zero, placeholder is not changed
                     image.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
@@ -130,7 +130,7 @@ namespace SELVANO.SELVANOSuite.DynamicPowerPointReports
                 // already trimmed image.
                 if (cropt > 0 || cropr > 0 || cropb > 0 || cropl > 0)
                 {
-                    image = image.cropImage(cropt, cropr, cropb, cropl);
+                    image = QPRWSECommonFunctions.cropImage(image, cropt, cropr, cropb, cropl);
                     if (image == null)
                         return; //Image height zero, placeholder is not changed
                     image.Save(stream, System.Drawing.Imaging.ImageFormat.Png);

@@ -34,7 +34,7 @@ namespace SELVANO.SELVANOSuite.DynamicPowerPointReports
                 if (String.IsNullOrEmpty(address))
                 {
                     removeTag();
-                    context.getLogger().writeLog("Attempted to use empty link address and thus the link it is not visible", LogLevel.Warning);
+                    context.getLogger().writeLog("Attempted to use empty link address and thus the link it is not visible", LogLevel.Error);
                     return;
                 }
 
@@ -45,7 +45,7 @@ namespace SELVANO.SELVANOSuite.DynamicPowerPointReports
                 catch (UriFormatException)
                 {
                     removeTag();
-                    context.getLogger().writeLog("Attempted to use empty link address and thus the link it is not visible", LogLevel.Warning);
+                    context.getLogger().writeLog("Attempted to use empty link address and thus the link it is not visible", LogLevel.Error);
                     return;
                 }
 

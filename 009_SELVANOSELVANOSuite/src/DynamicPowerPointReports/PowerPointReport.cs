@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Presentation;
 using SELVANO.SELVANOSuite.ExpressionLanguage;
@@ -144,7 +145,7 @@ namespace SELVANO.SELVANOSuite.DynamicPowerPointReports
 				// set file extension based on the type of the document
 				if(document.DocumentType==PresentationDocumentType.MacroEnabledPresentation
 				  || document.DocumentType==PresentationDocumentType.MacroEnabledTemplate
-				  || document.DocumentType==PresentationDocumentType.MacroEnabledSlideShow
+				  || document.DocumentType==PresentationDocumentType.MacroEnabledSlideshow
 				  )
 				{
 					fileExtension="pptm";
