@@ -34,9 +34,8 @@ namespace SELVANO.SELVANOSuite.WebServicesExtensions
         {
             if (client == null)
             {
-                //Open client
-                Type type = Type.GetTypeFromCLSID(new Guid("7CB4E42E-4339-4185-9589-8CC0F11B0AE7"));
-                client = (SCApplication)Activator.CreateInstance(type);
+                //Open client (the type library's coclass of SCApplication carries the CLSID 7CB4E42E-4339-4185-9589-8CC0F11B0AE7)
+                client = new SCApplication();
                 int returnCode;
 
                 // An empty or missing port setting falls back to DEFAULT_PORT. A non-numeric value

@@ -39,9 +39,8 @@ namespace SELVANO.SELVANOSuite.WebServicesExtensions
         {
             if (client == null)
             {
-                //Open client
-                Type type = Type.GetTypeFromCLSID(new Guid("1592DB8C-3AD5-4A89-A19E-7C1968BB9CDE"));
-                client = (PGApplication)Activator.CreateInstance(type);
+                //Open client (the type library's coclass of PGApplication carries the CLSID 1592DB8C-3AD5-4A89-A19E-7C1968BB9CDE)
+                client = new PGApplication();
 
                 string userPort = context.getOptionalApplicationSetting("modellingserverport", null);
                 if (string.IsNullOrEmpty(userPort))

@@ -26,10 +26,8 @@ namespace SELVANO.SELVANOSuite.WebServicesExtensions
 				return;
 
 			var installpath = context.getOptionalApplicationSetting("installpath", @"C:\inetpub\wwwroot\QuaveFen\");
-			// Forward slashes become backslashes so the executable and script paths form Windows
-			// paths.
-			var fileName = installpath.Replace("/", "\\") + "\\bin\\phantomjs.exe";
-			var arguments = installpath.Replace("/", "\\") + "\\bin\\WebpageasimageFunctionScript.js";
+			var fileName = System.IO.Path.Combine(installpath, "bin", "phantomjs.exe");
+			var arguments = System.IO.Path.Combine(installpath, "bin", "WebpageasimageFunctionScript.js");
 			var startInfo = new ProcessStartInfo();
 			startInfo.FileName = fileName;
 			startInfo.Arguments = arguments;
