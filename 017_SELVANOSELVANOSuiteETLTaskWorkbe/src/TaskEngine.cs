@@ -3,7 +3,6 @@ using System.Reflection;
 using System.Xml.Linq;
 using System.Xml.Schema;
 using SELVANO.SELVANOSuite.WebServicesExtensions;
-using static SELVANO.SELVANOSuite.WebServicesBase.ProcessIntegrationService;
 
 namespace SELVANO.SELVANOSuite.ETLTaskWorkbench
 {
@@ -99,7 +98,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench
                     // Only the exact text "true" disables a task.
                     if (task.Attribute("disabled") != null && task.Attribute("disabled").Value == "true")
                     {
-                        context.getLogger().writeLog("Task " + taskName + " is disabled (task " + taskCounter + ")", LogLevel.Basic);
+                        context.getLogger().writeLog("Task " + taskName + " is disabled (task " + taskCounter + ")", LogLevel.Information);
                     }
                     else
                     {
@@ -115,7 +114,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench
                         // IContextManager, Dictionary<string, object>), in this order.
                         object[] parameters = { task, context, configuration.getCommonParameters() };
 
-                        context.getLogger().writeLog("Starting task " + taskName + " (task " + taskCounter + ")", LogLevel.Basic);
+                        context.getLogger().writeLog("Starting task " + taskName + " (task " + taskCounter + ")", LogLevel.Information);
                         try
                         {
                             //Create the task class and run it
@@ -128,7 +127,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench
                             // executed.
                             throw new Exception("Error occurred when processing task \"" + taskName + "\" (task " + taskCounter + ")", e);
                         }
-                        context.getLogger().writeLog("Task " + taskName + " completed", LogLevel.Basic);
+                        context.getLogger().writeLog("Task " + taskName + " completed", LogLevel.Information);
                     }
                     taskCounter++;
                 }

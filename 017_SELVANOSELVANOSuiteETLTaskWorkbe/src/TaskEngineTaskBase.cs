@@ -79,7 +79,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench
                 headerPropertyLog.Add(property.Attribute("name").Value + "=\"" + value + "\"");
             }
             // Logged at Details level, with each value rendered through its ToString.
-            this.context.getLogger().writeLog("Headerproperties(" + String.Join(", ", headerPropertyLog) + ")", LogLevel.Details);
+            this.context.getLogger().writeLog("Headerproperties(" + String.Join(", ", headerPropertyLog) + ")", LogLevel.Verbose);
 
             //Store row property definitions
             foreach (XElement property in configuration.XPathSelectElements("integration:rowproperty", TaskEngineConfiguration.namespaceManager))
@@ -202,7 +202,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench
             }
             // The returned environment contains header values, inputs and the new row properties
             // together.
-            context.getLogger().writeLog("Headerproperties(" + String.Join(", ", rowPropertyLog) + ")", LogLevel.Details);
+            context.getLogger().writeLog("Headerproperties(" + String.Join(", ", rowPropertyLog) + ")", LogLevel.Verbose);
             return environment;
         }
 

@@ -23,7 +23,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.Tasks
             {
                 throw new Exception("Input dataset must not be null in ExportFiles task");
             }
-            context.getLogger().writeLog("Found " + sourceDataset.rowsCount() + " files to write to disk", LogLevel.Basic);
+            context.getLogger().writeLog("Found " + sourceDataset.rowsCount() + " files to write to disk", LogLevel.Information);
 
             string dataColumn = getMandatoryProperty<string>("binarydatacolumn");
             string filepathColumn = getMandatoryProperty<string>("filepathcolumn");
@@ -33,6 +33,8 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.Tasks
             for (int i = 0; i < sourceDataset.rowsCount(); i++)
             {
                 object file = sourceDataset.getCell(dataColumn, i);
+                // The expression engine's file functions hand file contents over as DataFile.
+                if (file is DataFile) file = ((DataFile)file).getData();
                 if (file == null)
                 {
                     throw new Exception("File data must not be null in row " + (i + 1) + ". row in ExportFiles task");
@@ -54,7 +56,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.Tasks
                 }
                 string filepathString = (string)filepath;
 
-                context.getLogger().writeLog("Writing file: " + filepathString, LogLevel.Details);
+                context.getLogger().writeLog("Writing file: " + filepathString, LogLevel.Verbose);
                 try
                 {
                     // Overwrites any existing file at the path, and fails if the directory does
@@ -65,7 +67,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.Tasks
                 {
                     throw new Exception("Writing following file failed: " + filepathString + " in row " + (i + 1), e);
                 }
-                context.getLogger().writeLog("Files written successfully to disk", LogLevel.Basic);
+                context.getLogger().writeLog("Files written successfully to disk", LogLevel.Information);
             }
         }
     }

@@ -36,7 +36,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.Tasks
                     throw new Exception("Column \"" + column + "\" is not found in the source dataset");
                 }
             }
-            context.getLogger().writeLog("Found " + sourceDataset.rowsCount() + " rows of source values", LogLevel.Basic);
+            context.getLogger().writeLog("Found " + sourceDataset.rowsCount() + " rows of source values", LogLevel.Information);
 
             string modelId = getMandatoryProperty<string>("modelid");
             if (String.IsNullOrEmpty(modelId))
@@ -99,7 +99,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.Tasks
                 }
                 if (errormode == "2")
                 {
-                    context.getLogger().writeLog("Mass import failed in ImportMeasureValues task (errormode 2)", LogLevel.Basic);
+                    context.getLogger().writeLog("Mass import failed in ImportMeasureValues task (errormode 2)", LogLevel.Information);
                 }
                 else
                 {
@@ -128,7 +128,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.Tasks
             // In mode 2 this still says "without errors" even though the mass import failed.
             context.getLogger().writeLog("Measure values imported (errormode " + errormode + ") " +
                (errors.Count > 0 ? "with following errors: " + string.Join(", ", errors) :
-               "without errors"), LogLevel.Basic);
+               "without errors"), LogLevel.Information);
         }
         /**
          * Obtain printable import line description

@@ -99,7 +99,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.Tasks
                     sourceObjects.Add(sourceDataSet.getRowAsDictionary(i));
                 }
             }
-            context.getLogger().writeLog("Found " + sourceObjects.Count + " source objects");
+            context.getLogger().writeLog("Found " + sourceObjects.Count + " source objects", LogLevel.Information);
             for (int i = 0; i < sourceObjects.Count; i++)
             {
                 Dictionary<string, Object> objectVariables = new Dictionary<string, object>();
@@ -122,7 +122,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.Tasks
                 if (identifierQuery != null && identifierQuery.ChildElements != null && identifierQuery.ChildElements.Length > 0)
                 {
                     string id = ((ResultObject)identifierQuery.ChildElements[0]).Id;
-                    context.getLogger().writeLog("Updating object " + id);
+                    context.getLogger().writeLog("Updating object " + id, LogLevel.Information);
                     // The target object was found
                     // Set attributes
                     string[] idChunks = id.Split('.');
@@ -148,7 +148,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.Tasks
                     // Target object was not found. Create new object
                     if (!attrValues.ContainsKey("typename")) throw new Exception("\"typename\" is not defined. It's needed for creating a new object.");
                     String typename = attrValues["typename"];
-                    context.getLogger().writeLog("Creating object of type " + typename);
+                    context.getLogger().writeLog("Creating object of type " + typename, LogLevel.Information);
                     if (!attrValues.ContainsKey("name")) throw new Exception("\"name\" is not defined. It's needed for creating a new object.");
                     String name = attrValues["name"];
                     // Remove attributes to exclude from create command

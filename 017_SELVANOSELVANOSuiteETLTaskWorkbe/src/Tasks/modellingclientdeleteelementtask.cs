@@ -98,7 +98,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.Tasks
                     throw new Exception("Error occurred when deleting object " + ro.Id, e);
                 }
             }
-            context.getLogger().writeLog("Objects deleted");
+            context.getLogger().writeLog("Objects deleted", LogLevel.Information);
         }
     }
 }

@@ -21,7 +21,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.Tasks
             // "models" is a comma list. Entries may carry an "SC." prefix and a ".0" suffix, so
             // "SC.12.0" gives 12. Spaces are not trimmed.
             string[] modelids = getMandatoryProperty<string>("models").Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
-            context.getLogger().writeLog("Found " + modelids.Length + " models");
+            context.getLogger().writeLog("Found " + modelids.Length + " models", LogLevel.Information);
             foreach (string modelid in modelids)
             {
                 int m = Int32.Parse(modelid.Replace("SC.", "").Replace(".0", ""));

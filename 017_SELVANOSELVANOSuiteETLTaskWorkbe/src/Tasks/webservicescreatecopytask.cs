@@ -76,7 +76,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.Tasks
             {
                 sourceObjects.Add(sourceDataSet.getRowAsDictionary(i));
             }
-            context.getLogger().writeLog("Found " + sourceObjects.Count + " source objects");
+            context.getLogger().writeLog("Found " + sourceObjects.Count + " source objects", LogLevel.Information);
 
             for (int i = 0; i < sourceObjects.Count; i++)
             {
@@ -232,7 +232,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.Tasks
                     {
                         throw new Exception("Error occurred when copying an object", e);
                     }
-                    context.getLogger().writeLog("Copied object " + targetObjectId);
+                    context.getLogger().writeLog("Copied object " + targetObjectId, LogLevel.Information);
                 }
                 // Binary attributes are written after both update and copy, using the resolved or
                 // newly created id.
@@ -245,6 +245,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.Tasks
                     // A null value skips the attribute. Any other non-array result is rejected,
                     // and an array that is not byte[] fails at the cast.
                     object valueResult = context.getExpressionEngine().evaluateExpression<object>(valueExpression, objectVariables);
+                    if (valueResult is DataFile) valueResult = ((DataFile)valueResult).getData();
                     string mimeTypeResult = context.getExpressionEngine().evaluateExpression<string>(mimeTypeExpression, objectVariables);
                     string filenameResult = context.getExpressionEngine().evaluateExpression<string>(filenameExpression, objectVariables);
                     if (valueResult != null)

@@ -149,7 +149,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.Tasks
                 }
             }
 
-            context.getLogger().writeLog("Found " + source.Count + " source objects", LogLevel.Info);
+            context.getLogger().writeLog("Found " + source.Count + " source objects", LogLevel.Information);
             for (int i = 0; i < source.Count; i++)
             {
                 Dictionary<string, string> attributes = new Dictionary<string, string>();
@@ -217,7 +217,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.Tasks
                     && resultSet.ChildElements.Length == 1)
                 {
                     id = ((ResultObject)resultSet.ChildElements[0]).Id;
-                    context.getLogger().writeLog("Updating object " + id, LogLevel.Debug);
+                    context.getLogger().writeLog("Updating object " + id, LogLevel.Verbose);
                     foreach (string a in EXCLUDED_ATTRIBUTES_IN_UPDATE)
                     {
                         if (attributes.ContainsKey(a))
@@ -284,7 +284,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.Tasks
                                 }
                             }
 
-                            context.getLogger().writeLog("Updated object " + id, LogLevel.Info);
+                            context.getLogger().writeLog("Updated object " + id, LogLevel.Information);
                         }
                     }
                 }
@@ -307,7 +307,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.Tasks
                     }
 
                     string typename = attributesToCreate["typename"];
-                    context.getLogger().writeLog("Creating object of type " + typename, LogLevel.Debug);
+                    context.getLogger().writeLog("Creating object of type " + typename, LogLevel.Verbose);
                     if (!attributesToCreate.ContainsKey("name"))
                     {
                         throw new Exception("Attribute \"name\" is not defined. It's needed for creating new object.");
@@ -352,7 +352,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.Tasks
                             throw new Exception("Error occurred when creating an object", exception);
                         }
 
-                        context.getLogger().writeLog("Created object of type " + typename + ", id " + id, LogLevel.Debug);
+                        context.getLogger().writeLog("Created object of type " + typename + ", id " + id, LogLevel.Verbose);
                     }
                 }
 
@@ -368,6 +368,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.Tasks
                     string filenameExpression = n.Attribute("filename").Value;
 
                     object data = context.getExpressionEngine().evaluateExpression<object>(dataExpression, localizedCommonParameters);
+                    if (data is DataFile) data = ((DataFile)data).getData();
                     string mimetype = context.getExpressionEngine().evaluateExpression<string>(mimetypeExpression, localizedCommonParameters);
                     string filename = context.getExpressionEngine().evaluateExpression<string>(filenameExpression, localizedCommonParameters);
                     // A null result skips this attachment without error, leaving any existing data

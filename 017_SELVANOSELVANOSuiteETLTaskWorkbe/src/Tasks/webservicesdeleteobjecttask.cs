@@ -61,7 +61,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.Tasks
                 return;
             }
 
-            context.getLogger().writeLog("Found " + resultSet.ChildElements.Length + " source objects to delete", LogLevel.Debug);
+            context.getLogger().writeLog("Found " + resultSet.ChildElements.Length + " source objects to delete", LogLevel.Verbose);
             foreach (ResultObject resultObject in resultSet.ChildElements)
             {
                 Dictionary<string, object> localizedCommonParameters = new Dictionary<string, object>();
@@ -79,7 +79,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.Tasks
                 }
             }
 
-            context.getLogger().writeLog("Objects deleted", LogLevel.Debug);
+            context.getLogger().writeLog("Objects deleted", LogLevel.Verbose);
         }
     }
 }
