@@ -1,37 +1,63 @@
 using System;
 using System.IO;
+using System.ServiceModel;
+using System.ServiceModel.Channels;
+using System.ServiceModel.Description;
+using System.Xml;
 using SELVANO.SELVANOSuite.WebServicesExtensions.SELVANOWebServices;
 
 namespace SELVANO.SELVANOSuite.WebServicesExtensions
 {
     /// <summary>
-    /// Placeholder until the client of the SELVANO Web Services is written: it is created by QuaveFenContext and
-    /// refuses every call.
+    /// Client of the SELVANO Web Services over HTTP with XML bodies (WebHttpBinding), for every address that does not
+    /// end in /wshttp. The calls are those of the SOAP client; only the binding and its endpoint behavior differ.
     /// </summary>
-    public class WebServicesWebhttpClient : WebServicesClient
+    public class WebServicesWebhttpClient : WebServicesWshttpClient
     {
         public WebServicesWebhttpClient(IContextManager context, WCFSecurityMode WSFSecurityMode, SELVANOAuthenticationMode SELVANOAuthenticationMode, string sessionId, string webServiceAddress, string username, string password, string webServiceEndpointName)
             : base(context, WSFSecurityMode, SELVANOAuthenticationMode, sessionId, webServiceAddress, username, password, webServiceEndpointName)
         {
         }
 
-        private static Exception notWritten() { return new NotImplementedException("The SELVANO Web Services client is not written yet."); }
+        /// <summary>
+        /// HTTP has no message security: "message" is refused, "transport" uses HTTPS (with Windows credentials for
+        /// windows sign-in), "transportwithmessagecredential" uses HTTPS with the username and password as basic
+        /// credentials.
+        /// </summary>
+        protected override Binding createBinding()
+        {
+            var binding = new WebHttpBinding(WebHttpSecurityMode.None) { MaxReceivedMessageSize = int.MaxValue, ReaderQuotas = XmlDictionaryReaderQuotas.Max };
+            switch (WSFSecurityMode)
+            {
+                case WCFSecurityMode.message:
+                    throw new Exception("wcfsecuritymode \"message\" is not available with the webhttp endpoint of SELVANO Web Services; use \"transport\" or an address ending in /wshttp.");
+                case WCFSecurityMode.transport:
+                    binding.Security.Mode = WebHttpSecurityMode.Transport;
+                    binding.Security.Transport.ClientCredentialType = selvanoAuthenticationMode == SELVANOAuthenticationMode.windows ? HttpClientCredentialType.Windows : HttpClientCredentialType.None;
+                    break;
+                case WCFSecurityMode.transportwithmessagecredential:
+                    binding.Security.Mode = WebHttpSecurityMode.Transport;
+                    binding.Security.Transport.ClientCredentialType = HttpClientCredentialType.Basic;
+                    break;
+            }
+            return binding;
+        }
 
-        public override void Dispose() { }
-        public override string getSessionId() { return sessionId; }
-        public override string getAttributeAsString(string objectId, string attribute, string options) { throw notWritten(); }
-        public override ResultSet queryObjects(string query, string criteria, string sortBy, string attributes, string options) { throw notWritten(); }
-        public override string getPortalUrl(string objectId, string view, string options) { throw notWritten(); }
-        public override string createObject(string namespaceId, string typename, string name, string parentIds, string[][] attributes, string options) { throw notWritten(); }
-        public override string createCopy(string objectIds, string parentIds, string[][] attributes, string options) { throw notWritten(); }
-        public override void setAttribute(string objectId, string attribute, string value, string options) { throw notWritten(); }
-        public override void setAttributes(string objectIds, string[][] attributes, string options) { throw notWritten(); }
-        public override BinaryData getGraph(string objectIds, string options) { throw notWritten(); }
-        public override Stream getGraphAsStream(string objectIds, string options) { throw notWritten(); }
-        public override BinaryData getBinaryData(string objectId, string attribute, string options) { throw notWritten(); }
-        public override void deleteObject(string objectId, string options) { throw notWritten(); }
-        public override void setSCMeasureValuesForModel(string model, string[][] values, string options) { throw notWritten(); }
-        public override string performObjectOperation(string objectId, string operation, string options) { throw notWritten(); }
-        public override void setBinaryData(string objectIds, string attribute, BinaryData value, string options) { throw notWritten(); }
+        /// <summary>
+        /// Operations are posted to address/OperationName with their parameters wrapped in one XML body.
+        /// </summary>
+        protected override void addBehaviors(ServiceClient client)
+        {
+            client.Endpoint.Behaviors.Add(new WebHttpBehavior { DefaultBodyStyle = System.ServiceModel.Web.WebMessageBodyStyle.Wrapped });
+        }
+
+        /// <summary>
+        /// The graph comes through GetGraph: Mono's WebHttp client does not read a raw stream body.
+        /// </summary>
+        public override Stream getGraphAsStream(string objectIds, string options)
+        {
+            BinaryData graph = getGraph(objectIds, options);
+            return graph == null || graph.Content == null ? null : new MemoryStream(graph.Content);
+        }
     }
 }
