@@ -36,7 +36,8 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.Tasks
             }
             else
             {
-                Object[] tempSourceObjects = getOptionalProperty<Object[]>("sourceobjects", null);
+                // The expression language hands arrays over as DataArray.
+                Object[] tempSourceObjects = getOptionalProperty<Object>("sourceobjects", null) is DataArray ? getOptionalProperty<DataArray>("sourceobjects", null).getData().ToArray() : getOptionalProperty<Object[]>("sourceobjects", null);
                 if (tempSourceObjects == null) throw new Exception("Either \"sourcequery\" or \"sourceobjects\" must be defined");
                 sourceQuery = new ResultSet();
                 List<ResultObject> resultObjects = new List<ResultObject>();

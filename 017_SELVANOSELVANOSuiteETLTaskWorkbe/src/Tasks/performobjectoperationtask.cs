@@ -32,6 +32,8 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.Tasks
                 {
                     // Data set takes precedence over given parameters
                     object objectId = operationDataSet.getCell(i, columnNumberObjectId);
+                    // The expression language hands arrays over as DataArray.
+                    if (objectId is DataArray) objectId = ((DataArray)objectId).getData().ToArray();
                     string operationName = (string)operationDataSet.getCell(i, columnNumberOperation);
                     string operationOptions = (string)operationDataSet.getCell(i, columnNumberOptions);
                     // An object id can be a single string or an array of ids, and the operation is
@@ -63,6 +65,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.Tasks
                 // "objectid" ends in NullReferenceException at the IsArray check, before the
                 // message below is reached.
                 object objectId = getOptionalProperty<object>("objectid", null);
+                if (objectId is DataArray) objectId = ((DataArray)objectId).getData().ToArray();
                 string operationName = getOptionalProperty<string>("operation", "");
                 string operationOptions = getOptionalProperty<string>("options", "");
                 if (objectId is string)

@@ -36,7 +36,8 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.Tasks
             }
             else
             {
-                object[] sourceObjects = getOptionalProperty<object[]>("sourceobjects", null);
+                // The expression language hands arrays over as DataArray.
+                object[] sourceObjects = getOptionalProperty<object>("sourceobjects", null) is DataArray ? getOptionalProperty<DataArray>("sourceobjects", null).getData().ToArray() : getOptionalProperty<object[]>("sourceobjects", null);
                 if (sourceObjects == null)
                 {
                     throw new Exception("Either \"sourcequery\" or \"sourceobjects\" must be defined");
