@@ -34,6 +34,17 @@ namespace SELVANO.SELVANOSuite.Tests
             "    <try><throw message='inner'/><variable name='result' value=\"'skipped'\"/></try>" +
             "    <return value='result'/>" +
             "  </function>" +
+            "  <function name='sumodd' parameters='limit'>" +
+            "    <variable name='i' value='0'/>" +
+            "    <variable name='sum' value='0'/>" +
+            "    <while condition='true'>" +
+            "      <variable name='i' value='i + 1'/>" +
+            "      <if condition='i &gt; limit'><break/></if>" +
+            "      <if condition='i % 2 = 0'><continue/></if>" +
+            "      <variable name='sum' value='sum + i'/>" +
+            "    </while>" +
+            "    <return value='sum'/>" +
+            "  </function>" +
             "  <function name='fail' parameters='reason'>" +
             "    <sequence><throw message='stopped here'/></sequence>" +
             "  </function>" +
@@ -59,6 +70,7 @@ namespace SELVANO.SELVANOSuite.Tests
             Assert.Equal("B", eval("RunScript(InitializeScriptEngine([script]), 'grade', 75)", withScript()));
             Assert.Equal("C", eval("RunScript(InitializeScriptEngine([script]), 'grade', 10)", withScript()));
             Assert.Equal("before", eval("RunScript(InitializeScriptEngine([script]), 'guarded')", withScript()));
+            Assert.Equal(25, eval("RunScript(InitializeScriptEngine([script]), 'sumodd', 9)", withScript()));
         }
 
         [Fact]
