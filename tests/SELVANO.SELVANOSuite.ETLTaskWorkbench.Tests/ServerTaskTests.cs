@@ -92,6 +92,34 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.Tests
         }
 
         [Fact]
+        public void CreateCopyThenUpdateTheCopy()
+        {
+            // The first row finds no object and copies Ship goods under the repository; the second finds that copy.
+            string tasks = TaskFileTests.taskFile(
+                "<webservicescreatecopy>" +
+                "  <headerproperty name='sourcedataset' expression=\"AddDatasetRow(AddDatasetRow(CreateDataset(Array('name', 'cost')), 'Express shipping', '250'), 'Express shipping', '300')\" />" +
+                "  <headerproperty name='createcopyobjectids' value='PG.1.12' />" +
+                "  <headerproperty name='identifierquery' value='[PG].subobjects' />" +
+                "  <rowproperty name='identifiercriteria' expression=\"'name=&quot;' + [name] + '&quot;'\" />" +
+                "  <attribute name='name' expression='[name]' />" +
+                "  <attribute name='parentelementid' value='PG' />" +
+                "  <attribute name='cost' expression='[cost]' />" +
+                "  <binaryattribute name='instructions' expression=\"StringToDataFile('Cost ' + [cost], 'utf-8')\" mimetype=\"'text/plain'\" filename=\"'cost.txt'\" />" +
+                "</webservicescreatecopy>");
+            using (QuaveFenContext context = newContext(ContextService.WebServices, ContextService.ExpressionEngine))
+            {
+                Assert.Equal("", TaskFileTests.executeTasks(context, tasks));
+                IWebServicesClient client = context.getWebServicesClient();
+                ResultSet copies = client.queryObjects("[PG].subobjects", "", "", "name", "");
+                Assert.Equal("Express shipping", names(copies));
+                string copy = copies.ChildElements[0].Id;
+                Assert.Equal("Process", client.getAttributeAsString(copy, "typename", ""));
+                Assert.Equal("300", client.getAttributeAsString(copy, "cost", ""));
+                Assert.Equal("Cost 300", System.Text.Encoding.UTF8.GetString(client.getBinaryData(copy, "instructions", "").Content));
+            }
+        }
+
+        [Fact]
         public void CreateOrUpdateStopsWhenTheIdentifierQueryFindsSeveralObjects()
         {
             string tasks = TaskFileTests.taskFile(
