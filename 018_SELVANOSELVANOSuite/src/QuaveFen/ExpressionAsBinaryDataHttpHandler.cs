@@ -56,10 +56,8 @@ namespace SELVANO.SELVANOSuite.QuaveFen
 				}
 
 				List<global::ContextService> contextServices = new List<global::ContextService>();
-				contextServices.Add(global::ContextService.webServices);
-				contextServices.Add(global::ContextService.httpContext);
-				contextServices.Add(global::ContextService.application);
-				contextServices.Add(global::ContextService.expressionEngine);
+				contextServices.Add(global::ContextService.WebServices);
+				contextServices.Add(global::ContextService.ExpressionEngine);
 
 				context = new QuaveFenContext(applicationSettings, contextServices.ToArray());
 
@@ -73,6 +71,7 @@ namespace SELVANO.SELVANOSuite.QuaveFen
 					
 					for (i = 0; i < rows.Length; i++)
 					{
+                        variableName = null;
                         int eqIndex = rows[i].IndexOf("=");
                         string expr = null;
                         if (eqIndex > 0)

@@ -62,10 +62,8 @@ namespace SELVANO.SELVANOSuite.QuaveFen
 				}
 				
 				List<global::ContextService> contextServices = new List<ContextService>();
-				contextServices.Add(global::ContextService.webServices);
-				contextServices.Add(global::ContextService.httpContext);
-				contextServices.Add(global::ContextService.application);
-				contextServices.Add(global::ContextService.expressionEngine);
+				contextServices.Add(global::ContextService.WebServices);
+				contextServices.Add(global::ContextService.ExpressionEngine);
 
 				context = new QuaveFenContext(applicationSettings, contextServices.ToArray());
 				Dictionary<string, object> variableValues = new Dictionary<string, object>();

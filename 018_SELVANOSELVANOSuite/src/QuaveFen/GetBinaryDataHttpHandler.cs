@@ -36,10 +36,8 @@ namespace SELVANO.SELVANOSuite.QuaveFen
 				applicationSettings["sessionid"] = httpContext.Request.Params.Get("xsession");
 
 				List<global::ContextService> contextServices = new List<global::ContextService>();
-				contextServices.Add(global::ContextService.webServices);
-				contextServices.Add(global::ContextService.httpContext);
-				contextServices.Add(global::ContextService.application);
-				contextServices.Add(global::ContextService.expressionEngine);
+				contextServices.Add(global::ContextService.WebServices);
+				contextServices.Add(global::ContextService.ExpressionEngine);
 
 				context = new QuaveFenContext(applicationSettings, contextServices.ToArray());
 

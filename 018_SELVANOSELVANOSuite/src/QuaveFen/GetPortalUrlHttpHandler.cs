@@ -31,10 +31,7 @@ namespace SELVANO.SELVANOSuite.QuaveFen
 
                 var services = new List<ContextService>()
                 {
-                    ContextService.SELVANO_SUITE_SERVICE_POLICIES,
-                    ContextService.SELVANO_SUITE_SERVICE_ADMINISTRATION,
-                    ContextService.SELVANO_SUITE_SERVICE_MODELDATA,
-                    ContextService.SELVANO_SUITE_SERVICE_CORPORATEMODELING
+                    ContextService.WebServices
                 };
 
                 context = new QuaveFenContext(appSettingsDict, services.ToArray());

@@ -12,7 +12,7 @@ namespace SELVANO.SELVANOSuite.QuaveFen
             string fileStorePhysicalPath = WebConfigurationManager.AppSettings["dwvtemplatesphysicalpath"];
             bool cacheFileStoreItems = WebConfigurationManager.AppSettings["templatecaching"].ToLower() == bool.TrueString.ToLower();
             var fileExtensions = new List<string> {"tpl", "" };
-            Application["filestore"] = new FileStore(fileStorePhysicalPath, fileExtensions, cacheFileStoreItems ? FileStoreMode.WATCHED : FileStoreMode.ON_DEMAND, false);
+            Application["filestore"] = new FileStore(fileStorePhysicalPath, fileExtensions, cacheFileStoreItems ? FileStoreMode.Cache : FileStoreMode.NoCache, false);
         }
 
         protected void Application_End(object sender, EventArgs e)

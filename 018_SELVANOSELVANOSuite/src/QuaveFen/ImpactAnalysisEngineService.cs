@@ -26,9 +26,7 @@ namespace SELVANO.SELVANOSuite.QuaveFen {
 			//produce the analysis
 			IContextManager context = null;
 			List<ContextService> contextServices = new List<ContextService>();
-			contextServices.Add(ContextService.WEB);
-			contextServices.Add(ContextService.SCHEDULER);
-			contextServices.Add(ContextService.LICENSING);
+			contextServices.Add(ContextService.WebServices);
 			try
 			{
 			  context = new QuaveFenContext(settings,contextServices.ToArray());

@@ -61,7 +61,7 @@ namespace SELVANO.SELVANOSuite.QuaveFen {
 
 				//produce the report
 				byte[] result;
-				using (DynamicExcelReports.ExcelWorkbook wb = new DynamicExcelReports.ExcelWorkbook(report,selvanoTemplateId,null,optionalParameters,context))
+				using (DynamicExcelReports.ExcelWorkbook wb = new DynamicExcelReports.ExcelWorkbook(string.IsNullOrEmpty(report) ? selvanoTemplateId : report,null,optionalParameters,context))
 				{
 				  result = wb.getContentAsByteArray();
 				}

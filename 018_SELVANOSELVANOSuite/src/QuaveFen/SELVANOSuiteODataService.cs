@@ -19,7 +19,7 @@ namespace SELVANO.SELVANOSuite.QuaveFen
             }
             //store all request parameters by name into another dictionary.
             var requestParamters = new Dictionary<string, string>();
-            foreach (String k in httpContext.Request.Params.Keys)
+            foreach (String k in httpContext.Request.Params.AllKeys)
             {
                 if (!string.IsNullOrEmpty(k))
                 {
@@ -37,9 +37,8 @@ namespace SELVANO.SELVANOSuite.QuaveFen
                 }
                 context = new QuaveFenContext(appSettingsDict, new ContextService[]
                 {
-                    ContextService.SELVANO_SUITE_SERVICE_POLICIES,
-                    ContextService.SELVANO_SUITE_SERVICE_ADMINISTRATION,
-                    ContextService.SELVANO_SUITE_SERVICE_MODELDATA
+                    ContextService.WebServices,
+                    ContextService.ExpressionEngine
                 });
                 string querytype = "expression";
                 if (requestParamters.ContainsKey("querytype"))

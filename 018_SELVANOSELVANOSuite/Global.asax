@@ -1,0 +1,1 @@
+<%@ Application Inherits="SELVANO.SELVANOSuite.QuaveFen.Global" Language="C#" %>

@@ -1,0 +1,216 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.ServiceModel;
+using System.Text;
+using DocumentFormat.OpenXml.Packaging;
+using Xunit;
+
+namespace SELVANO.SELVANOSuite.QuaveFen.Tests
+{
+    /// <summary>
+    /// Requests to the handlers and services of the running web application (see WebHost), with the sample templates
+    /// of 018's templates folder.
+    /// </summary>
+    public class WebApplicationTests : IClassFixture<WebHost>
+    {
+        private readonly WebHost host;
+
+        public WebApplicationTests(WebHost host)
+        {
+            this.host = host;
+        }
+
+        private HttpWebResponse get(string pathAndQuery, string postedExpression = null)
+        {
+            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(host.baseAddress + pathAndQuery);
+            if (postedExpression != null)
+            {
+                request.Method = "POST";
+                request.ContentType = "application/x-www-form-urlencoded";
+                byte[] body = Encoding.UTF8.GetBytes("expression=" + Uri.EscapeDataString(postedExpression));
+                using (Stream stream = request.GetRequestStream())
+                {
+                    stream.Write(body, 0, body.Length);
+                }
+            }
+            try
+            {
+                return (HttpWebResponse)request.GetResponse();
+            }
+            catch (WebException e) when (e.Response != null)
+            {
+                return (HttpWebResponse)e.Response;
+            }
+        }
+
+        private static byte[] body(HttpWebResponse response)
+        {
+            using (response)
+            using (MemoryStream memory = new MemoryStream())
+            {
+                response.GetResponseStream().CopyTo(memory);
+                return memory.ToArray();
+            }
+        }
+
+        private static string text(HttpWebResponse response)
+        {
+            return Encoding.UTF8.GetString(body(response));
+        }
+
+        private T channel<T>(string service)
+        {
+            BasicHttpBinding binding = new BasicHttpBinding { MaxReceivedMessageSize = 16 * 1024 * 1024 };
+            binding.ReaderQuotas.MaxArrayLength = 16 * 1024 * 1024;
+            return new ChannelFactory<T>(binding, new EndpointAddress(host.baseAddress + service + ".svc")).CreateChannel();
+        }
+
+        [Fact]
+        public void DynamicWebViewsHandlerRendersTemplateWithRequestParameters()
+        {
+            HttpWebResponse response = get("DynamicWebViews.ashx?tpl=hello&name=World&readycookie=done");
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            Assert.StartsWith("text/html", response.ContentType);
+            Assert.Contains("WSERequestReady=done", response.Headers["Set-Cookie"]);
+            Assert.Equal("<p>Hello World, 6 * 7 = 42</p>", text(response));
+        }
+
+        [Fact]
+        public void MissingTemplateParameterGivesErrorPage()
+        {
+            HttpWebResponse response = get("DynamicWebViews.ashx?name=World");
+            Assert.Equal(HttpStatusCode.InternalServerError, response.StatusCode);
+            string page = text(response);
+            Assert.Contains("<h1>Error occurred</h1>", page);
+            Assert.Contains("Parameter &quot;tpl&quot; is missing.", page);
+        }
+
+        [Fact]
+        public void ExcelHandlerFillsWorkbookFromQueryString()
+        {
+            HttpWebResponse response = get("DynamicExcelReports.ashx?report=sales&year=2024");
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            Assert.Equal("attachment; filename*=UTF-8''sales.xlsx", response.Headers["Content-Disposition"]);
+            Assert.Equal(new[] { "Sales 2024", "Next year", "2025" }, cells(body(response)));
+        }
+
+        [Fact]
+        public void ExcelHandlerWithoutReportGivesErrorPage()
+        {
+            HttpWebResponse response = get("DynamicExcelReports.ashx?year=2024");
+            Assert.Equal(HttpStatusCode.InternalServerError, response.StatusCode);
+            Assert.Contains("Parameter &quot;report&quot; is not passed to the report.", text(response));
+        }
+
+        [Fact]
+        public void PowerPointHandlerFillsPresentation()
+        {
+            HttpWebResponse response = get("DynamicPowerPointReports.ashx?report=slides&title=Quarter");
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            Assert.Equal("attachment; filename*=UTF-8''slides.pptx", response.Headers["Content-Disposition"]);
+            using (PresentationDocument document = PresentationDocument.Open(new MemoryStream(body(response)), false))
+            {
+                string slide = document.PresentationPart.SlideParts.Single().Slide.InnerText;
+                Assert.Contains("Title: Quarter", slide);
+                Assert.Contains("42", slide);
+                Assert.DoesNotContain("<#", slide);
+            }
+        }
+
+        [Fact]
+        public void ExpressionAsDatasetReturnsColumnsAndRowsOfLastLine()
+        {
+            HttpWebResponse response = get("ExpressionAsDataset.ashx", "people = AddDatasetRow(CreateDataset(Array('name', 'age')), 'ann', 31)\r\nAddDatasetRow([people], 'bob', 25)");
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            string json = text(response).Replace(" ", "").Replace("\r\n", "");
+            Assert.Equal("{\"Columns\":[{\"name\":\"name\"},{\"name\":\"age\"}],\"Rows\":[[\"ann\",31],[\"bob\",25]]}", json);
+        }
+
+        [Fact]
+        public void ExpressionAsDatasetRefusesOtherResults()
+        {
+            HttpWebResponse response = get("ExpressionAsDataset.ashx?expression=1%2B1");
+            Assert.Equal(HttpStatusCode.InternalServerError, response.StatusCode);
+            Assert.Contains("Expression result is not a dataset (result datatype is \"int32\")", text(response));
+        }
+
+        [Fact]
+        public void ExpressionAsBinaryDataSendsFileOfLastLine()
+        {
+            // a line without a name does not rebind the name of the line before it
+            HttpWebResponse response = get("ExpressionAsBinaryData.ashx?mediatype=text/plain&filename=note.txt", "a = 'ab'\n[a] + 'c'\nStringToDataFile([a] + 'd', 'utf-8')");
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            Assert.Equal("text/plain", response.ContentType);
+            Assert.Equal("attachment; filename*=UTF-8''note.txt", response.Headers["Content-Disposition"]);
+            Assert.Equal("abd", text(response));
+        }
+
+        [Fact]
+        public void BadExpressionGivesErrorPage()
+        {
+            HttpWebResponse response = get("ExpressionAsBinaryData.ashx?expression=1%20%2B");
+            Assert.Equal(HttpStatusCode.InternalServerError, response.StatusCode);
+            Assert.StartsWith("text/html", response.ContentType);
+            string page = text(response);
+            Assert.Contains("<h1>Error occurred</h1>", page);
+            Assert.Contains("Error in expression &quot;1 +&quot;", page);
+            Assert.Contains("Error occurred in the 1. expression", page);
+        }
+
+        [Fact]
+        public void ODataFiltersSortsAndPagesExpressionRows()
+        {
+            string data = "AddDatasetRow(AddDatasetRow(AddDatasetRow(CreateDataset(Array('name', 'age')), 'ann', 31), 'bob', 25), 'cid', 40)";
+            HttpWebResponse response = get("OData.ashx?query=" + Uri.EscapeDataString(data) + "&$filter=" + Uri.EscapeDataString("[age] > 26") + "&$orderby=" + Uri.EscapeDataString("age desc") + "&$skip=1&$top=5");
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            Assert.Equal("{\"d\":{\"results\":[{\"name\":\"ann\",\"age\":31}],\"__count\":\"2\"}}", text(response).Replace(" ", ""));
+        }
+
+        [Fact]
+        public void ExpressionEngineServiceBindsNamesInOrder()
+        {
+            IExpressionEngineService service = channel<IExpressionEngineService>("ExpressionEngineService");
+            ExpressionCalculationResult result = service.Run("", new[] { "6 * 7", "[x] + 1" }, new[] { "x", "y" });
+            Assert.False(result.errorOccurred);
+            Assert.Equal("Integer", result.type);
+            Assert.Equal("43", result.value);
+
+            ExpressionCalculationResult table = service.Run("", new[] { "AddDatasetRow(CreateDataset(Array('n', 'd')), 'a', 1.5)" }, new[] { "t" });
+            Assert.Equal("DataSet", table.type);
+            Assert.Equal(new object[] { "n", "d" }, (object[])table.datasetValue[0]);
+            Assert.Equal(new object[] { "a", 1.5 }, table.datasetValue[1]);
+
+            ExpressionCalculationResult failed = service.Run("", new[] { "1", "[nosuch]" }, new[] { "a", "b" });
+            Assert.True(failed.errorOccurred);
+            Assert.EndsWith("Error occurred in the 2. expression", failed.errorMessage);
+
+            FaultException<RunFault> fault = Assert.Throws<FaultException<RunFault>>(() => service.Run("", new[] { "1", "2" }, new[] { "a" }));
+            Assert.Contains("Number of items in expression set variable name set was different (2 vs. 1)", fault.Detail.errorMessage);
+        }
+
+        [Fact]
+        public void ExcelServiceFillsWorkbookFromNameValuePairs()
+        {
+            IDynamicExcelReportsService service = channel<IDynamicExcelReportsService>("DynamicExcelReportsService");
+            byte[] workbook = service.Run(new[] { new[] { "report", "sales" }, new[] { "year", "1999" } });
+            Assert.Equal(new[] { "Sales 1999", "Next year", "2000" }, cells(workbook));
+
+            FaultException fault = Assert.Throws<FaultException<ReportRunFault>>(() => service.Run(new[] { new[] { "year", "1999" } }));
+            Assert.Contains("Parameter &quot;report&quot; or &quot;qprtemplateid&quot; is not passed to the report.", fault.Reason.ToString());
+        }
+
+        private static string[] cells(byte[] workbook)
+        {
+            using (SpreadsheetDocument document = SpreadsheetDocument.Open(new MemoryStream(workbook), false))
+            {
+                WorkbookPart part = document.WorkbookPart;
+                var strings = part.SharedStringTablePart.SharedStringTable.Elements<DocumentFormat.OpenXml.Spreadsheet.SharedStringItem>().Select(s => s.InnerText).ToArray();
+                return part.WorksheetParts.Single().Worksheet.Descendants<DocumentFormat.OpenXml.Spreadsheet.Cell>()
+                    .Select(c => c.DataType != null && c.DataType.Value == DocumentFormat.OpenXml.Spreadsheet.CellValues.SharedString ? strings[int.Parse(c.CellValue.Text)] : c.CellValue.Text).ToArray();
+            }
+        }
+    }
+}
