@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.ServiceModel;
 using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Presentation;
@@ -16,19 +17,32 @@ namespace SELVANO.SELVANOSuite.DynamicPowerPointReports.Tests
     /// <summary>
     /// Reports filled as 018's DynamicPowerPointReportsHttpHandler fills them: the web.config settings
     /// with the session id, a DynamicPowerPointReportsContext reading templates from the folder of
-    /// dprtemplatesphysicalpath, and a PowerPointReport of the request's parameters.
+    /// dprtemplatesphysicalpath, and a PowerPointReport of the request's parameters. The SELVANO Web
+    /// Services stand-in (stubs/SelvanoWebServices) serves the attribute tag and the loop's query.
     /// </summary>
-    public class PowerPointReportTests : IDisposable
+    public sealed class SelvanoServer : IDisposable
+    {
+        public readonly ServiceHost Host = SelvanoWebServices.Program.Start(0, null);
+
+        public void Dispose()
+        {
+            Host.Close();
+        }
+    }
+
+    public class PowerPointReportTests : IDisposable, IClassFixture<SelvanoServer>
     {
         private readonly string folder = Path.Combine(Path.GetTempPath(), "dpr-" + Guid.NewGuid().ToString("N"));
         private readonly DynamicPowerPointReportsContext context;
 
-        public PowerPointReportTests()
+        public PowerPointReportTests(SelvanoServer server)
         {
             Directory.CreateDirectory(folder);
             Dictionary<string, string> settings = new Dictionary<string, string>();
             settings["dprtemplatesphysicalpath"] = folder;
-            settings["sessionid"] = "0a1b2c3d";
+            settings["qprwebserviceaddress"] = server.Host.BaseAddresses[0] + "wshttp";
+            // the session the stand-in's data lists
+            settings["sessionid"] = "test-session-1";
             context = new DynamicPowerPointReportsContext(settings);
         }
 
@@ -150,6 +164,30 @@ namespace SELVANO.SELVANOSuite.DynamicPowerPointReports.Tests
                     Assert.Equal(new System.Drawing.Size(40, 20), sizes[0]);
                     Assert.Equal(new System.Drawing.Size(10, 10), sizes[1]);
                 });
+            }
+        }
+
+        [Fact]
+        public void AttributesAndALoopOverAQuery()
+        {
+            List<TestSlide> slides = new List<TestSlide>
+            {
+                new TestSlide
+                {
+                    notes = new[] { new[] { "<#loop query=\"[PG.1].subobjects\" criteria=\"typename=\\\"Process\\\"\" sortby=\"name\" attributes=\"name, cost\" loopparameter=\"id\">" } },
+                    body = new[] { new[] { "<#par inputname=\"id\"><#par inputname=\"name\"><#par inputname=\"cost\"><#name> costs <#cost>, owner <#att object=\"{id}\" attribute=\"name\" followrelations=\"owner\">" } }
+                },
+                new TestSlide { body = new[] { new[] { "Steps: <#att object=\"PG.1.12,PG.1.10\" attribute=\"name\">." } } }
+            };
+
+            using (PowerPointReport report = fill("processes", null, slides))
+            {
+                List<string[]> texts = read(report.getContentAsByteArray());
+                Assert.Equal(new[] { "Check credit costs 80, owner Finance" }, texts[0]);
+                Assert.Equal(new[] { "Receive order costs 120, owner Sales" }, texts[1]);
+                Assert.Equal(new[] { "Ship goods costs 200.5, owner Sales" }, texts[2]);
+                // values are joined by line breaks, in the order of the names
+                Assert.Equal(new[] { "Steps: Receive order\nShip goods." }, texts[3]);
             }
         }
 
