@@ -202,6 +202,56 @@ namespace SELVANO.SELVANOSuite.QuaveFen.Tests
             Assert.Contains("Parameter &quot;report&quot; or &quot;qprtemplateid&quot; is not passed to the report.", fault.Reason.ToString());
         }
 
+        [Fact]
+        public void WebServiceHandlersServeServerData()
+        {
+            HttpWebResponse binary = get("GetBinaryData.ashx?xsession=test-session-1&objectid=PG.1.10&attribute=instructions");
+            Assert.Equal(HttpStatusCode.OK, binary.StatusCode);
+            Assert.Equal("text/plain", binary.ContentType);
+            Assert.Equal("attachment; filename*=UTF-8''instructions.txt", binary.Headers["Content-Disposition"]);
+            Assert.Equal("Order handling instructions: check stock before confirming.\n", text(binary));
+
+            HttpWebResponse graph = get("GetGraph.ashx?xsession=test-session-1&objectid=PG.1&options=" + Uri.EscapeDataString("type=png"));
+            Assert.Equal("image/png", graph.ContentType);
+            Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, body(graph).Take(4).ToArray());
+
+            HttpWebResponse url = get("GetPortalUrl.ashx?xsession=test-session-1&objectid=PG.1.10&viewname=diagram");
+            Assert.Equal("text/plain", url.ContentType);
+            Assert.Equal("http://127.0.0.1/portal/?objectid=PG.1.10&view=diagram", text(url));
+
+            HttpWebResponse refused = get("GetPortalUrl.ashx?xsession=other-session&objectid=PG.1.10");
+            Assert.Equal(HttpStatusCode.InternalServerError, refused.StatusCode);
+            Assert.Contains("Session &quot;other-session&quot; is not valid.", text(refused));
+        }
+
+        [Fact]
+        public void ODataQueriesServerObjects()
+        {
+            HttpWebResponse response = get("OData.ashx?xsession=test-session-1&querytype=webservice&query=" + Uri.EscapeDataString("[PG.1].subobjects")
+                + "&criteria=" + Uri.EscapeDataString("typename=\"Process\"") + "&attributes=name,cost&$orderby=name&$filter=" + Uri.EscapeDataString("[cost] > 100"));
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            Assert.Equal("{\"d\":{\"results\":[{\"name\":\"Receiveorder\",\"cost\":120},{\"name\":\"Shipgoods\",\"cost\":200.5}],\"__count\":\"2\"}}", text(response).Replace(" ", "").Replace("\r\n", ""));
+        }
+
+        [Fact]
+        public void ImpactAnalysisServiceJoinsProcessesToOwners()
+        {
+            ImpactAnalysisConfiguration configuration = new ImpactAnalysisConfiguration
+            {
+                modelsQuery = "[PG.1]",
+                connections = new[] { new[] {
+                    new ImpactAnalysisNode { elementTypes = new[] { "Process" }, filter = "cost>100", connectionToNext = new[] { "owner" }, attributes = new[] { "name" }, attributeLabels = new[] { "Process" } },
+                    new ImpactAnalysisNode { elementTypes = new[] { "OrganizationItem" }, attributes = new[] { "name" }, attributeLabels = new[] { "Unit" } } } }
+            };
+            IImpactAnalysisEngineService service = channel<IImpactAnalysisEngineService>("ImpactAnalysisEngineService");
+            ResultDataTable table = service.Run("test-session-1", configuration);
+            Assert.Equal(new[] { "Process", "Unit" }, table.headers.Last().cells.Select(c => c.label).ToArray());
+            Assert.Equal(new[] { "Receive order Sales", "Ship goods Sales" }, table.rows.Select(r => string.Join(" ", r.cells.Select(c => c.formattedValue))).OrderBy(r => r).ToArray());
+
+            FaultException<RunFault> fault = Assert.Throws<FaultException<RunFault>>(() => service.Run("test-session-1", new ImpactAnalysisConfiguration()));
+            Assert.Contains("&quot;Connections&quot; is null.", fault.Detail.errorMessage);
+        }
+
         private static string[] cells(byte[] workbook)
         {
             using (SpreadsheetDocument document = SpreadsheetDocument.Open(new MemoryStream(workbook), false))

@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.ServiceModel;
 using System.Threading;
 using System.Xml.Linq;
 
@@ -11,13 +12,15 @@ namespace SELVANO.SELVANOSuite.QuaveFen.Tests
     /// <summary>
     /// 018's web application in nginx and fastcgi-mono-server4, started with its own start.sh on a free loopback port:
     /// a copy of the application folder (web.config, Global.asax, the .svc files, bin/ and the sample templates) in a
-    /// temporary folder, so that a test's settings and templates stay out of the source tree.
+    /// temporary folder, so that a test's settings and templates stay out of the source tree. qprwebserviceaddress points
+    /// at the SELVANO Web Services stand-in, started in this process.
     /// </summary>
     public sealed class WebHost : IDisposable
     {
         public readonly string baseAddress;
         public readonly string appFolder;
         private readonly Process script;
+        private readonly ServiceHost selvanoServer = SelvanoWebServices.Program.Start(0, null);
 
         public WebHost()
         {
@@ -38,6 +41,8 @@ namespace SELVANO.SELVANOSuite.QuaveFen.Tests
                     File.Copy(file, Path.Combine(appFolder, name));
                 }
             }
+
+            setAppSetting("qprwebserviceaddress", selvanoServer.BaseAddresses[0] + "wshttp");
 
             int port = freePort();
             baseAddress = "http://127.0.0.1:" + port + "/";
@@ -109,6 +114,7 @@ namespace SELVANO.SELVANOSuite.QuaveFen.Tests
             // SIGTERM lets the script stop nginx and fastcgi-mono-server4 and remove its run folder
             Process.Start("kill", "-TERM " + script.Id).WaitForExit();
             script.WaitForExit(20000);
+            selvanoServer.Close();
             Directory.Delete(appFolder, true);
         }
     }
