@@ -21,18 +21,18 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
             IFunctionArguments args,
             IContextManager context,
             IDictionary<string, object> contextArguments)
-                : base(args, context, contextArguments, 3, new string[] { "string", "object[]", "object[]" }, false) { }
+                : base(args, context, contextArguments, 3, 3) { }
 
         public override object evaluate()
         {
             // Get Parameters
-            string templateName = (string)((object[])this.parameters)[0];
+            string templateName = getMandatoryParameter<string>(0);
             if (string.IsNullOrEmpty(templateName))
             {
                 throw new Exception("Template name is missing in function DynamicWordReport.");
             }
-            string[] keyArr = ExpressionFunctionBase.convertObjectArrayToStringArray((object[])((object[])this.parameters)[1]);
-            object[] valueArr = (object[])((object[])this.parameters)[2];
+            string[] keyArr = getMandatoryArrayParameter<string>(1);
+            object[] valueArr = getMandatoryArrayParameter<object>(2);
             if (keyArr == null || keyArr.Length == 0)
             {
                 throw new Exception("Keys must not be empty in function DynamicWordReport");
