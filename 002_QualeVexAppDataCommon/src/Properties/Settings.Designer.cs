@@ -793,7 +793,7 @@ namespace QualeVex.AppData.Common.Properties
 
         [UserScopedSetting]
         [DebuggerNonUserCode]
-        [DefaultSettingValue("LocalFolder")]
+        [DefaultSettingValue("Local")]
         public string ContainerSourceFolderTypeString
         {
             get
@@ -808,7 +808,7 @@ namespace QualeVex.AppData.Common.Properties
 
         [UserScopedSetting]
         [DebuggerNonUserCode]
-        [DefaultSettingValue("LocalFolder")]
+        [DefaultSettingValue("Local")]
         public string ContainerDestFolderTypeString
         {
             get

@@ -1,0 +1,10 @@
+namespace QualeVex.Core
+{
+    /// <summary>
+    /// How the negotiation tracker pairs original and revised documents.
+    /// </summary>
+    public enum NegotiationTrackerType
+    {
+        ByDocId
+    }
+}
