@@ -512,7 +512,7 @@ namespace QualeVex.AppData.Common.Properties
         {
             get
             {
-                return this._appDataUri ?? (this._appDataUri = new Uri("file:///" + this.AppDataPath + "/"));
+                return this._appDataUri ?? (this._appDataUri = new Uri(this.AppDataPath + Path.DirectorySeparatorChar));
             }
         }
 
