@@ -54,8 +54,12 @@ namespace QualeVex.Core.Windows
 
         private static void DoEvents(DispatcherPriority priority = DispatcherPriority.Background)
         {
+            // Runs the queued operations above the given priority: the frame ends when an empty
+            // operation at that priority comes up (Mono's dispatcher can't Invoke on its own thread).
             var dispatcher = Dispatcher.CurrentDispatcher;
-            dispatcher.Invoke(() => { }, priority);
+            var frame = new DispatcherFrame();
+            dispatcher.BeginInvoke(priority, new Action(() => frame.Continue = false));
+            Dispatcher.PushFrame(frame);
         }
 
         protected override void QueueTask(Task task)

@@ -97,7 +97,7 @@ namespace QualeVex.Core.Windows.Telemetry.Implementation
 
         private static string GetDotNetFrameworkVersion()
         {
-            return global::QualeVex.Core.Windows.Telemetry.Implementation.DotNetFrameworkHelper.GetFrameworkVersion().ToString();
+            return global::QualeVex.Core.Windows.DotNetFrameworkHelper.GetFrameworkVersion().ToString();
         }
 
         /// <summary>
