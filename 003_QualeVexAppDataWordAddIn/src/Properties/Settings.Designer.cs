@@ -16,7 +16,7 @@ namespace QualeVex.AppData.WordAddIn.Properties {
 
         public string AppDataPath => _appDataPath ?? (_appDataPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData));
 
-        public System.Uri AppDataUri => _appDataUri ?? (_appDataUri = new Uri("file:///" + AppDataPath + "/"));
+        public System.Uri AppDataUri => _appDataUri ?? (_appDataUri = new Uri(AppDataPath + System.IO.Path.DirectorySeparatorChar));
 
         public string Log4NetConfigPath
         {

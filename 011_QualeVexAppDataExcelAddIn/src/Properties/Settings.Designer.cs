@@ -34,7 +34,7 @@ namespace QualeVex.AppData.ExcelAddIn.Properties
         public string AppDataPath => _appDataPath ?? (_appDataPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData));
 
         /// <inheritdoc />
-        public Uri AppDataUri => _appDataUri ?? (_appDataUri = new Uri("file:///" + AppDataPath + "/"));
+        public Uri AppDataUri => _appDataUri ?? (_appDataUri = new Uri(AppDataPath + System.IO.Path.DirectorySeparatorChar));
 
         /// <inheritdoc />
         public string Log4NetConfigPath
