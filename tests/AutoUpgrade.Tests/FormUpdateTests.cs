@@ -13,11 +13,16 @@ namespace AutoUpgrade.Tests
     // (the current directory) that holds upgrade.ini, against a zip served by a loopback HttpListener.
     public class FormUpdateTests
     {
+        // The server answers once the window is shown, so the download thread's first update reaches a window that
+        // has its handle (before that, WinForms on Mono would create controls' handles on the download thread).
+        private static readonly ManualResetEventSlim WindowShown = new ManualResetEventSlim();
+
         private static string RunUpdate(string folder, string url, out bool restartVisible)
         {
             File.WriteAllText(Path.Combine(folder, "upgrade.ini"),
                 "[upgrade]\nprocess=" + EncryptHelper.EncryptString("demoapp") + "\nname=" + EncryptHelper.EncryptString("Demo") +
                 "\nwebsite=" + EncryptHelper.EncryptString("http://127.0.0.1/") + "\n");
+            WindowShown.Reset();
             string oldDir = Environment.CurrentDirectory;
             Environment.CurrentDirectory = folder;
             string status = null;
@@ -30,6 +35,7 @@ namespace AutoUpgrade.Tests
                     try
                     {
                         var form = new FormUpdate("2.0", url);
+                        form.Shown += (s, e) => WindowShown.Set();
                         var timer = new System.Windows.Forms.Timer { Interval = 100 };
                         var labelStatus = (Label)typeof(FormUpdate).GetField("lbStatus", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
                         var buttonRestart = (Button)typeof(FormUpdate).GetField("btnRestart", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
@@ -70,7 +76,7 @@ namespace AutoUpgrade.Tests
             var l = listener;
             new Thread(() =>
             {
-                try { while (l.IsListening) { var c = l.GetContext(); answer(c); c.Response.Close(); } }
+                try { while (l.IsListening) { var c = l.GetContext(); WindowShown.Wait(TimeSpan.FromSeconds(10)); answer(c); c.Response.Close(); } }
                 catch (Exception) { }
             }) { IsBackground = true }.Start();
             return listener;
