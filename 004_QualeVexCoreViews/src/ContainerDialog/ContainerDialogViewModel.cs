@@ -11,7 +11,6 @@ using QualeVex.Deployment;
 using QualeVex.FileService;
 using QualeVex.FileService.Local;
 using QualeVex.FileService.Microsoft365.SharePoint;
-using QualeVex.FileService.Resources;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.CommandWpf;
 using System.IO.Abstractions;

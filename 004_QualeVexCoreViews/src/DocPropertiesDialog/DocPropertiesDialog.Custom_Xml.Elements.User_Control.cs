@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Xml.Linq;
 using QualeVex.OpenXml.DocProperties;
-using Microsoft.Xaml.Behaviors.Core;
 
 namespace QualeVex.Core.Views.DocPropertiesDialog
 {
@@ -18,6 +17,27 @@ namespace QualeVex.Core.Views.DocPropertiesDialog
             // refer to them.
             HostedApplication.EnsureApplicationResources();
             this.InitializeComponent();
+        }
+
+        /// <summary>
+        /// The grid's selection is not bindable, so it is copied into the view model's list.
+        /// </summary>
+        void OnSelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if (!(this.DataContext is CustomXmlElementsViewModel viewModel))
+            {
+                return;
+            }
+
+            foreach (var item in e.RemovedItems.OfType<CustomXmlElement>())
+            {
+                viewModel.SelectedItems.Remove(item);
+            }
+
+            foreach (var item in e.AddedItems.OfType<CustomXmlElement>())
+            {
+                viewModel.SelectedItems.Add(item);
+            }
         }
     }
 

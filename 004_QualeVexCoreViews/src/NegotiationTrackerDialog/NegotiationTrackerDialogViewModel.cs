@@ -152,7 +152,7 @@ namespace QualeVex.Core.Views.NegotiationTrackerDialog
         private void OnBrowseForNegotiationTrackerSourceFolderPath()
         {
             var path = _folderDialogService.GetFolderName("Select Source Documents Folder",
-                NegotiationTrackerSourceFolderPath);
+                NegotiationTrackerSourceFolderPath, false);
             if (path != null)
             {
                 NegotiationTrackerSourceFolderPath = path;
