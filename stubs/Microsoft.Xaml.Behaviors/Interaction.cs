@@ -44,7 +44,7 @@ namespace Microsoft.Xaml.Behaviors
 
         internal DependencyObject Owner { get; }
 
-        protected override Freezable CreateInstanceCore() => throw new NotSupportedException();
+        protected override Freezable CreateInstanceCore() => new TriggerCollection(Owner);
     }
 
     public abstract class TriggerBase : Freezable
@@ -68,8 +68,6 @@ namespace Microsoft.Xaml.Behaviors
             foreach (var action in Actions)
                 action.Invoke(parameter);
         }
-
-        protected override Freezable CreateInstanceCore() => throw new NotSupportedException();
     }
 
     [ContentProperty("Actions")]
@@ -87,13 +85,13 @@ namespace Microsoft.Xaml.Behaviors
         }
 
         void OnEvent(object sender, EventArgs e) => InvokeActions(e);
+
+        protected override Freezable CreateInstanceCore() => new EventTrigger();
     }
 
     public abstract class TriggerAction : Freezable
     {
         internal abstract void Invoke(object parameter);
-
-        protected override Freezable CreateInstanceCore() => throw new NotSupportedException();
     }
 
     public class InvokeCommandAction : TriggerAction
@@ -115,6 +113,8 @@ namespace Microsoft.Xaml.Behaviors
             get => GetValue(CommandParameterProperty);
             set => SetValue(CommandParameterProperty, value);
         }
+
+        protected override Freezable CreateInstanceCore() => new InvokeCommandAction();
 
         internal override void Invoke(object parameter)
         {
