@@ -1,3 +1,4 @@
+// Stand-in for the product's settings cipher: its keys are not part of this code, so it decodes nothing (see README, 005).
 namespace QualeVex.Security.Cryptography
 {
     using System.Security.Cryptography;
