@@ -17,17 +17,28 @@ internal static class Program
             return 2;
         }
 
-        var appcast = Appcast.FromFile(new FileSystem(), args[0]);
-        var key = RSA.Create();
-        key.FromXmlString(File.ReadAllText(args[2]));
-        var isUpdate = appcast.IsUpdateOf(args[1]);
-        var isSigned = appcast.Verify(new XmlDsigVerifier(key));
+        Appcast appcast;
+        bool isUpdate, isSigned;
+        try
+        {
+            appcast = Appcast.FromFile(new FileSystem(), args[0]);
+            var key = RSA.Create();
+            key.FromXmlString(File.ReadAllText(args[2]));
+            isUpdate = appcast.IsUpdateOf(args[1]);
+            isSigned = appcast.Verify(new XmlDsigVerifier(key));
+        }
+        catch (Exception e)
+        {
+            Console.Error.WriteLine(e.Message.Split('\n')[0]);
+            return 2;
+        }
 
         Console.WriteLine($"{appcast.Item.Title}: version {appcast.Enclosure.Version}, published {appcast.Item.PubDate:u}");
+        Console.WriteLine(isSigned ? "Signature: valid" : "Signature: NOT valid");
+        if (!isSigned) return 1;
         Console.WriteLine(isUpdate
             ? $"Update of {args[1]}: yes, {appcast.Enclosure.Url}"
             : $"Update of {args[1]}: no");
-        Console.WriteLine(isSigned ? "Signature: valid" : "Signature: NOT valid");
-        return isSigned ? 0 : 1;
+        return 0;
     }
 }

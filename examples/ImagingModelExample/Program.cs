@@ -81,6 +81,11 @@ static class Program
         var json = JsonConvert.SerializeObject(copy, Json);
         var compressed = DataHelper.Compress(json);
         var encrypted = DataHelper.EncryptString(Convert.ToBase64String(compressed), password);
+        if (encrypted == null)
+        {
+            Console.Error.WriteLine("The password must not be empty.");
+            return 2;
+        }
         Console.WriteLine($"json {json.Length} chars, gzip {compressed.Length} bytes, encrypted {encrypted.Length} bytes (57 salt)");
 
         var decrypted = DataHelper.DecryptString(encrypted, password);
