@@ -3,6 +3,7 @@
 // (detached, or inside an ASiC zip) around the signature value the client computes, and validates them into a
 // simple report. Microsoft Graph drive items are files in a local folder: <drive root>/<drive_id>/<item_id>.
 using System;
+using System.Threading;
 using Grpc.Core;
 using QualeVex.Dss.V1;
 
@@ -27,8 +28,11 @@ namespace DssServer
 		{
 			var server = Start(args.Length > 0 ? int.Parse(args[0]) : 0, args.Length > 1 ? args[1] : Environment.CurrentDirectory);
 			foreach (var port in server.Ports)
-				Console.WriteLine($"DSS stand-in listening on 127.0.0.1:{port.BoundPort}; Enter stops it.");
-			Console.ReadLine();
+				Console.WriteLine($"DSS stand-in listening on 127.0.0.1:{port.BoundPort}; Ctrl+C or SIGTERM stops it.");
+			// Runs without a terminal too (standard input may be closed); SIGTERM ends the process as it is.
+			var stop = new ManualResetEventSlim();
+			Console.CancelKeyPress += (sender, e) => { e.Cancel = true; stop.Set(); };
+			stop.Wait();
 			server.ShutdownAsync().Wait();
 		}
 	}
