@@ -7,11 +7,25 @@ using PdfSharp.Pdf;
 
 static class Program
 {
+    const string Usage = "usage: OBDAVIAWizardPdf.exe <file.pdf> <user password> <owner password> [permissions, e.g. \"Print, FormsFill\"]";
+
     static int Main(string[] args)
     {
         if (args.Length < 3)
         {
-            Console.Error.WriteLine("usage: OBDAVIAWizardPdf.exe <file.pdf> <user password> <owner password> [permissions, e.g. \"Print, FormsFill\"]");
+            Console.Error.WriteLine(Usage);
+            return 2;
+        }
+        var perms = OBDAVIAPdfPermissionFlags.None;
+        try
+        {
+            if (args.Length > 3)
+                perms = (OBDAVIAPdfPermissionFlags)Enum.Parse(typeof(OBDAVIAPdfPermissionFlags), args[3]);
+        }
+        catch (ArgumentException e)
+        {
+            Console.Error.WriteLine(e.Message);
+            Console.Error.WriteLine(Usage);
             return 2;
         }
         var path = args[0];
@@ -22,10 +36,6 @@ static class Program
             doc.AddPage();
             doc.Save(path);
         }
-        var perms = args.Length > 3
-            ? (OBDAVIAPdfPermissionFlags)Enum.Parse(typeof(OBDAVIAPdfPermissionFlags), args[3])
-            : OBDAVIAPdfPermissionFlags.None;
-
         IMMTWizard wizard = new MailMergeWizard();
         wizard.AddPasswordsToPdf(path, args[1], args[2], perms);
         Console.WriteLine("{0}: protected with a password, permissions: {1}", path, args.Length > 3 ? args[3] : "none");

@@ -85,10 +85,19 @@ namespace QualeVex.Core.Views.Tests
         }
 
         [Fact]
-        public async Task TypedLibraryIsFoundByNameAndAnUnknownOneFails()
+        public async Task TypedDomainSiteLibraryAndFolderAreFoundByNameAndAnUnknownOneFails()
         {
+            // As the folder picker's combo boxes hand typed text on (NewDomainValue ... NewFolderValue).
             var domain = new SharePointDomain("contoso.sharepoint.com");
             await domain.AuthenticateUserAsync(new SignIn(_server.TokenUri, "anna"), null);
+            var offers = domain.AddChild("sites/Sales").AddChild("Shared Documents").AddChild("Offers");
+            Assert.Equal("https://contoso.sharepoint.com/sites/Sales/Shared%20Documents/Offers", offers.Uri.AbsoluteUri);
+            var client = offers.FileServiceClient;
+            Assert.Equal("Offer-17.docx", (await client.GetItemInfosAsync(client.Info.RootFolder))[0].Name);
+            // The container dialog's SharePoint destination item: the folder's name and path.
+            Assert.Equal("Offers", client.Path.GetFileName(client.Info.RootFolder));
+            Assert.Equal("/Offers", client.Info.RootFolder);
+
             var root = domain.AddChild("/");
 
             var documents = root.AddChild("Documents");

@@ -43,6 +43,7 @@ namespace QualeVex.Core.Views.DocPropertiesDialog
             // are not seen.
             this.TabItems = new ObservableCollection<TabItemViewModel>(tabItemViewModels);
 
+            this.OnLoadCommand = new RelayCommand<ICloseable>(this.OnLoadExecute);
             this.OkCommand = new RelayCommand<ICloseable>(this.OnOkExecute, this.OkCanExecute);
             this.CancelCommand = new RelayCommand<ICloseable>(this.OnCancelExecute);
         }
@@ -144,9 +145,23 @@ namespace QualeVex.Core.Views.DocPropertiesDialog
             }
         }
 
+        public ICommand OnLoadCommand { get; }
+
         public ICommand OkCommand { get; }
 
         public ICommand CancelCommand { get; }
+
+        /// <summary>
+        /// Run when the window has loaded: the first tab is selected unless one already is, so
+        /// the selection and OK read the rows of the tab that is shown.
+        /// </summary>
+        void OnLoadExecute(ICloseable window)
+        {
+            if (this.SelectedTabItem == null)
+            {
+                this.SelectedTabItem = this.TabItems.FirstOrDefault();
+            }
+        }
 
         /// <summary>
         /// The window argument may be null; the result is still recorded.
