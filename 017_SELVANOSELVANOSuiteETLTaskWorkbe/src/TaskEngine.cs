@@ -59,6 +59,12 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench
         {
             try
             {
+                //Log file of the run
+                if (!String.IsNullOrEmpty(configuration.getOptionalSetting("logfile")))
+                {
+                    context.setLogger(new FileLogger(configuration.getOptionalSetting("logfile"), context.getOptionalApplicationSetting("loglevel", "information")));
+                }
+
                 //External .net assembly
                 if (!String.IsNullOrEmpty(configuration.getOptionalSetting("dotnetassemblies")))
                 {

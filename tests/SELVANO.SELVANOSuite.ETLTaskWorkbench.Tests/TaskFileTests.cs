@@ -32,9 +32,9 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.Tests
             return "<taskconfiguration xmlns=\"http://www.selvano.com/SELVANOSuite/ETLTaskWorkbench\" " + rootAttributes + ">" + body + "</taskconfiguration>";
         }
 
-        internal static object executeTasks(IContextManager context, string taskFile)
+        internal static object executeTasks(IContextManager context, string taskFile, string log = "")
         {
-            Dictionary<string, object> variables = new Dictionary<string, object> { { "tasks", taskFile }, { "log", "/var/log/etl/run.txt" } };
+            Dictionary<string, object> variables = new Dictionary<string, object> { { "tasks", taskFile }, { "log", log } };
             return context.getExpressionEngine().evaluateExpression<object>("ExecuteTasks([tasks], [log])", variables);
         }
 
@@ -64,11 +64,12 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.Tests
                 "</exportfiles>");
             using (QuaveFenContext context = newContext())
             {
-                Assert.Equal("", executeTasks(context, tasks));
-                string log = string.Join("\n", context.getLogger().getLog("HH:mm"));
-                Assert.Contains("Task exportfiles is disabled (task 1)", log);
-                Assert.Contains("Task exportfiles completed", log);
+                // the run's lines go to TaskExecutionLog.txt beside the log location
+                Assert.Equal("", executeTasks(context, tasks, folder + "/run.txt"));
             }
+            string log = File.ReadAllText(Path.Combine(folder, "TaskExecutionLog.txt"));
+            Assert.Contains("\tInformation\tTask exportfiles is disabled (task 1)", log);
+            Assert.Contains("Task exportfiles completed", log);
             Assert.Equal("first file", File.ReadAllText(Path.Combine(folder, "out-a.txt")));
             Assert.Equal(new byte[] { 0, 1, 2, 255 }, File.ReadAllBytes(Path.Combine(folder, "out-b.bin")));
         }

@@ -86,6 +86,8 @@ namespace SELVANO.SELVANOSuite.QuaveFen.Tests
             string page = text(response);
             Assert.Contains("<h1>Error occurred</h1>", page);
             Assert.Contains("Parameter &quot;tpl&quot; is missing.", page);
+            // a tag's error names the tag and the template, with no message of its own
+            Assert.EndsWith("<h1>Error occurred</h1>Parameter &quot;name&quot; is not provided<br /><b>Tag:</b> &lt;#parameter inputname=&quot;name&quot;&gt;<br /><b>Template:</b> hello()<br /></head></html>", text(get("DynamicWebViews.ashx?tpl=hello")));
         }
 
         [Fact]
@@ -158,6 +160,31 @@ namespace SELVANO.SELVANOSuite.QuaveFen.Tests
             Assert.Contains("<h1>Error occurred</h1>", page);
             Assert.Contains("Error in expression &quot;1 +&quot;", page);
             Assert.Contains("Error occurred in the 1. expression", page);
+        }
+
+        [Fact]
+        public void ScriptExpressionRunsByGet()
+        {
+            string expression = "n = RunScript(InitializeScriptEngine('<script><function name=\"twice\" parameters=\"x\"><return value=\"x * 2\"/></function></script>'), 'twice', 21)\nAddDatasetRow(CreateDataset(Array('n')), [n])";
+            HttpWebResponse response = get("ExpressionAsDataset.ashx?expression=" + Uri.EscapeDataString(expression));
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            Assert.Equal("{\"Columns\":[{\"name\":\"n\"}],\"Rows\":[[42]]}", text(response).Replace(" ", "").Replace("\r\n", ""));
+        }
+
+        [Fact]
+        public void ExecuteTasksRunsPostedTaskFileAndLeavesItsLog()
+        {
+            string folder = Path.Combine(host.appFolder, "etl");
+            Directory.CreateDirectory(folder);
+            string tasks = "<taskconfiguration xmlns=\"http://www.selvano.com/SELVANOSuite/ETLTaskWorkbench\"><exportfiles>" +
+                "<headerproperty name=\"sourcedataset\" expression=\"AddDatasetRow(CreateDataset(Array(&apos;content&apos;, &apos;target&apos;)), " +
+                "StringToDataFile(&apos;exported&apos;, &apos;utf-8&apos;), &apos;" + folder + "/out.txt&apos;)\" />" +
+                "<headerproperty name=\"binarydatacolumn\" value=\"content\" /><headerproperty name=\"filepathcolumn\" value=\"target\" />" +
+                "</exportfiles></taskconfiguration>";
+            HttpWebResponse response = get("ExpressionAsDataset.ashx", "run = ExecuteTasks('" + tasks + "', '" + folder + "/run.txt')\nCreateDataset(Array('done'))");
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            Assert.Equal("exported", File.ReadAllText(Path.Combine(folder, "out.txt")));
+            Assert.Contains("\tInformation\tTask exportfiles completed", File.ReadAllText(Path.Combine(folder, "TaskExecutionLog.txt")));
         }
 
         [Fact]

@@ -11,7 +11,7 @@ namespace SELVANO.SELVANOSuite.WebServicesExtensions
         public string contextName;
 
         public ContextException(string message, string contextType, string contextName, Exception innerException = null)
-            : base(message, innerException)
+            : base(message ?? "", innerException)
         {
             this.contextType = contextType;
             this.contextName = contextName;
