@@ -84,6 +84,7 @@ namespace ZALSALIN.DocGen.ViewModels
             MainVm = parentVm;
             ShowNewProjectView = true;
             UpdateTemplateList();
+            UpdateProjectList();
             ShowPreview = false;
         }
         public DocumentPreviewWindow PreviewWindow { get; set; }

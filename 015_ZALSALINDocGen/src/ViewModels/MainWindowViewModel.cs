@@ -2449,8 +2449,8 @@ namespace ZALSALIN.DocGen.ViewModels
 
                         if (doc != null)
                         {
-                            // This persists the IsBookmarked value already set on
-                            // SelectedGroupedDocument; this method does not toggle it.
+                            // This persists the IsBookmarked value that the Bookmark toggle
+                            // button has already flipped on SelectedGroupedDocument.
                             doc.IsBookmarked = SelectedGroupedDocument.IsBookmarked;
 
                             // Bookmarking a page that is in the trash also takes it out of the
