@@ -119,7 +119,10 @@ public class LauncherForm : Form
     {
         using (SettingsForm form = new SettingsForm())
         {
-            form.ShowDialog(this);
+            if (form.ShowDialog(this) == DialogResult.OK)
+            {
+                AppState.CurrentBank = form.Bank;
+            }
         }
     }
 

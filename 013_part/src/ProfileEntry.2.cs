@@ -1,7 +1,7 @@
 /// <summary>
 /// Both strings start as null, so check them before use.
 /// </summary>
-public class ProfileEntry
+public partial class ProfileEntry
 {
     public string Name;
     public string Value;

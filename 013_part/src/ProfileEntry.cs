@@ -1,4 +1,4 @@
-public class ProfileEntry
+public partial class ProfileEntry
 {
     /// <summary>
     /// All fields are private, with no access from outside the class shown.

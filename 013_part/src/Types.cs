@@ -36,3 +36,5 @@ public class CatalogItem { }
 public class ServerInfo { }
 
 public class Attachment { }
+
+public class Workspace { }

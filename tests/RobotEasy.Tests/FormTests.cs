@@ -169,4 +169,28 @@ public class FormTests
             }
         });
     }
+
+    [Fact]
+    public void BankChosenInSettingsIsKeptInAppStateOnOkOnly()
+    {
+        OnUiThread(() =>
+        {
+            using (LauncherForm launcher = new LauncherForm())
+            {
+                launcher.Show();
+                Application.DoEvents();
+                Button settings = All(launcher).OfType<Button>().First(b => b.Text == "Settings");
+                void ChooseYclAnd(string button) => WhileShowing(settings.PerformClick, form =>
+                {
+                    All(form).OfType<RadioButton>().First(r => r.Text == "YCL").Checked = true;
+                    All(form).OfType<Button>().First(b => b.Text == button).PerformClick();
+                });
+                AppState.CurrentBank = PaperBank.PAPER_BANK_NONE;
+                ChooseYclAnd("Cancel");
+                Assert.Equal(PaperBank.PAPER_BANK_NONE, AppState.CurrentBank);
+                ChooseYclAnd("OK");
+                Assert.Equal(PaperBank.PAPER_BANK_YCL, AppState.CurrentBank);
+            }
+        });
+    }
 }
