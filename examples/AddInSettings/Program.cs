@@ -1,7 +1,9 @@
 // Example host of the add-ins' settings: builds the container as the Word or Excel add-in does
 // (CoreWindowsModule, the add-in's module and the shared settings store) and prints the template
-// and log4net configuration paths that the settings resolve through their interfaces.
+// and log4net configuration paths that the settings resolve through their interfaces. With setting=value it first
+// changes that user setting and saves the store, as the add-in's settings dialogs do.
 using System;
+using System.ComponentModel;
 using Autofac;
 using QualeVex.AppData.Common.Service;
 using QualeVex.AppData.ExcelAddIn;
@@ -13,10 +15,12 @@ internal static class Program
 {
     private static int Main(string[] args)
     {
-        string addIn = args.Length == 1 ? args[0].ToLowerInvariant() : null;
-        if (addIn != "word" && addIn != "excel")
+        var settings = QualeVex.AppData.Common.Properties.Settings.Default;
+        string addIn = args.Length == 1 || args.Length == 2 ? args[0].ToLowerInvariant() : null;
+        string[] change = args.Length == 2 ? args[1].Split(new[] { '=' }, 2) : null;
+        if ((addIn != "word" && addIn != "excel") || (change != null && (change.Length != 2 || settings.Properties[change[0]] == null)))
         {
-            Console.Error.WriteLine("usage: AddInSettings word|excel");
+            Console.Error.WriteLine("usage: AddInSettings word|excel [setting=value]");
             return 2;
         }
 
@@ -27,10 +31,15 @@ internal static class Program
         else
             builder.RegisterModule<AppDataExcelAddInModule>();
         // The host registers the shared settings store, which the dialogs take as ICommonSettings.
-        builder.RegisterInstance(QualeVex.AppData.Common.Properties.Settings.Default).AsImplementedInterfaces();
+        builder.RegisterInstance(settings).AsImplementedInterfaces();
 
         using (var container = builder.Build())
         {
+            if (change != null)
+            {
+                settings[change[0]] = TypeDescriptor.GetConverter(settings.Properties[change[0]].PropertyType).ConvertFromInvariantString(change[1]);
+                container.Resolve<ICommonSettings>().Save();
+            }
             var templates = container.Resolve<ICustomTemplateLocator>();
             Console.WriteLine($"QualeVex templates:       {templates.QualeVexTemplatesDirectory}");
             Console.WriteLine($"XSLT stylesheets:         {templates.XsltStylesheetsDirectory}");

@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using Autofac;
 using QualeVex.AppData.Common.Properties;
@@ -65,32 +66,39 @@ namespace QualeVex.AppData.Common.Tests
         }
 
         [Fact]
-        public void ChangedSettingsAreSavedAndReadBack()
+        public void ASavedSettingIsReadAtTheNextStartAndTheOthersKeepTheirValues()
         {
-            var settings = Settings.Default;
+            // The example host, as the add-in starts it, in a new home folder: no settings file of an earlier run is read.
+            string home = Path.Combine(Path.GetTempPath(), "addin-settings-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(home);
             try
             {
-                using (var container = BuildContainer())
-                {
-                    var common = container.Resolve<ICommonSettings>();
-                    common.ContainerDestFolderType = FolderType.SharePoint;
-                    common.ContainerDestSharePointHost = "contoso.sharepoint.example";
-                    common.NegotiationTrackerUsesFirstPartyOriginals = false;
-                    common.Save();
-                }
+                string tabular = "Tabular template:         " + Path.Combine(home, ".config", "Custom", "Tabular.dotx");
+                Assert.Contains(tabular, RunExample(home, "word", "TabularTemplateUri=Custom/Tabular.dotx"));
 
-                settings.ContainerDestFolderTypeString = "Implicit";
-                settings.NegotiationTrackerUsesFirstPartyOriginals = true;
-                settings.Reload();
-
-                Assert.Equal("SharePoint", settings.ContainerDestFolderTypeString);
-                Assert.Equal(FolderType.SharePoint, settings.ContainerDestFolderType);
-                Assert.Equal("contoso.sharepoint.example", settings.ContainerDestSharePointHost);
-                Assert.False(settings.NegotiationTrackerUsesFirstPartyOriginals);
+                string output = RunExample(home, "word");
+                Assert.Contains(tabular, output);
+                Assert.Contains("Narrative template:       " + Path.Combine(home, ".config", "Microsoft", "Templates", "QualeVex", "Narrative 4 Headings Template.dotx"), output);
             }
             finally
             {
-                settings.Reset();
+                Directory.Delete(home, true);
+            }
+        }
+
+        private static string RunExample(string home, params string[] args)
+        {
+            string example = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AddInSettings.exe");
+            var start = new ProcessStartInfo("mono", "\"" + example + "\" " + string.Join(" ", args)) { UseShellExecute = false, RedirectStandardOutput = true };
+            start.EnvironmentVariables["HOME"] = home;
+            start.EnvironmentVariables.Remove("XDG_CONFIG_HOME");
+            start.EnvironmentVariables.Remove("XDG_DATA_HOME");
+            using (var process = Process.Start(start))
+            {
+                string output = process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+                Assert.Equal(0, process.ExitCode);
+                return output;
             }
         }
 

@@ -90,6 +90,8 @@ namespace QualeVex.Core.Windows.Tests
 
                 licenseService.ActivateLicenseOffline("ABCDE12345FGHIJ", "KLMNO67890");
                 Assert.Equal(LicenseStatus.InvalidKey, licenseService.LicenseStatus);
+                Assert.Equal(LicenseEdition.Unknown, licenseService.LicenseEdition);
+                Assert.Equal(LicenseModel.Unknown, licenseService.LicenseModel);
                 Assert.Equal(string.Empty, licenseService.ActivationKey);
 
                 Assert.False(licenseService.ReleaseLicense(out var message));

@@ -1012,6 +1012,18 @@ namespace QualeVex.AppData.Common.Properties
             }
         }
 
+        /// <summary>
+        /// Mono's settings provider writes every user setting that still holds its default as empty, so each value is set before the save.
+        /// </summary>
+        public override void Save()
+        {
+            foreach (SettingsPropertyValue value in this.PropertyValues)
+            {
+                value.PropertyValue = value.PropertyValue;
+            }
+            base.Save();
+        }
+
         private void PropertyChangedEventHandler(object sender, PropertyChangedEventArgs e)
         {
         }

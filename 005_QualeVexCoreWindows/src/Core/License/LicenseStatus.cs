@@ -1,13 +1,11 @@
 namespace QualeVex.Core.License
 {
     /// <summary>
-    /// None and Unknown come first: a status ordered at or below Unknown hides edition and model.
+    /// Every status that is not a valid licence is ordered at or below Unknown, which hides edition and model.
     /// </summary>
     public enum LicenseStatus
     {
         None,
-        Unknown,
-        OK,
         Undefined,
         GenerateComputerKeyFailed,
         LicenseStoreDataTampered,
@@ -15,10 +13,12 @@ namespace QualeVex.Core.License
         KeyLocationMismatch,
         InvalidKey,
         TrialExpired,
-        TrialPossible,
         UnsafeComputerTime,
         Revoked,
-        InvalidComputerKey
+        InvalidComputerKey,
+        Unknown,
+        OK,
+        TrialPossible
     }
 
     public enum LicenseEdition
