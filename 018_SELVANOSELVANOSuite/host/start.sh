@@ -8,6 +8,8 @@ run=$(mktemp -d /tmp/quavefen.XXXXXX)
 sed -e "s|@PORT@|$port|g" -e "s|@APP@|$app|g" -e "s|@RUN@|$run|g" "$(dirname "$0")/nginx.conf" > "$run/nginx.conf"
 stop() { trap - EXIT INT TERM; kill $fcgi $nginx 2>/dev/null; wait 2>/dev/null; rm -rf "$run"; exit 0; }
 trap stop EXIT INT TERM
+# 019's executevbscript runs cscript from PATH: the stand-in in stubs/cscript
+PATH="$(cd "$(dirname "$0")/../../stubs/cscript" && pwd):$PATH"
 # the application reads its template folders relative to its own folder
 cd "$app"
 MONO_IOMAP=all fastcgi-mono-server4 /applications=/:"$app" /socket=unix:"$run/fcgi.sock" > "$run/fastcgi.log" 2>&1 &

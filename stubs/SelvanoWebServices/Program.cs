@@ -8,6 +8,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.ServiceModel;
+using System.ServiceModel.Channels;
 using System.ServiceModel.Description;
 using System.ServiceModel.Web;
 using System.Threading;
@@ -32,10 +33,14 @@ namespace SelvanoWebServices
             }
             var store = dataFile == null ? Store.Load(typeof(Program).Assembly.GetManifestResourceStream("SelvanoWebServices.data.xml")) : Store.Load(File.OpenRead(dataFile));
             var host = new ServiceHost(new Service(store), new Uri("http://127.0.0.1:" + port + "/"));
-            var wsHttp = new WSHttpBinding(SecurityMode.None) { MaxReceivedMessageSize = int.MaxValue };
+            // Exact host name: the listeners take 127.0.0.1 only (Mono's WSHttpBinding does not hand the mode on to its transport)
+            var wsHttp = new CustomBinding(new WSHttpBinding(SecurityMode.None) { MaxReceivedMessageSize = int.MaxValue });
+            wsHttp.Elements.Find<HttpTransportBindingElement>().HostNameComparisonMode = HostNameComparisonMode.Exact;
             host.AddServiceEndpoint(typeof(IServer), wsHttp, "wshttp");
-            var webHttp = new WebHttpBinding { MaxReceivedMessageSize = int.MaxValue };
+            var webHttp = new WebHttpBinding { MaxReceivedMessageSize = int.MaxValue, HostNameComparisonMode = HostNameComparisonMode.Exact };
             host.AddServiceEndpoint(typeof(IServer), webHttp, "webhttp").Behaviors.Add(new WebHttpBehavior { DefaultBodyStyle = WebMessageBodyStyle.Wrapped });
+            // the help page would take every interface of the port
+            host.Description.Behaviors.Find<ServiceDebugBehavior>().HttpHelpPageEnabled = false;
             host.Open();
             return host;
         }

@@ -96,7 +96,7 @@ namespace SelvanoWebServices
 
         public ResultSet QueryObjects(string sessionId, string query, string criteria, string sortBy, string attributes, string options)
         {
-            return run(() => store.query(store.user(sessionId), query, criteria, sortBy, attributes));
+            return run(() => store.query(store.user(sessionId), query, criteria, sortBy, attributes, options));
         }
 
         public string GetAttributeAsString(string sessionId, string objectId, string attribute, string options)
@@ -243,7 +243,7 @@ namespace SelvanoWebServices
             {
                 store.user(sessionId);
                 // options: comma-separated name=value pairs; type= names the image format (png when not given).
-                string type = (options ?? "").Split(',').Select(p => p.Split('=')).Where(p => p.Length == 2 && p[0].Trim().ToLower() == "type").Select(p => p[1].Trim().ToLower()).FirstOrDefault() ?? "png";
+                string type = (Store.option(options, "type") ?? "png").ToLower();
                 BinaryData graph;
                 if (!store.get(objectId).Graphs.TryGetValue(type, out graph))
                 {

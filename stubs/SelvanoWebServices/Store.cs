@@ -12,13 +12,15 @@
 //   the signed-in user's object.
 // - criteria: comparisons attr="text" (= <> < > <= >=, numbers compared as numbers) joined by AND, OR, NOT and
 //   brackets; empty keeps every object.
-// - sortBy: attribute names, comma-separated.
+// - sortBy: attribute names, comma-separated, each followed by "desc" for a descending sort.
 // - attributes: comma-separated; each is a name, or name(args) with args "Relation" (take the attribute from the
 //   objects reached through that relation), as="alias" (name of the returned value), related(relation="r") (the
 //   ids related through r) and any other k="v", which keeps the children <k id="v"> of a structured attribute.
 //   value(series="s", period="p") of a measure is the value in its structured attribute "values"
 //   (<values><series id=><value periodid= value=/>), of the latest period when p is not one of its periods.
 //   An object that lacks an attribute returns no value for it.
+// - options: comma-separated name=value pairs; FirstIndex skips that many objects (0-based), MaxCount returns at most
+//   that many.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -201,7 +203,7 @@ namespace SelvanoWebServices
             return ids(value(o, relation)).Where(objects.ContainsKey).Select(i => objects[i]);
         }
 
-        public ResultSet query(SelvanoObject user, string query, string criteria, string sortBy, string attributes)
+        public ResultSet query(SelvanoObject user, string query, string criteria, string sortBy, string attributes, string options)
         {
             var steps = split(query ?? "", '.');
             if (steps.Count == 0 || steps[0] == "")
@@ -219,16 +221,24 @@ namespace SelvanoWebServices
             {
                 result = result.Where(o => new Criteria(this, o, criteria).matches()).ToList();
             }
-            foreach (var key in split(sortBy ?? "", ',').Select(k => k.Trim()).Where(k => k != "").Reverse())
+            foreach (var key in split(sortBy ?? "", ',').Select(k => k.Split((char[])null, StringSplitOptions.RemoveEmptyEntries)).Where(k => k.Length > 0).Reverse())
             {
-                result = result.OrderBy(o => value(o, key), Comparer<string>.Create(compare)).ToList();
+                bool descending = key.Length > 1 && key[1].Equals("desc", StringComparison.OrdinalIgnoreCase);
+                result = (descending ? result.OrderByDescending(o => value(o, key[0]), Comparer<string>.Create(compare)) : result.OrderBy(o => value(o, key[0]), Comparer<string>.Create(compare))).ToList();
             }
+            result = result.Skip(int.Parse(option(options, "FirstIndex") ?? "0")).Take(int.Parse(option(options, "MaxCount") ?? int.MaxValue.ToString())).ToList();
             var specs = split(attributes ?? "", ',').Select(s => s.Trim()).Where(s => s != "").ToList();
             return new ResultSet
             {
                 TotalResultsReturned = result.Count,
                 ChildElements = result.Select(o => (GenericElement)new ResultObject { Id = o.Id, ChildElements = specs.Select(s => fetch(o, s)).Where(v => v != null).ToArray() }).ToArray()
             };
+        }
+
+        /// <summary>An option's value (options: comma-separated name=value pairs, names in any case), null when not given.</summary>
+        public static string option(string options, string name)
+        {
+            return (options ?? "").Split(',').Select(p => p.Split('=')).Where(p => p.Length == 2 && p[0].Trim().Equals(name, StringComparison.OrdinalIgnoreCase)).Select(p => p[1].Trim()).FirstOrDefault();
         }
 
         // One requested attribute of an object, or null when the object has no value for it.

@@ -199,6 +199,7 @@ namespace SELVANO.SELVANOSuite.QuaveFen.Tests
         [Fact]
         public void ExpressionEngineServiceBindsNamesInOrder()
         {
+            Assert.Contains("<wsdl:operation name=\"Run\"", text(get("ExpressionEngineService.svc?wsdl")));
             IExpressionEngineService service = channel<IExpressionEngineService>("ExpressionEngineService");
             ExpressionCalculationResult result = service.Run("", new[] { "6 * 7", "[x] + 1" }, new[] { "x", "y" });
             Assert.False(result.errorOccurred);
@@ -258,6 +259,11 @@ namespace SELVANO.SELVANOSuite.QuaveFen.Tests
                 + "&criteria=" + Uri.EscapeDataString("typename=\"Process\"") + "&attributes=name,cost&$orderby=name&$filter=" + Uri.EscapeDataString("[cost] > 100"));
             Assert.Equal(HttpStatusCode.OK, response.StatusCode);
             Assert.Equal("{\"d\":{\"results\":[{\"name\":\"Receiveorder\",\"cost\":120},{\"name\":\"Shipgoods\",\"cost\":200.5}],\"__count\":\"2\"}}", text(response).Replace(" ", "").Replace("\r\n", ""));
+
+            // the server pages and sorts: the second-most-expensive process
+            HttpWebResponse page = get("OData.ashx?xsession=test-session-1&querytype=webservice&query=" + Uri.EscapeDataString("[PG.1].subobjects")
+                + "&criteria=" + Uri.EscapeDataString("typename=\"Process\"") + "&attributes=name,cost&$skip=1&$top=1&$orderby=" + Uri.EscapeDataString("cost desc"));
+            Assert.Equal("{\"d\":{\"results\":[{\"name\":\"Receiveorder\",\"cost\":120}],\"__count\":\"1\"}}", text(page).Replace(" ", "").Replace("\r\n", ""));
         }
 
         [Fact]
