@@ -14,6 +14,8 @@ namespace SELVANO.SELVANOSuite.QuaveFen.Tests
     /// Requests to the handlers and services of the running web application (see WebHost), with the sample templates
     /// of 018's templates folder.
     /// </summary>
+    // one host starts at a time (as in WordReportsTests): two threads reading Mono's WCF configuration at once can fail
+    [Collection("WebHost")]
     public class WebApplicationTests : IClassFixture<WebHost>
     {
         private readonly WebHost host;

@@ -14,6 +14,7 @@ namespace SELVANO.SELVANOSuite.QuaveFen.Tests
     /// The Word reports of the web application with its sample template templates/letter.docx: the service and the
     /// handler's licence check through the running host, the DynamicWordReport function through a context's engine.
     /// </summary>
+    [Collection("WebHost")]
     public class WordReportsTests : IClassFixture<WebHost>
     {
         private readonly WebHost host;
