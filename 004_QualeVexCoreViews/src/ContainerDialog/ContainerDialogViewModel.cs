@@ -694,6 +694,8 @@ namespace QualeVex.Core.Views.ContainerDialog
             switch (sourceFolderType)
             {
                 case FolderType.Implicit:
+                    await SourceItemInfoUserControlViewModel.UpdateItemInfosAsync(_trackerFileServiceClient, _settings.FilePredicate);
+                    OkCommand.RaiseCanExecuteChanged();
                     break;
 
                 case FolderType.Local:
