@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
 
@@ -32,9 +33,9 @@ public class SignatureReport(XElement signature) : ReportBase(signature)
     /// SigningDate and SigningTime both parse SigningTime again on every access, and DateTime.Parse
     /// throws when that element is absent.
     /// </summary>
-    public string? SigningDate => System.DateTime.Parse(SigningDateAndTime!).ToString("yyyy-MM-dd");
+    public string? SigningDate => System.DateTime.Parse(SigningDateAndTime!, null, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal).ToString("yyyy-MM-dd");
 
-    public string? SigningTime => System.DateTime.Parse(SigningDateAndTime!).ToString("HH:mm:ss UTC");
+    public string? SigningTime => System.DateTime.Parse(SigningDateAndTime!, null, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal).ToString("HH:mm:ss UTC");
 
     public string? SignedBy => GetElementValue("SignedBy");
 
