@@ -134,8 +134,9 @@ namespace QualeVex.Dss.Services.Tests
 			Assert.Equal("data.bin", report.Signatures.Single().SignatureScopes.Single().Name);
 			Assert.Equal("NO_CERTIFICATE_CHAIN_FOUND", report.Signatures.Single().SubIndication);
 
-			// The server's error state (not a container) gives no reports rather than an exception.
-			Assert.Empty(await service.ValidateSignatureAsync(new DssDocument("note.txt", new byte[] { 1, 2, 3 })));
+			// The server's error state (not a container) raises its status rather than giving no reports.
+			var error = await Assert.ThrowsAsync<DssServiceException>(() => service.ValidateSignatureAsync(new DssDocument("note.txt", new byte[] { 1, 2, 3 })));
+			Assert.Equal(400, error.Status.Code);
 		}
 
 		[Fact]

@@ -62,10 +62,9 @@ internal abstract class AbstractValidator(
                     reports.Add(new QualeVex.Dss.Services.SimpleReport(simpleReport));
                     break;
                 }
-                // An error drops any reports already gathered and returns an empty result instead
-                // of throwing.
+                // An error stops validation with the server's status, as signing does.
                 case ValidateSignatureResponse.Types.State.Error:
-                    return System.Linq.Enumerable.Empty<QualeVex.Dss.Services.SimpleReport>();
+                    throw new QualeVex.Dss.Services.DssServiceException(response.Payload.Unpack<V1.Status>());
                 // Any state not handled here stops validation with an exception.
                 default:
                     throw new System.ArgumentOutOfRangeException();
