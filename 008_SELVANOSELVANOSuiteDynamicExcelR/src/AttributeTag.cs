@@ -147,7 +147,7 @@ namespace SELVANO.SELVANOSuite.DynamicExcelReports{
                                 if (expression != null && expression != "")
                                 {
                                     expressionArguments["value"] = value;
-                                    value = Convert.ToString(context.getExpressionEngine().evaluateExpression<object>(expression, null), CultureInfo.InvariantCulture);
+                                    value = Convert.ToString(context.getExpressionEngine().evaluateExpression<object>(expression, expressionArguments), CultureInfo.InvariantCulture);
                                 }
 
                                 if (value != null && value!="")
