@@ -255,7 +255,7 @@ namespace SELVANO.SELVANOSuite.DynamicExcelReports
                                 newCell.DataType = new EnumValue<CellValues>(CellValues.Boolean);
                                 newCell.CellValue = new CellValue((bool)cellContents ? "1" : "0");
                             }
-                            else if (cellContents is int || cellContents is short || cellContents is int || cellContents is long || cellContents is decimal || cellContents is double)
+                            else if (cellContents is int || cellContents is short || cellContents is float || cellContents is long || cellContents is decimal || cellContents is double || cellContents is byte || cellContents is sbyte || cellContents is ushort || cellContents is uint || cellContents is ulong)
                             {
                                 newCell.DataType = null;
                                 // Numbers are written with the invariant culture so the decimal
