@@ -21,7 +21,7 @@ namespace SELVANO.SELVANOSuite.DynamicExcelReports
             mandatoryParameters = new string[0];
             mandatoryNonEmptyParameters = new string[] { "loopparameter", "sheet" };
             optionalParameters = new string[] { "query", "criteria", "sortby", "attributes", "options", "filter", "list", VISIBLE_PARAMETER };
-            optionalParametersDefaultValues = new string[] { null, "", "", "id", "", null, null, null, "true" };
+            optionalParametersDefaultValues = new string[] { null, "", "", "id", "", null, null, "true" };
         }
         public override void processTag()
         {
