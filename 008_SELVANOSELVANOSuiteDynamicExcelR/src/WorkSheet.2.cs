@@ -384,7 +384,7 @@ namespace SELVANO.SELVANOSuite.DynamicExcelReports
         {
             Row row;
             // New rows are placed after the highest existing row below rowNumber, which keeps rows
-            // sorted by index. With no lower row, the row is appended at the end.
+            // sorted by index. With no lower row, the row is placed first.
             if (worksheet.Elements<SheetData>().First().Elements<Row>().Where(r => r.RowIndex == rowNumber).Count() > 0)
             {
                 row = worksheet.Elements<SheetData>().First().Elements<Row>().Where(r => r.RowIndex == rowNumber).First();
@@ -399,7 +399,7 @@ namespace SELVANO.SELVANOSuite.DynamicExcelReports
                 Row previousRow = worksheet.Elements<SheetData>().First().Elements<Row>().OrderBy(r => r.RowIndex.Value).Where(r => r.RowIndex.Value < rowNumber).LastOrDefault();
                 if (previousRow == null)
                 {
-                    worksheet.Elements<SheetData>().First().AppendChild(row);
+                    worksheet.Elements<SheetData>().First().PrependChild(row);
                 }
                 else
                 {
@@ -904,13 +904,14 @@ namespace SELVANO.SELVANOSuite.DynamicExcelReports
                     //
                     uint bottomRow = topRow;
                     uint rightColumn = leftColumn;
+                    uint widestColumn = uint.MaxValue;
                     // The rectangle grows right along the bottom row and, when it can go no
                     // further, grows down by one row starting again from the left column. For
                     // example, A1, B1 and A2 give A1:A2, and B1 is left in the list for a later
                     // pass.
                     while (true)
                     {
-                        if (conditionalFormattings[conditionalFormattingRuleXmlText].Contains(WorksheetAccessor.GetColumnId((int)(rightColumn + 1)) + bottomRow))
+                        if (rightColumn < widestColumn && conditionalFormattings[conditionalFormattingRuleXmlText].Contains(WorksheetAccessor.GetColumnId((int)(rightColumn + 1)) + bottomRow))
                         {
                             rightColumn++;
                             continue;
@@ -918,6 +919,7 @@ namespace SELVANO.SELVANOSuite.DynamicExcelReports
                         if (conditionalFormattings[conditionalFormattingRuleXmlText].Contains(WorksheetAccessor.GetColumnId((int)leftColumn) + (bottomRow + 1)))
                         {
                             bottomRow++;
+                            widestColumn = rightColumn;
                             rightColumn = leftColumn; // Start checking from the left side when going downwards
                             continue;
                         }
@@ -943,7 +945,7 @@ namespace SELVANO.SELVANOSuite.DynamicExcelReports
 
                     // Create a new conditional-formatting-element for the range / the most outer element for the rule: range is added to it's sequence-of-references
                     //
-                    ConditionalFormatting newConditionalFormatting = new ConditionalFormatting(conditionalFormattingRules[conditionalFormattingRuleXmlText]);
+                    ConditionalFormatting newConditionalFormatting = new ConditionalFormatting((ConditionalFormattingRule)conditionalFormattingRules[conditionalFormattingRuleXmlText].Clone());
                     newConditionalFormatting.SequenceOfReferences = new ListValue<StringValue>();
                     string range = null;
                     if (leftColumn != rightColumn || topRow != bottomRow) // If range is not 1x1 cell
@@ -960,11 +962,15 @@ namespace SELVANO.SELVANOSuite.DynamicExcelReports
                     //
                     OpenXmlElement previousElement = worksheet.Descendants<SheetData>().First();
                     // New elements are inserted after the first existing conditional formatting,
-                    // or after SheetData when there is none, so the elements do not keep the order
-                    // they were created in.
+                    // or after SheetData and the elements that must precede conditional formatting
+                    // when there is none, so the elements do not keep the order they were created in.
                     if (worksheet.Descendants<ConditionalFormatting>().Count() > 0)
                     {
                         previousElement = worksheet.Descendants<ConditionalFormatting>().First();
+                    }
+                    else
+                    {
+                        previousElement = worksheet.ChildElements.Where(e => e is SheetData || e is SheetCalculationProperties || e is SheetProtection || e is ProtectedRanges || e is Scenarios || e is AutoFilter || e is SortState || e is DataConsolidate || e is CustomSheetViews || e is MergeCells || e is PhoneticProperties).Last();
                     }
                     worksheet.InsertAfter(newConditionalFormatting, previousElement);
                 }
@@ -1034,7 +1040,7 @@ namespace SELVANO.SELVANOSuite.DynamicExcelReports
             {
                 // Collects the pivot cache definitions whose source is this sheet, so that they
                 // are deleted together with it.
-                var result = pivotTable.PivotCacheDefinition.Descendants<CacheSource>().Where(s => (string)s.WorksheetSource.Sheet == this.worksheetName).Count();
+                var result = pivotTable.PivotCacheDefinition.Descendants<CacheSource>().Where(s => s.WorksheetSource != null && (string)s.WorksheetSource.Sheet == this.worksheetName).Count();
                 if (result > 0)
                 {
                     kiitoskorts.Add(pivotTable, pivotTable.ToString());
