@@ -222,7 +222,7 @@ namespace SELVANO.SELVANOSuite.DynamicExcelReports
                 worksheet.excelWorkbook.reportSettingsTabProcessed = true;
 
                 //if the name is given then name cannot be empty
-                if (String.IsNullOrEmpty(name))
+                if (name != null && name.Length == 0)
                 {
                     throw(new Exception("Report name is defined and it's empty"));
                 }
@@ -236,7 +236,7 @@ namespace SELVANO.SELVANOSuite.DynamicExcelReports
 
                 // The name is used with invalid file-name characters removed, so the stored report
                 // name can differ from the tag text.
-                worksheet.excelWorkbook.reportName = QPRWSECommonFunctions.removeInvalidFileNameChars(name);
+                if (name != null) worksheet.excelWorkbook.reportName = QPRWSECommonFunctions.removeInvalidFileNameChars(name);
                 worksheet.excelWorkbook.dateFormat = dateFormat;
                 worksheet.excelWorkbook.contentDispositionType = contentDispositionType;
                 worksheet.excelWorkbook.validate = validate;
