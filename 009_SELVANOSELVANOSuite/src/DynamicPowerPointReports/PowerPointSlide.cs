@@ -83,9 +83,8 @@ namespace SELVANO.SELVANOSuite.DynamicPowerPointReports
 
                 if (slideElement.SlidePart.NotesSlidePart != null)
                 {
-                    // Only runs directly under the notes root are counted. Runs usually sit
-                    // deeper, so this check depends on that nesting.
-                    if (slideElement.SlidePart.NotesSlidePart.RootElement.Elements<Run>().Count() == 0)
+                    // Notes left with no text once their tags are removed are deleted.
+                    if (slideElement.SlidePart.NotesSlidePart.RootElement.Descendants<Run>().All(r => r.InnerText.Trim() == ""))
                     {
                         string notesPartId = slideElement.SlidePart.GetIdOfPart(slideElement.SlidePart.NotesSlidePart);
                         slideElement.SlidePart.DeletePart(notesPartId);
@@ -490,6 +489,7 @@ namespace SELVANO.SELVANOSuite.DynamicPowerPointReports
                 }
 
                 // Here we remove the nonremovable previous elements
+                textSequenceIndex = phantomParentRun.Elements<Text>().Count() - textSequenceIndex;
                 foreach (OpenXmlElement element in phantomParentRun.Elements<Text>().ToList())
                 {
                     // Only the leading textSequenceIndex elements of the copy are removed, which
