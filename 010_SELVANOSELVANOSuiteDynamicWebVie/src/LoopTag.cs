@@ -22,7 +22,7 @@ namespace SELVANO.SELVANOSuite.DynamicWebViews
             mandatoryNonEmptyParameters = new string[] { };
             optionalParameters = new string[] { "loopparameter", "templatedata", "tpl", "tplexpression", "query", "criteria", "sortby", "attributes", "options", "filter", "sortvalue", "list", VISIBLE_PARAMETER };
             // Defaults line up by index with optionalParameters. Attributes default to "id".
-            optionalParametersDefaultValues = new string[] { null,            null,           null,  null,           null,    "",         "",       "id",         "",        null,     null,        null,   null, "true" };
+            optionalParametersDefaultValues = new string[] { null,            null,           null,  null,           null,    "",         "",       "id",         "",        null,     null,        null,   "true" };
             // Possibility of using loopqueryresultset would increase object-oriented programming flexibility
         }
 
