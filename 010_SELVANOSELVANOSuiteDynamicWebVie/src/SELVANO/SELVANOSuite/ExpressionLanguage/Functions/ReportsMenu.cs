@@ -112,7 +112,9 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
 								{
 									throw new Exception("Passed parameter \"" + param + "\" is unknown");
 								}
-								reporturlParams.Add(param + "=" + WebUtility.UrlEncode(Convert.ToString(pagePreprocessingStorage[param])));
+								object paramValue;
+								pagePreprocessingStorage.TryGetValue(param, out paramValue);
+								reporturlParams.Add(param + "=" + WebUtility.UrlEncode(Convert.ToString(paramValue)));
 							}
 							if (reporturlParams.Count > 0)
 							{
