@@ -38,7 +38,7 @@ public partial class Arithmetic
 			return new UIntPtr(result);
 		}
 
-		public override void SetObject(Object value) { this.doubleValue = (double)value; }
+		public override void SetObject(Object value) { this.doubleValue = Convert.ToDouble(value); }
 	}
 
 	#endregion
