@@ -37,8 +37,8 @@ namespace ZALSALIN.DocGen.Utility.Controls
         /// </summary>
         public string ValidationFailed
         {
-            get => (string)GetValue(ValidationFailedProperty);
-            set => SetValue(ValidationFailedProperty, value);
+            get => ((bool)GetValue(ValidationFailedProperty)).ToString();
+            set => SetValue(ValidationFailedProperty, bool.TryParse(value, out var failed) && failed);
         }
 
 
