@@ -41,8 +41,8 @@ namespace ZALSALIN.DocGen.Utility.Controls
         {
             // The flag is registered with a default of false and, like Title, lives in a
             // dependency property so it can be bound.
-            get => (string)GetValue(ValidationFailedProperty);
-            set => SetValue(ValidationFailedProperty, value);
+            get => ((bool)GetValue(ValidationFailedProperty)).ToString();
+            set => SetValue(ValidationFailedProperty, bool.TryParse(value, out var failed) && failed);
         }
     }
 
