@@ -38,8 +38,8 @@ namespace ZALSALIN.DocGen.Utility.Controls
         public string ValidationFailed
         {
             // The flag is registered with a default of false so bindings and styles can drive it.
-            get => (string)GetValue(ValidationFailedProperty);
-            set => SetValue(ValidationFailedProperty, value);
+            get => ((bool)GetValue(ValidationFailedProperty)).ToString();
+            set => SetValue(ValidationFailedProperty, bool.TryParse(value, out var failed) && failed);
         }
     }
 }
