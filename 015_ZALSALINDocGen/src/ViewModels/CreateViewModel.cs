@@ -896,6 +896,7 @@ namespace ZALSALIN.DocGen.ViewModels
                             UserSelectedImage = control.UserSelectedImage,
                             UserInputOption = control.UserInputOption,
                             ProjectControlID = control.ProjectControlID,
+                            DateFormat = control.DateFormat,
                             SortOrder = control.SortOrder,
                             IsGlobal = control.IsGlobal,
                             UserInputCheckedOption = control.UserInputCheckedOption
@@ -1743,16 +1744,21 @@ namespace ZALSALIN.DocGen.ViewModels
                                     case ControlType.Image:
                                         if (!string.IsNullOrWhiteSpace(control.UserSelectedImage))
                                         {
-                                            // The image part is added to an in-memory copy.
-                                            // GetModifiedWmlDocument captures that copy before the
-                                            // token is swapped, so the relationship ID in the
-                                            // drawing XML points to a part in the same package.
+                                            // The image part is added to an in-memory copy, and the
+                                            // token is swapped for a drawing element in that same
+                                            // copy, so the relationship ID in the drawing XML points
+                                            // to a part in the same package.
                                             using (var mem = new OpenXmlMemoryStreamDocument(doc))
                                             {
                                                 var wdDoc = mem.GetWordprocessingDocument();
                                                 var imgString = ReplaceTokenWithImage(wdDoc, control.UserSelectedImage);
+                                                foreach (var tokenText in wdDoc.MainDocumentPart.Document.Descendants<DocumentFormat.OpenXml.Wordprocessing.Text>().Where(t => !string.IsNullOrEmpty(control.ReplaceToken) && t.Text.Contains(control.ReplaceToken)).ToList())
+                                                {
+                                                    tokenText.Text = tokenText.Text.Replace(control.ReplaceToken, "");
+                                                    tokenText.InsertAfterSelf(new Drawing(imgString));
+                                                }
+                                                wdDoc.MainDocumentPart.Document.Save();
                                                 doc = mem.GetModifiedWmlDocument();
-                                                doc = doc.SearchAndReplace(control.ReplaceToken, imgString, true);
 
                                                 if (wdDoc != null)
                                                 {
@@ -2080,8 +2086,8 @@ namespace ZALSALIN.DocGen.ViewModels
                          DistanceFromRight = (UInt32Value)0U,
                          EditId = "50D07946"
                      });
-            // Returns the whole w:drawing element as markup. UpdateDocument passes this string to
-            // SearchAndReplace as the replacement for the control's token.
+            // Returns the whole w:drawing element as markup. UpdateDocument builds a drawing
+            // element from this string in place of the control's token.
             return element.OuterXml;
         }
         /// <summary>
