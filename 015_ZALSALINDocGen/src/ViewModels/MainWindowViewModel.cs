@@ -221,7 +221,7 @@ namespace ZALSALIN.DocGen.ViewModels
                 Telerik.Windows.Documents.Fixed.FormatProviders.Pdf.PdfFormatProvider pdfFormatter = new Telerik.Windows.Documents.Fixed.FormatProviders.Pdf.PdfFormatProvider();
                 // The stream is only needed during Import and is closed as soon as the document is
                 // built.
-                using (System.IO.FileStream fs = new System.IO.FileStream(fileToLoad, System.IO.FileMode.Open))
+                using (System.IO.FileStream fs = new System.IO.FileStream(fileToLoad, System.IO.FileMode.Open, System.IO.FileAccess.Read))
                 {
                     DocumentTTA = pdfFormatter.Import(fs);
                 }
@@ -475,9 +475,10 @@ namespace ZALSALIN.DocGen.ViewModels
                     // order. Example: the first subsection "Purpose" of section "Scope", with no
                     // required controls, gives "1.0 - Scope - (Optional) - Purpose".
                     int secCtr = 1;
+                    DocumentFormat.OpenXml.Wordprocessing.Body body = new DocumentFormat.OpenXml.Wordprocessing.Body();
+                    mainPart.Document.Append(body);
                     foreach (Models.Section sec in temp.Sections.OrderBy(p => p.SortOrder))
                     {
-                        DocumentFormat.OpenXml.Wordprocessing.Body body = new DocumentFormat.OpenXml.Wordprocessing.Body();
 
                         int subSecCtr = 0;
                         foreach (Models.SubSection subSec in sec.SubSections)
@@ -521,7 +522,6 @@ namespace ZALSALIN.DocGen.ViewModels
 
                         secCtr++;
 
-                        mainPart.Document.Append(body);
                         mainPart.Document.Save();
                     }
 
@@ -2023,7 +2023,13 @@ namespace ZALSALIN.DocGen.ViewModels
                                     HelpDocumentSelected = false;
                                 }
 
-                                ActiveHelpDocumentList.Add(doc);
+                                Models.HelpDocument loadedDoc = HelpDocumentList.FirstOrDefault(p => p.DocName == DialogTrashedItem.Name);
+                                if (loadedDoc != null)
+                                {
+                                    loadedDoc.IsTrashed = false;
+                                    loadedDoc.IsBookmarked = true;
+                                    ActiveHelpDocumentList.Add(loadedDoc);
+                                }
                                 TrashGridItems.Remove(DialogTrashedItem);
                             }
 
@@ -2348,7 +2354,7 @@ namespace ZALSALIN.DocGen.ViewModels
                 string link = match.Groups[1].Value;
 
                 // Fixes the link before we can check the extension, since first 3 letters previously consisted of "../" which has nothing to do with ext
-                link = Properties.Settings.Default.FileSaveLocation + link;
+                link = Path.GetFullPath(Path.Join(Properties.Settings.Default.FileSaveLocation, link));
 
                 // Last 3 letters should be extension
                 string extType = link.Substring(link.Length - 3);
