@@ -165,7 +165,7 @@ namespace ZALSALIN.DocGen.ViewModels
             {
                 InitialDirectory = savedProjectFileFolder,
                 Title = "Open Project",
-                FileName = SelectedSavedProject.FileName
+                FileName = SelectedSavedProject?.FileName ?? string.Empty
             };
             // The dialog's return value is not read. It only opens in the projects folder with the
             // selected project's file name filled in.
