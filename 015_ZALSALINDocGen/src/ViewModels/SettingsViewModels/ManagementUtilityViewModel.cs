@@ -173,7 +173,7 @@ namespace ZALSALIN.DocGen.ViewModels.SettingsViewModels
         public ICommand ImportPackage {
             get {
                 if (_importPackage == null) {
-                    _importPackage = new AsyncCommand(async () => { IsBusy = true; await Task.Run(() => Import_Package()); IsBusy = false; });
+                    _importPackage = new AsyncCommand(async () => { IsBusy = true; await Import_Package(); IsBusy = false; });
                 }
                 return _importPackage;
             }
@@ -216,7 +216,7 @@ namespace ZALSALIN.DocGen.ViewModels.SettingsViewModels
 				SettingsVm.MainVm.LoadTemplates();
 				SettingsVm.MainVm.LoadHelpDocuments();
 
-				foreach (HelpDocument HelpPage in helpDocList.HelpDocuments)
+				foreach (HelpDocument HelpPage in SettingsVm.MainVm.HelpDocumentList)
 				{
 					HelpDocument oldHP = SavedHelpDocList.SingleOrDefault(p => p.DocName == HelpPage.DocName);// get the saved helpdoc
 					if (oldHP != null)
