@@ -119,7 +119,7 @@ namespace ZALSALIN.DocGen.ViewModels.SettingsViewModels
         public ICommand SaveFileLocation {
             get {
                 if (_saveFileLocation == null) {
-                    _saveFileLocation = new AsyncCommand(async () => { IsBusy = true; await Task.Run(() => SaveFileLocationSettings()); IsBusy = false; });
+                    _saveFileLocation = new AsyncCommand(async () => { IsBusy = true; try { await Task.Run(() => SaveFileLocationSettings()); } finally { IsBusy = false; } });
                 }
                 return _saveFileLocation;
             }
@@ -129,6 +129,13 @@ namespace ZALSALIN.DocGen.ViewModels.SettingsViewModels
         {
             IsBusy = true;
             string existingLocation = Settings.Default.FileSaveLocation;
+            string existingFull = System.IO.Path.GetFullPath(existingLocation).TrimEnd(System.IO.Path.DirectorySeparatorChar) + System.IO.Path.DirectorySeparatorChar;
+            string newFull = System.IO.Path.GetFullPath(NewSaveLocation).TrimEnd(System.IO.Path.DirectorySeparatorChar) + System.IO.Path.DirectorySeparatorChar;
+            if (newFull.StartsWith(existingFull, StringComparison.OrdinalIgnoreCase))
+            {
+                log.Info("[SavedFilesLocation]: [Save File Location Settings]: New location is the current location or inside it; nothing moved.");
+                return;
+            }
             // The setting is changed and saved before the copy, so the rest of the application
             // reads the new location from here on.
             Settings.Default.FileSaveLocation = NewSaveLocation;
