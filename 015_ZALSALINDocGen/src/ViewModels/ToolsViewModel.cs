@@ -893,7 +893,7 @@ namespace ZALSALIN.DocGen.ViewModels
             // Selecting by TemplateID runs the SelectedEditTemplate setter, which records OldType
             // and empties the section, subsection and control lists for the new template.
             SelectedEditTemplate = EditTemplates.SingleOrDefault(p => p.TemplateID == NewTemplate.TemplateID);
-            Save_Template_Async();
+            await Save_Template_Async();
 
             EditingTemplate = true;
         }
@@ -923,9 +923,13 @@ namespace ZALSALIN.DocGen.ViewModels
 
             if (SelectedEditTemplate != null)
             {
-                // The default name counts MainVm.Templates; with 6 templates listed there, the
-                // copy is "NewTemplate - 7".
-                int newCount = MainVm.Templates.Count() + 1;
+                // The default name counts AllTemplates; with 6 templates loaded, the copy is
+                // "NewTemplate - 7", moving to the next free number if that name is taken.
+                int newCount = AllTemplates.Count() + 1;
+                while (AllTemplates.Any(p => p.Type == $"NewTemplate - {newCount}"))
+                {
+                    newCount++;
+                }
 
                 // The copy keeps the category and icon but starts hidden and inactive, with an
                 // empty name and description. Sections are filled in below.
@@ -1041,6 +1045,7 @@ namespace ZALSALIN.DocGen.ViewModels
                 });
 
                 MainVm.Templates.Add(tempToAdd);
+                AllTemplates.Add(tempToAdd);
                 // EditTemplates now holds tempToAdd, so this matches by ID rather than by
                 // reference.
                 SelectedEditTemplate = EditTemplates.SingleOrDefault(p => p.TemplateID == NewTemplate.TemplateID);
@@ -1470,7 +1475,13 @@ namespace ZALSALIN.DocGen.ViewModels
                 {
                     foreach (ControlOption tempOption in SelectedEditControl.Options)
                     {
-                        CopiedControl.Options.Add(tempOption);
+                        CopiedControl.Options.Add(new ControlOption
+                        {
+                            Key = tempOption.Key,
+                            Value = tempOption.Value,
+                            IsChecked = tempOption.IsChecked,
+                            ParentControl = CopiedControl,
+                        });
                     }
                 }
 
@@ -2750,6 +2761,8 @@ namespace ZALSALIN.DocGen.ViewModels
 
                             }
                         }
+
+                        OldHelpPageName = originalDoc.DocName;
                     }
 
                     EditingHelpPage = false;
@@ -2976,7 +2989,7 @@ namespace ZALSALIN.DocGen.ViewModels
         private void Delete_HelpPage()
         {
             // Nothing is deleted unless the user confirms.
-            if (MessageBox.Show("Are you sure you want to delete this help page? You cannot get undo this action", "Delete Help page", MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.Yes)
+            if (SelectedEditHelpPage != null && MessageBox.Show("Are you sure you want to delete this help page? You cannot get undo this action", "Delete Help page", MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.Yes)
             {
                 string dllHelpFilePath = System.IO.Path.Combine(Properties.Settings.Default.FileSaveLocation, "HelpPages", "HtmlPages", $"{SelectedEditHelpPage.DocName}" + ".htm");
 
