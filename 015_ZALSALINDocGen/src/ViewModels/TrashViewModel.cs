@@ -53,8 +53,9 @@ namespace ZALSALIN.DocGen.ViewModels
 
 		private void RestoreSingleTrashItem ()
 		{
-			// Requires a selected item, since its Name is read for the log before the dialog
-			// opens.
+			// Does nothing without a selected item, whose Name is read for the log before the
+			// dialog opens.
+			if (SelectedTrashItem == null) return;
 			log.Info ("[Trash]: [Restore Single Item]: Restore " + SelectedTrashItem.Name + " from the trash");
 			MainVm.OpenDialog (DialogWindowType.RestoreSingleFromTrash, null, null, SelectedTrashItem);
 		}
@@ -75,6 +76,7 @@ namespace ZALSALIN.DocGen.ViewModels
 
 		private void DeleteSingleTrashItem ()
 		{
+			if (SelectedTrashItem == null) return;
 			log.Info ("[Trash]: [Delete Single Item]: Permanently delete " + SelectedTrashItem.Name + " from the trash");
 			MainVm.OpenDialog (DialogWindowType.DeleteSingleTrash, null, null, SelectedTrashItem);
 		}
