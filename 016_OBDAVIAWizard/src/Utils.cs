@@ -128,10 +128,10 @@ namespace OBDAVIAWizard
             if (buf.Length == 0)
                 return "";
             var preamble = UTF8Encoding.UTF8.GetPreamble();
-            // A REG_BINARY value may start with the UTF-8 byte order mark, which is skipped by its
-            // length. A buffer no longer than the preamble is decoded whole, so a value holding
+            // A REG_BINARY value may start with the UTF-8 byte order mark, which is skipped when
+            // present. A buffer no longer than the preamble is decoded whole, so a value holding
             // just the three mark bytes comes back as that mark rather than as an empty string.
-            if (preamble.Length < buf.Length)
+            if (preamble.Length < buf.Length && buf.Take(preamble.Length).SequenceEqual(preamble))
                 return Encoding.UTF8.GetString(buf, preamble.Length, buf.Length - preamble.Length);
             return Encoding.UTF8.GetString(buf);
         }
