@@ -220,7 +220,7 @@ namespace OBDAVIAWizard.View
         private
         void        PwdInput_PasswordChanged(object sender, RoutedEventArgs e)
         {
-            this.pwdInput.ToolTip = this.pwdInput.Password;
+            this.pwdInput.ToolTip = new string(this.pwdInput.PasswordChar, this.pwdInput.Password.Length);
 
             ShowLimitations();
         }
@@ -228,7 +228,7 @@ namespace OBDAVIAWizard.View
         private
         void        PwdRepeat_PasswordChanged(object sender, RoutedEventArgs e)
         {
-            this.pwdRepeat.ToolTip = this.pwdRepeat.Password;
+            this.pwdRepeat.ToolTip = new string(this.pwdRepeat.PasswordChar, this.pwdRepeat.Password.Length);
 
             ShowLimitations();
         }
