@@ -58,7 +58,7 @@ namespace OBDAVIAWizard.Tests
                 DocFullName = @"C:\docs\Letter.v2.docx?x=1",
                 RecFirst = 5,
                 RecLast = 3,
-                SaveToPath = typeof(ParamsFromHostTests).Assembly.Location,
+                SaveToPath = Path.GetDirectoryName(typeof(ParamsFromHostTests).Assembly.Location),
                 Attachments = new[] { "a.txt", "a.txt", "FIELD\"Doc\"" },
                 LangName = "English",
             };
@@ -68,7 +68,7 @@ namespace OBDAVIAWizard.Tests
             Assert.Equal("Email", p.To);             // empty To falls back to the first field
             Assert.Equal(3u, p.RecFirst);            // first is clamped to the host's last
             Assert.Equal(3u, p.RecLast);
-            Assert.True(p.SaveToPathEnabled);        // the save-to file exists
+            Assert.True(p.SaveToPathEnabled);        // the save-to folder exists
             Assert.Equal(new[] { "a.txt", "FIELD\"Doc\"" }, p.Attachments);
 
             p.LangName = "German";

@@ -799,10 +799,9 @@ namespace OBDAVIAWizard.ViewModel
 
             Format = this._opts.Format;
             SaveToPath = _opts.SaveToPath;
-            // The save-to path is enabled only when it names an existing file. An empty or null
-            // path gives false without building a FileInfo. A path that names a directory also
-            // gives false, because FileInfo.Exists is false for directories.
-            SaveToPathEnabled = !string.IsNullOrEmpty(SaveToPath) && new FileInfo(SaveToPath).Exists;
+            // The save-to path is enabled only when it names an existing folder. An empty or null
+            // path gives false without touching the file system.
+            SaveToPathEnabled = !string.IsNullOrEmpty(SaveToPath) && Directory.Exists(SaveToPath);
 
             Range = _opts.Range;
             // RecLast is clamped up to 1 so record numbering starts at one; a stored 0 (or any
@@ -904,9 +903,8 @@ namespace OBDAVIAWizard.ViewModel
                 // unboxing cast throws.
                 Format = (OBDAVIAFormat)root.GetValue("Format");
                 SaveToPath = root.GetRegStringUtf8("SaveToPath");
-                // This branch enables the save-to path only when the stored path is empty, which
-                // is the opposite of the host branch above.
-                SaveToPathEnabled = string.IsNullOrEmpty(SaveToPath);
+                // This branch enables the save-to path only when a path is stored.
+                SaveToPathEnabled = !string.IsNullOrEmpty(SaveToPath);
 
                 Range = (OBDAVIARange)root.GetValue("Records");
                 // RecFirst and RecLast are taken as stored, with no clamping into 1..RecLast as in
