@@ -33,6 +33,7 @@ namespace OBDAVIAWizard.ViewModel
         {
             Window = wnd;
             StoredLocation = loc;
+            StoredSize = Size.Empty;
 
             SavePosition = saver;
             CommitChangePosition = commiter;
