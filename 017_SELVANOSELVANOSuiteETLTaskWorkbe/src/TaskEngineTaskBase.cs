@@ -35,7 +35,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench
             {
                 // Rebuilt for each header property, so an expression can refer to common
                 // parameters and to header properties defined earlier, but not to later ones. A
-                // header property that shares a name with a common parameter makes Add throw here
+                // header property that shares a name with a common parameter overrides it here
                 // when the next header property is evaluated.
                 Dictionary<string, object> evaluationParameters = new Dictionary<string, object>();
                 foreach (string parameterName in this.commonParameters.Keys)
@@ -43,7 +43,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench
                     evaluationParameters.Add(parameterName, this.commonParameters[parameterName]);
                 }
                 foreach (string propertyName in this.headerProperties.Keys) {
-                    evaluationParameters.Add(propertyName, this.headerProperties[propertyName]);
+                    evaluationParameters[propertyName] = this.headerProperties[propertyName];
                 }
 
                 Object value = null;
