@@ -252,11 +252,11 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.Tasks
                     {
                         if (!valueResult.GetType().IsArray) throw new Exception("Data for binaryattribute must be byte array");
                         string options = "";
-                        // The attribute's name is passed as the options string, and a tag without
-                        // "name" would already have thrown above.
-                        if (tag.Attribute("name") != null)
+                        // The tag's "options" attribute is passed as the options string, or an
+                        // empty string when the tag has none.
+                        if (tag.Attribute("options") != null)
                         {
-                            options = tag.Attribute("name").Value;
+                            options = tag.Attribute("options").Value;
                         }
                         BinaryData bd = new BinaryData();
                         bd.Content = (byte[])valueResult;
