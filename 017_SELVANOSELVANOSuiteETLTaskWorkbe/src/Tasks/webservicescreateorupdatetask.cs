@@ -247,8 +247,8 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.Tasks
                             try
                             {
                                 // Kept as the default for the separately set attributes below; an
-                                // attribute-specific options value replaces it and stays in effect
-                                // for the following attributes too.
+                                // attribute-specific options value replaces it for that attribute
+                                // only.
                                 options = getOptionalProperty<string>("setattributeoptions", "");
                             }
                             catch (Exception exception)
@@ -269,14 +269,15 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.Tasks
                             // update, each with its own call.
                             foreach (string attributeName in binaryAttributes.Keys)
                             {
+                                string attributeOptions = options;
                                 if (attributeoptionsExpressions[attributeName] != null)
                                 {
-                                    options = attributeoptionsExpressions[attributeName];
+                                    attributeOptions = attributeoptionsExpressions[attributeName];
                                 }
 
                                 try
                                 {
-                                    context.getWebServicesClient().setAttribute(id, attributeName, binaryAttributes[attributeName], options);
+                                    context.getWebServicesClient().setAttribute(id, attributeName, binaryAttributes[attributeName], attributeOptions);
                                 }
                                 catch (Exception exception)
                                 {
