@@ -92,6 +92,7 @@ namespace SELVANO.SELVANOSuite.QuaveFen
 						//Convert word to PDF and serve it as an response instead of word document
 						System.IO.MemoryStream wordStream = new System.IO.MemoryStream();
 						wordStream.Write(contents, 0, contents.Length);
+						wordStream.Position = 0;
 						Document doc = new Document(wordStream);
 						System.IO.MemoryStream pdfStream = new System.IO.MemoryStream();
 						doc.Save(pdfStream, SaveFormat.Pdf);
