@@ -36,7 +36,7 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
                     for (int iSATt = 0; (results.ChildElements[0].ChildElements[0].ChildElements[iSubElement].Attributes != null) && iSATt < (results.ChildElements[0].ChildElements[0].ChildElements[iSubElement].Attributes.Length); iSATt++)
                     {
                         string attName = results.ChildElements[0].ChildElements[0].ChildElements[iSubElement].Attributes[iSATt].Name.ToLower();
-                        string attValue = results.ChildElements[0].ChildElements[0].ChildElements[iSubElement].Attributes[iSATt].Value.ToLower();
+                        string attValue = results.ChildElements[0].ChildElements[0].ChildElements[iSubElement].Attributes[iSATt].Value;
                         subRow.Add(attName, attValue);
                     }
                     // Child elements first attributes if any
@@ -47,7 +47,7 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
                             for (int iSAChildElementAtt = 0; (results.ChildElements[0].ChildElements[0].ChildElements[iSubElement].ChildElements[iSAChildElement].Attributes != null) && iSAChildElementAtt < (results.ChildElements[0].ChildElements[0].ChildElements[iSubElement].ChildElements[iSAChildElement].Attributes.Length); iSAChildElementAtt++)
                             {
                                 string attName = results.ChildElements[0].ChildElements[0].ChildElements[iSubElement].ChildElements[iSAChildElement].Name.ToLower() + "_" + results.ChildElements[0].ChildElements[0].ChildElements[iSubElement].ChildElements[iSAChildElement].Attributes[iSAChildElementAtt].Name.ToLower();
-                                string attValue = results.ChildElements[0].ChildElements[0].ChildElements[iSubElement].ChildElements[iSAChildElement].Attributes[iSAChildElementAtt].Value.ToLower();
+                                string attValue = results.ChildElements[0].ChildElements[0].ChildElements[iSubElement].ChildElements[iSAChildElement].Attributes[iSAChildElementAtt].Value;
                                 subRow.Add(attName, attValue);
                             }
                         }
