@@ -123,7 +123,7 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
 				string parentObjectId = (string)inputDataSet.getCell(parentIdColumn, i);
 
 				// Make sure we traverse whole tree starting from root
-				if (!childObjects.ContainsKey(parentObjectId))
+				if (parentObjectId == null || !childObjects.ContainsKey(parentObjectId))
 					parentObjectId = ROOT_ID;
 				
 				// The instance id is added under its parent before the maps below are filled.
