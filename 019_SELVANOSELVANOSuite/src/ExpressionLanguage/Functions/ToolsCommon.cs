@@ -241,7 +241,7 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
 			if (string.IsNullOrEmpty(text))
 			{
 				parts.Add("");
-				return parts;
+				return new DataArray(parts);
 			}
 
 			while (true)
@@ -388,7 +388,7 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
 			for (int i = startRow; i < inputData.rowsCount(); i++)
 			{
 				// Values less than -1 are not positive, so they take every row from startRow on.
-				if (rowCountToTake > 0 && i >= startRow + rowCountToTake)
+				if (rowCountToTake > 0 && i - startRow >= rowCountToTake)
 					break;
 
 				DataSetRow inputRow = inputData.getRow(i);
