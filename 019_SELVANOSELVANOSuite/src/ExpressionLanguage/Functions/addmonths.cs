@@ -12,6 +12,8 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
         public override Object evaluate()
         {
             DateTime date = getMandatoryParameter<DateTime>(0, true, true);
+            if (date == DateTime.MinValue)
+                return null;
             int months = getMandatoryParameter<int>(1, false, true);
             // AddMonths clamps to the last valid day, so adding one month to 31 January gives the
             // end of February.
