@@ -192,6 +192,8 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
 
                 // Aggregate
                 int i2 = 0;
+                int weightIndex = -1;
+                long leftTicks = 0;
                 while (i2 < rawInterval.Count - 1)
                 {
                     // Any boundary that is not a target point is merged away, folding its right
@@ -212,12 +214,19 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
                         }
                         if (numericBehavior == "averageskipempties")
                         {
+                            if (weightIndex != i2 - 1)
+                            {
+                                weightIndex = i2 - 1;
+                                leftTicks = double.IsNaN(rawValues[i2 - 1]) ? 0 : (rawInterval[i2] - rawInterval[i2 - 1]).Ticks;
+                            }
+                            long rightTicks = double.IsNaN(rawValues[i2]) ? 0 : (rawInterval[i2 + 1] - rawInterval[i2]).Ticks;
                             if (double.IsNaN(rawValues[i2 - 1]))
                                 rawValues[i2 - 1] = rawValues[i2];
                             else if (double.IsNaN(rawValues[i2]))
                                 rawValues[i2 - 1] = rawValues[i2 - 1];
                             else
-                                rawValues[i2 - 1] = (rawValues[i2 - 1] + rawValues[i2]) / 2;
+                                rawValues[i2 - 1] = (rawValues[i2 - 1] * leftTicks + rawValues[i2] * rightTicks) / (leftTicks + rightTicks);
+                            leftTicks += rightTicks;
 
                         }
                         else if (numericBehavior == "average")
@@ -287,8 +296,11 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
                         timeToCompare = end;
 
                     // Each row goes to the period whose start is the last target point not after
-                    // the chosen time, so a point equal to a target starts that period.
+                    // the chosen time, so a point equal to a target starts that period, except the
+                    // last target, which ends the last period.
                     int nearestInterval = getNearestLowerIndex(targetList, timeToCompare);
+                    if (nearestInterval == targetList.Count - 1 && nearestInterval > 0 && timeToCompare == targetList[nearestInterval])
+                        nearestInterval--;
 
                     if (!valueDict.ContainsKey(nearestInterval))
                         valueDict.Add(nearestInterval, new List<double>());
