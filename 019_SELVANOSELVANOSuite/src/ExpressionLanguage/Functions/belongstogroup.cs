@@ -16,9 +16,9 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
             if (string.IsNullOrEmpty(name))
                 return false;
 
-            // The name goes inside the quoted filter unescaped; membership means at least one
+            // The name goes inside the quoted filter escaped; membership means at least one
             // group is returned.
-            SELVANOWebServiceTypes.ResultSet result = context.getWebServicesClient().queryObjects("[UM].currentuser.groups", "name=\"" + name + "\"", "", "", "");
+            SELVANOWebServiceTypes.ResultSet result = context.getWebServicesClient().queryObjects("[UM].currentuser.groups", "name=\"" + name.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"", "", "", "");
 
             return result != null && result.ChildElements != null && result.ChildElements.Length > 0;
         }
