@@ -12,6 +12,27 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
         private static String[] ESCAPINGS = new String[] {"json", "javascript", "qprws", "javascript", "xml", "expression", "uri",
                     "url", "html", "uridecode", "urldecode", "htmldecode"};
 
+        private static string escapeJsonControlChars(string s)
+        {
+            var sb = new System.Text.StringBuilder(s.Length);
+            foreach (char c in s)
+            {
+                switch (c)
+                {
+                    case '\n': sb.Append("\\n"); break;
+                    case '\r': sb.Append("\\r"); break;
+                    case '\t': sb.Append("\\t"); break;
+                    case '\b': sb.Append("\\b"); break;
+                    case '\f': sb.Append("\\f"); break;
+                    default:
+                        if (c < ' ') sb.Append("\\u").Append(((int)c).ToString("x4"));
+                        else sb.Append(c);
+                        break;
+                }
+            }
+            return sb.ToString();
+        }
+
         public escape(IFunctionArguments args, IContextManager context, IDictionary<string, Object> contextArguments)
             : base(args, context, contextArguments, 1, 3)
         {
@@ -34,7 +55,7 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
                 switch (escaping)
                 {
                     case "json":
-                        input = input.Replace("\\", "\\\\").Replace("\"", "\\\"");
+                        input = escapeJsonControlChars(input.Replace("\\", "\\\\").Replace("\"", "\\\""));
                         break;
                     case "qprws":
                         input = input.Replace("\\", "\\\\").Replace("\"", "\\\"");
