@@ -78,7 +78,7 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
 
                 DataSet wsSearchResults = (DataSet)context.getExpressionEngine().evaluateExpression<object>("From([query], [criteria], '', [attributes], [options])", args);
 
-                string expeCriteriaStr = getExpressionEngineSearchCriteria(criteria, searchAttributesArr);
+                string expeCriteriaStr = getExpressionEngineSearchCriteria(criteria, searchAttributesArr, false);
                 args = new Dictionary<string, object>();
                 args.Add("dataset", wsSearchResults);
                 args.Add("expression", expeCriteriaStr);
@@ -214,12 +214,13 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
                 throw new Exception("Comparison type \"" + comparisontype + "\" is unknown in ExecuteSearch function");
         }
 
-        private string getExpressionEngineSearchCriteria(XElement criteria, string[] searchAttributes)
+        // Negated tells that the criteria stands under an odd number of "not"s
+        private string getExpressionEngineSearchCriteria(XElement criteria, string[] searchAttributes, bool negated)
         {
             XElement[] subCriterias = criteria.XPathSelectElements("search:criteria", namespaceManager).ToArray();
             List<string> subCriteriaStrs = new List<string>();
             for (int i = 0; i < subCriterias.Length; i++)
-                subCriteriaStrs.Add(getExpressionEngineSearchCriteria(subCriterias[i], searchAttributes));
+                subCriteriaStrs.Add(getExpressionEngineSearchCriteria(subCriterias[i], searchAttributes, negated != (getAttributeValue(criteria.Attribute("type")) == "not")));
 
             string type = getAttributeValue(criteria.Attribute("type"));
 
@@ -243,11 +244,11 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
                         throw new Exception("No attributes are defined for a criteria in ExecuteSearch function");
                     string[] searchAttrStrs = new string[searchAttributes.Length];
                     for (int i = 0; i < searchAttributes.Length; i++)
-                        searchAttrStrs[i] = getExpressionEngineTextSearchCriteriaPart(matchCase == "true", comparisonType, text, number, date, searchAttributes[i]);
+                        searchAttrStrs[i] = getExpressionEngineTextSearchCriteriaPart(matchCase == "true", comparisonType, text, number, date, searchAttributes[i], negated);
                     return "(" + String.Join(" or ", searchAttrStrs) + ")";
                 }
                 else
-                    return getExpressionEngineTextSearchCriteriaPart(matchCase == "true", comparisonType, text, number, date, attribute);
+                    return getExpressionEngineTextSearchCriteriaPart(matchCase == "true", comparisonType, text, number, date, attribute, negated);
             }
             else if ((new string[] { "and", "or" }).Contains(type))
                 return "(" + String.Join<string>(" " + type + " ", subCriteriaStrs) + ")";
@@ -255,14 +256,14 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
             {
                 if (subCriteriaStrs.Count != 1)
                     throw new Exception("\"not\" type of criteria contains " + subCriteriaStrs.Count + " subcriterias (only one is allowed) in ExecuteSearch function");
-                return "not " + subCriteriaStrs[0];
+                return "not (" + subCriteriaStrs[0] + ")";
             }
             else
                 throw new Exception("Unknown criteria type \"" + type + "\" for text search in ExecuteSearch function");
 
         }
 
-        private string getExpressionEngineTextSearchCriteriaPart(bool matchcase, string comparisontype, string text, string number, string date, string attribute)
+        private string getExpressionEngineTextSearchCriteriaPart(bool matchcase, string comparisontype, string text, string number, string date, string attribute, bool negated)
         {
             if (comparisontype == "contains")
             {
@@ -287,11 +288,13 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
             }
             else if ((new string[] { "=", "<", ">", "<=", ">=", "<>" }).Contains(comparisontype))
             {
-                return "true";
+                // Numeric, date and null comparisons are evaluated by the web service only: they keep
+                // every row here, also under a "not"
+                return negated ? "false" : "true";
             }
             else if (comparisontype == "isnull")
             {
-                return "true";
+                return negated ? "false" : "true";
             }
             else
                 throw new Exception("Comparison type \"" + comparisontype + "\" is unknown in ExecuteSearch function");
