@@ -37,6 +37,8 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
             psi.WorkingDirectory = workingDir;
 
             System.Diagnostics.Process script = System.Diagnostics.Process.Start(psi);
+            var outputTask = script.StandardOutput.ReadToEndAsync();
+            var errorTask = script.StandardError.ReadToEndAsync();
             if (waitingTime == Int32.MaxValue)
                 script.WaitForExit();
             else
@@ -47,10 +49,10 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
 
             int rc = script.ExitCode;
 
-            string output = script.StandardOutput.ReadToEnd();
+            string output = outputTask.Result;
             if (String.IsNullOrEmpty(output))
                 output = "[empty]";
-            string error = script.StandardError.ReadToEnd();
+            string error = errorTask.Result;
             script.Close();
 
             if (rc != 0 || !String.IsNullOrEmpty(error))
