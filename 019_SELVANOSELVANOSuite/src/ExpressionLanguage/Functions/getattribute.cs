@@ -39,7 +39,7 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
 
 			if (string.IsNullOrEmpty(preRelation))
 			{
-				if (!objectIds.Contains(INPUT_SEPARATOR[0].ToString()))
+				if (!objectIds.Contains(INPUT_SEPARATOR[0].ToString()) && additionalCondition == "")
 				{
 					returnValue = context.getWebServicesClient().getAttributeAsString(objectIds, relation, attribute);
 				}
