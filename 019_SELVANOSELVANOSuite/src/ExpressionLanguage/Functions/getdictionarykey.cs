@@ -5,7 +5,7 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
     public class getdictionarykey : ExpressionFunctionBase
 	{
 		public getdictionarykey(IFunctionArguments args, WebServicesExtensions.IContextManager context, IDictionary<string, object> contextArguments)
-			: base(args, context, contextArguments, 2, 2)
+			: base(args, context, contextArguments, 2, 3)
 		{
 		}
 
