@@ -30,7 +30,7 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions{
                 throw new Exception("Datasets contains same columns in InnerJoin. Columns: " + String.Join(", ", joinedColumns.ToArray()));
             }
 
-            Dictionary<object, DataSetRow> rightValueLookup = new Dictionary<object, DataSetRow>();
+            Dictionary<object, List<DataSetRow>> rightValueLookup = new Dictionary<object, List<DataSetRow>>();
             int rightColumnIndex = dataSetRight.getColumnNumber(columnRight);
             if (rightColumnIndex == -1) {
                 throw new Exception("Right column \"" + columnRight + "\" is not found");
@@ -43,7 +43,15 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions{
             // Go through right dataset and create lookup for the columns
             for (int rowRight = 0; rowRight < dataSetRight.rowsCount(); rowRight++) {
                 object rightValue = dataSetRight.getCell(rightColumnIndex, rowRight);
-                rightValueLookup.Add(rightValue, dataSetRight.getRow(rowRight));
+                if (rightValue == null) {
+                    continue;
+                }
+                List<DataSetRow> rightRows;
+                if (!rightValueLookup.TryGetValue(rightValue, out rightRows)) {
+                    rightRows = new List<DataSetRow>();
+                    rightValueLookup.Add(rightValue, rightRows);
+                }
+                rightRows.Add(dataSetRight.getRow(rowRight));
             }
 
             DataSet joinedDataSet = new DataSet(joinedColumns.ToArray());
@@ -51,20 +59,21 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions{
             // Go through left dataset, check joined row if exists
             for (int rowLeft = 0; rowLeft < dataSetLeft.rowsCount(); rowLeft++) {
                 object leftValue = dataSetLeft.getCell(leftColumnIndex, rowLeft);
-                if (rightValueLookup.ContainsKey(leftValue)) {
+                if (leftValue != null && rightValueLookup.ContainsKey(leftValue)) {
                     // Match to left value exists in dataset
-                    object[] joinData = new object[dataSetLeft.columnsCount() + dataSetRight.columnsCount()];
-                    // Add left columns
-                    for (int column = 0; column < dataSetLeft.columnsCount(); column++) {
-                        joinData[column] = dataSetLeft.getCell(column, rowLeft);
-                    }
-                    // Add right columns
-                    DataSetRow joinedRow = rightValueLookup[leftValue];
-                    for (int column = 0; column < joinedRow.getData().Length; column++) {
-                        joinData[column + dataSetLeft.columnsCount()] = joinedRow.getCell(column);
-                    }
+                    foreach (DataSetRow joinedRow in rightValueLookup[leftValue]) {
+                        object[] joinData = new object[dataSetLeft.columnsCount() + dataSetRight.columnsCount()];
+                        // Add left columns
+                        for (int column = 0; column < dataSetLeft.columnsCount(); column++) {
+                            joinData[column] = dataSetLeft.getCell(column, rowLeft);
+                        }
+                        // Add right columns
+                        for (int column = 0; column < joinedRow.getData().Length; column++) {
+                            joinData[column + dataSetLeft.columnsCount()] = joinedRow.getCell(column);
+                        }
 
-                    joinedDataSet.addRow(joinData);
+                        joinedDataSet.addRow(joinData);
+                    }
                 }
             }
             
