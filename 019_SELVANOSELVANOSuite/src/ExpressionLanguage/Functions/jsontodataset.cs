@@ -79,9 +79,9 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
                             data2[index] = value == "true" ? true : false;
                             break;
                         case "number":
-                            // A value with a decimal point becomes a double, any other becomes a
-                            // long, so 3.0 and 3 end up with different types.
-                            if (value.Contains(".")) {
+                            // A value with a decimal point or an exponent becomes a double, any other
+                            // becomes a long, so 3.0 and 3 end up with different types.
+                            if (value.Contains(".") || value.Contains("e") || value.Contains("E")) {
                                 try
                                 {
                                     data2[index] = Convert.ToDouble(value, CultureInfo.InvariantCulture);
