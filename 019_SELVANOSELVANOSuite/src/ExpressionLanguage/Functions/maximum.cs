@@ -32,8 +32,13 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions{
                 }
             }
 
+            // Every item was null
+            if (maxValue == double.MinValue) {
+                return null;
+            }
+
             // Return as long if number is rounded
-            if (Math.Round(maxValue) == maxValue) {
+            if (Math.Round(maxValue) == maxValue && maxValue >= long.MinValue && maxValue < long.MaxValue) {
                 return Convert.ToInt64(maxValue);
             } else {
                 return maxValue;
