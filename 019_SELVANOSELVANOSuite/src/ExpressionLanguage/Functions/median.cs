@@ -30,6 +30,10 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions{
                 }
             }
 
+            if (values.Count == 0) {
+                return null;
+            }
+
             values.Sort();
 
             if (values.Count % 2 == 0) {
