@@ -44,6 +44,8 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
       System.Data.Odbc.OdbcDataReader dr = null;
       try
       {
+      try
+      {
         dr = cmd.ExecuteReader();
       }
       catch(Exception ex)
@@ -87,11 +89,18 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
         dataSet.addRow(vals);
         rowCount++;
       }
-      // Resources are released only on this success path.
-      dr.Close();
-      cmd.Dispose();
-      conn.Close();
       return dataSet;
+      }
+      finally
+      {
+        // Resources are released on every path.
+        if (dr != null)
+        {
+          dr.Close();
+        }
+        cmd.Dispose();
+        conn.Close();
+      }
     }
   }
 }
