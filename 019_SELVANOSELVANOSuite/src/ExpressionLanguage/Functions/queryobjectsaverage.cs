@@ -36,7 +36,7 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
       double sum = 0.0;
       for (int i = 0; resultSet != null && resultSet.ChildElements != null && i < resultSet.ChildElements.Length; i++)
       {
-        if (resultSet.ChildElements[i].ChildElements.Length > 0)
+        if (resultSet.ChildElements[i].ChildElements != null && resultSet.ChildElements[i].ChildElements.Length > 0)
         {
           string valueStr = ((ValueElement)((ResultObject)resultSet.ChildElements[i]).ChildElements[0]).Value;
           double value;
