@@ -28,7 +28,7 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
       for (int i = 0; resultSet != null && resultSet.ChildElements != null && i < resultSet.ChildElements.Length; i++)
       {
         // Objects without attributes add nothing. Any non-numeric value makes the whole sum throw.
-        if (resultSet.ChildElements[i].ChildElements.Length > 0)
+        if (resultSet.ChildElements[i].ChildElements != null && resultSet.ChildElements[i].ChildElements.Length > 0)
         {
           string valueStr = ((ValueElement)((ResultObject)resultSet.ChildElements[i]).ChildElements[0]).Value;
           double value;
