@@ -398,7 +398,8 @@ namespace SELVANO.SELVANOSuite.ImpactAnalysis
                     }
 
                     // Process chained attributes
-                    string[] chainedAttributes = configuration.connections[0][logicalLevel].attributes == null ? new string[] { } : configuration.connections[0][logicalLevel].attributes;
+                    int attributeLevel = Math.Min(logicalLevel, configuration.connections[0].Length - 1);
+                    string[] chainedAttributes = configuration.connections[0][attributeLevel].attributes == null ? new string[] { } : configuration.connections[0][attributeLevel].attributes;
 
                     foreach (string chainedAttribute in chainedAttributes)
                     {
@@ -810,7 +811,7 @@ namespace SELVANO.SELVANOSuite.ImpactAnalysis
 
                 // Construct cell with the correct data
                 List<ResultDataTableCell> leftCells = new List<ResultDataTableCell>();
-                foreach (string attributeName in configuration.connections[0][0].attributes)
+                foreach (string attributeName in configuration.connections[0][0].attributes ?? new string[] { })
                 {
                     ResultDataTableCell cell = new ResultDataTableCell();
                     leftCells.Add(cell);
@@ -930,7 +931,7 @@ namespace SELVANO.SELVANOSuite.ImpactAnalysis
                         }
                         else if (combinedRightAttributes.ContainsKey(rightId) && combinedRightAttributes[rightId].ContainsKey(attributeName))
                         {
-                            cell.rawValue = openTag + WebUtility.HtmlEncode(this.formatValue(mapValue(combinedRightAttributes[rightId][attributeName]), this.getColumnDatatype(columnCount), this.getColumnFormatting(columnCount))) + closeTag;
+                            cell.rawValue = mapValue(combinedRightAttributes[rightId][attributeName]);
                             cell.formattedValue = openTag + WebUtility.HtmlEncode(this.formatValue(mapValue(combinedRightAttributes[rightId][attributeName]), this.getColumnDatatype(columnCount), this.getColumnFormatting(columnCount))) + closeTag;
                             cell.sortValue = mapValue(combinedRightAttributes[rightId][attributeName]);
                         }
@@ -1406,7 +1407,7 @@ namespace SELVANO.SELVANOSuite.ImpactAnalysis
         {
             if (columnNumber < 0 || configuration.columnFormats == null || configuration.columnFormats.Length <= columnNumber || configuration.columnFormats[columnNumber] == null || configuration.columnFormats[columnNumber].Length < 2)
             {
-                return System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat.ToString();
+                return null;
             }
 
             return configuration.columnFormats[columnNumber][1];
