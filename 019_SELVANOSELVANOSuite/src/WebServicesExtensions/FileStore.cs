@@ -400,9 +400,9 @@ namespace SELVANO.SELVANOSuite.WebServicesExtensions
         public byte[] readAllBytes(string fileName)
         {
             byte[] buff = null;
-            // FileShare.Read lets the file be opened even while another process holds it open for
-            // reading.
-            using (FileStream fs = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.Read))
+            // FileShare.ReadWrite lets the file be opened even while another process holds it open
+            // for reading or writing.
+            using (FileStream fs = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
                 buff = new byte[fs.Length];
                 // A single Read call is assumed to fill the whole buffer, and the length is cast
