@@ -718,7 +718,7 @@ namespace SELVANO.SELVANOSuite.WebServicesExtensions
 			{
 				// The second "\r\n" replace has no effect. A bare "\n" is written as the
 				// two-character escape \r\n, so LF line breaks come back as CRLF after parsing.
-				return "\"" + ( ( string )input ).Replace( "\\", "\\\\" ).Replace( "\"", "\\\"" ).Replace( "\r\n", "\\r\\n" ).Replace( "\r\n", "\\r\\n" ).Replace( "\n", "\\r\\n" ) + "\"";
+				return "\"" + Regex.Replace( ( ( string )input ).Replace( "\\", "\\\\" ).Replace( "\"", "\\\"" ).Replace( "\r\n", "\\r\\n" ).Replace( "\r\n", "\\r\\n" ).Replace( "\n", "\\r\\n" ), @"[\u0000-\u001F]", m => "\\u" + ( ( int )m.Value[0] ).ToString( "x4" ) ) + "\"";
 			}
 			if( input is bool )
 			{
