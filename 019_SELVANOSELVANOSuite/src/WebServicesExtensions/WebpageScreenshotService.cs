@@ -42,6 +42,7 @@ namespace SELVANO.SELVANOSuite.WebServicesExtensions
 			try
 			{
 				browserProcess = Process.Start(startInfo);
+				browserProcess.BeginErrorReadLine();
 			}
 			catch (Exception ex)
 			{
@@ -59,7 +60,7 @@ namespace SELVANO.SELVANOSuite.WebServicesExtensions
 				"{\"pageUrl\": \"" + pageUrl.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"" +
 				", \"width\": " + width +
 				", \"height\": " + height +
-				", \"zoom\": " + zoom +
+				", \"zoom\": " + zoom.ToString(System.Globalization.CultureInfo.InvariantCulture) +
 				", \"renderingDelay\": " + renderingDelay +
 				", \"timeout\": " + timeout +
 				"}";
