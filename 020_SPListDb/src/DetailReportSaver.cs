@@ -196,9 +196,9 @@ namespace SPListDb
     {
       try
       {
-        // Logs the first two values before any checks, so fewer than two values throws
+        // Logs up to the first two values before any checks, so an empty value list throws
         // IndexOutOfRange, not the count message.
-        Fire_WriteLog(LogLevel.Full, "Adding row: '" + cellValues[0] + "'-'" + cellValues[1] + "'-...");
+        Fire_WriteLog(LogLevel.Full, "Adding row: '" + cellValues[0] + "'-'" + (cellValues.Length > 1 ? cellValues[1] : "") + "'-...");
         if (m_table == null)
           throw new InvalidDataException("Report columns list is not defined. Call the 'Open' method before add some lines.");
         if (m_table.ColumnCount != cellValues.Length)
