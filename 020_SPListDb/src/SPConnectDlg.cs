@@ -97,7 +97,14 @@ namespace SPListDb
         {
             // Get the handle to the active window at this moment; this is the only way to 
             // provide for modal mode while called from within the Function Wizard.
-            return base.ShowDialog(NativeWindow.FromHandle(GetActiveWindow()));
+            IntPtr activeWnd = GetActiveWindow();
+            return base.ShowDialog(activeWnd == IntPtr.Zero ? null : new ActiveWindowOwner(activeWnd));
+        }
+        private sealed class ActiveWindowOwner : IWin32Window
+        {
+            private readonly IntPtr m_handle;
+            public ActiveWindowOwner(IntPtr handle) { m_handle = handle; }
+            public IntPtr Handle { get { return m_handle; } }
         }
         #endregion
 
@@ -243,7 +250,7 @@ namespace SPListDb
             catch (Exception e)
             {
                 // Close current modal dialog box
-                dlg.ClosePleaseWait();
+                dlg.BeginInvoke((MethodInvoker)dlg.ClosePleaseWait);
 
                 dlg.m_onError(e);
             }
