@@ -127,7 +127,10 @@ namespace SPListDb
 			// in CheckedItems. Clearing the others keeps at most one item checked, which OK_Click
 			// relies on. Each uncheck re-enters here and returns early.
 			if (e.NewValue != System.Windows.Forms.CheckState.Checked)
+			{
+				OK.Enabled = Lists.CheckedItems.Count > 1;
 				return;
+			}
 			var checkedItems = Lists.CheckedItems;
 			for (int ii = 0; ii < checkedItems.Count; ii++)
 				checkedItems[ii].Checked = false;
@@ -223,7 +226,17 @@ namespace SPListDb
 			if (!keepAlive)		// Ignore n+1 callbacks
 				return;
 			var asyncDelegate = (Func<ListViewItem, DataTable>)asyncResult.AsyncDelegate;
-			var listData = asyncDelegate.EndInvoke(ar);
+			DataTable listData;
+			try
+			{
+				listData = asyncDelegate.EndInvoke(ar);
+			}
+			catch (Exception ex)
+			{
+				Action fail = () => { dlg.ClosePleaseWait(); dlg.m_onError(ex); };
+				dlg.BeginInvoke(fail);
+				return;
+			}
 			OnSelectedIndexChangedImpl(listData);
 		}
 
