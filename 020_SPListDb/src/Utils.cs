@@ -293,11 +293,11 @@ namespace SPListDb
             ProcessTable(listData, (column_caption, column_number) => write_cell(column_caption, column_number),
                                    row => 
                                    {
-                                       // Field<string> throws on columns that are not strings, and
-                                       // a DBNull value becomes null, so the Replace call in
-                                       // write_cell fails on it.
+                                       // Each value is converted to text, and a DBNull value
+                                       // becomes an empty string before it reaches
+                                       // write_cell.
                                        for (var j = 0; j < col_cnt; ++j)
-                                                   write_cell(row.Field<string>(j), j);
+                                                   write_cell(row.IsNull(j) ? String.Empty : Convert.ToString(row[j]), j);
                                    });
 
             // StreamWriter writes UTF-8 without a BOM and overwrites any file already at that
