@@ -366,7 +366,7 @@ namespace SPListDb
             catch (Exception e)
             {
                 // Close current modal dialog box
-                dlg.ClosePleaseWait();
+                dlg.BeginInvoke((MethodInvoker)dlg.ClosePleaseWait);
 
                 dlg.m_onError(e);
             }
