@@ -52,6 +52,21 @@ namespace SPListDb.Tests
         }
 
         [Fact]
+        public void WritesOneColumnReport()
+        {
+            var path = Path.Combine(Path.GetTempPath(), "spdb-report-" + Guid.NewGuid() + ".xlsx");
+            var report = new DetailReportSaver();
+            report.Open(LogLevel.Full, new[] { "Recipient" });
+            report.AddLine(new[] { "anna@northwind.example" });
+            report.SaveTo(path, "Recipients");
+            report.Close();
+
+            using (var book = new XLWorkbook(path))
+                Assert.Equal("anna@northwind.example", book.Worksheet("Recipients").Cell(2, 1).GetString());
+            File.Delete(path);
+        }
+
+        [Fact]
         public void RejectsBadInputAndReportsIt()
         {
             var report = new DetailReportSaver();

@@ -88,6 +88,17 @@ namespace SPListDb.Tests
                         return false;
                     // The hidden list is not offered.
                     Assert.Equal(new[] { "Customers", "Events" }, Get<ListView>(dlg, "Lists").Items.Cast<ListViewItem>().Select(i => i.Text));
+                    Get<ListView>(dlg, "Lists").Items.Find("Customers", false)[0].Checked = true;
+                    return true;
+                },
+                () =>
+                {
+                    // Unchecking the only checked list leaves nothing for OK to take.
+                    var dlg = Shown<SPListsDlg>();
+                    if (Shown<SPPleaseWaitDlg>() != null)
+                        return false;
+                    Get<ListView>(dlg, "Lists").Items.Find("Customers", false)[0].Checked = false;
+                    Assert.False(Get<Button>(dlg, "OK").Enabled);
                     Get<ListView>(dlg, "Lists").Items.Find("Events", false)[0].Checked = true;
                     return true;
                 },
