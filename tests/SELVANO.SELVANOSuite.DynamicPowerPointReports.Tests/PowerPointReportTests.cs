@@ -130,6 +130,22 @@ namespace SELVANO.SELVANOSuite.DynamicPowerPointReports.Tests
         }
 
         [Fact]
+        public void NotesWithTextBesideTheTagsStay()
+        {
+            List<TestSlide> slides = new List<TestSlide>
+            {
+                new TestSlide { notes = new[] { new[] { "<#par inputname=\"region\">Talk about <#region> first" } }, body = new[] { new[] { "Sales" } } }
+            };
+            Dictionary<string, object> parameters = new Dictionary<string, object> { { "region", "North" } };
+
+            using (PowerPointReport report = fill("notes", parameters, slides))
+            {
+                read(report.getContentAsByteArray(), document =>
+                    Assert.Equal("Talk about North first", document.PresentationPart.SlideParts.Single().NotesSlidePart.NotesSlide.InnerText));
+            }
+        }
+
+        [Fact]
         public void ImageReplacesASharedPictureInAMacroEnabledTemplate()
         {
             byte[] placeholder = png(10, 10);
