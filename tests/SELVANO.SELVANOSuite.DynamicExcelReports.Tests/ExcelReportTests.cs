@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Spreadsheet;
 using SELVANO.SELVANOSuite.ExpressionLanguage;
@@ -106,6 +107,56 @@ namespace SELVANO.SELVANOSuite.DynamicExcelReports.Tests
                 var sheets = Workbooks.read(workbook.getContentAsByteArray());
                 Assert.Equal(new[] { "Main" }, sheets.Keys.ToArray());
                 Assert.Equal(new Dictionary<string, string> { { "A1", "Items" }, { "A2", "pen" }, { "B2", "1" }, { "A3", "ink" }, { "B3", "2" }, { "A4", "cap" }, { "B4", "3" }, { "A5", "End" } }, sheets["Main"]);
+            }
+        }
+
+        [Fact]
+        public void AttributeOfSeveralObjectsThroughAnExpression()
+        {
+            Workbooks.write(Path.Combine(templates, "steps.xlsx"),
+                ("Report", new[] { new[] { "<#par inputname=\"mark\">", "<#att object=\"PG.1.12,PG.1.10\" attribute=\"name\" expression=\"[mark] + ToUpper([value])\" separator=\", \">" } }));
+            System.ServiceModel.ServiceHost host = SelvanoWebServices.Program.Start(0, null);
+            Dictionary<string, string> settings = new Dictionary<string, string> { { "dertemplatesphysicalpath", templates }, { "sessionid", "test-session-1" },
+                { "qprwebserviceaddress", host.BaseAddresses[0] + "wshttp" } };
+            try
+            {
+                using (DynamicExcelReportsContext context = new DynamicExcelReportsContext(settings))
+                using (ExcelWorkbook workbook = new ExcelWorkbook("steps", null, new Dictionary<string, object> { { "mark", "*" } }, context))
+                {
+                    Assert.Equal("*RECEIVE ORDER, *SHIP GOODS", Workbooks.read(workbook.getContentAsByteArray())["Report"]["B1"]);
+                }
+            }
+            finally
+            {
+                host.Close();
+            }
+        }
+
+        [Fact]
+        public void LoopCarriesConditionalFormattingBesideMergedCells()
+        {
+            string path = Path.Combine(templates, "marked.xlsx");
+            Workbooks.write(path,
+                ("Main", new[] { new[] { "Items" }, new[] { "<#loop sheet=\"Item\" loopparameter=\"item\" list==\"Array(1, 5, 9)\">" } }),
+                ("Item", new[] { new[] { "<#exp value==\"[item]\">", "-", "<#exp value==\"[item] * 2\">", "<#par inputname=\"item\">" } }));
+            using (SpreadsheetDocument doc = SpreadsheetDocument.Open(path, true))
+            {
+                Worksheet sheet(string name) => ((WorksheetPart)doc.WorkbookPart.GetPartById(doc.WorkbookPart.Workbook.Descendants<Sheet>().Single(s => s.Name == name).Id)).Worksheet;
+                Worksheet main = sheet("Main"), item = sheet("Item");
+                main.InsertAfter(new MergeCells(new MergeCell() { Reference = "A1:C1" }) { Count = 1 }, main.GetFirstChild<SheetData>());
+                // One rule on columns A and C, which the loop turns into two rectangles
+                item.InsertAfter(new ConditionalFormatting(new ConditionalFormattingRule(new Formula("A1>4")) { Type = ConditionalFormatValues.Expression, Priority = 1 })
+                    { SequenceOfReferences = new ListValue<StringValue>() { InnerText = "A1 C1" } }, item.GetFirstChild<SheetData>());
+            }
+            using (ExcelWorkbook workbook = run("marked"))
+            {
+                byte[] content = workbook.getContentAsByteArray();
+                Assert.Equal("18", Workbooks.read(content)["Main"]["C4"]);
+                using (SpreadsheetDocument doc = SpreadsheetDocument.Open(new MemoryStream(content), false))
+                {
+                    Assert.Equal(new[] { "A2:A4", "C2:C4" }, doc.WorkbookPart.WorksheetParts.Single().Worksheet.Elements<ConditionalFormatting>()
+                        .Select(c => c.SequenceOfReferences.InnerText).OrderBy(r => r));
+                }
             }
         }
 
