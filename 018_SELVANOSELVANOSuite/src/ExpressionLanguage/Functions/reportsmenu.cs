@@ -191,9 +191,11 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
                         {
                             throw new Exception("Passed parameter \"" + p + "\" is unknown");
                         }
-                        // Throws KeyNotFoundException if the named variable is absent from
-                        // variables, and values are appended without URL encoding.
-                        passedParamStrList.Add(p + "=" + variables[p]);
+                        // A variable absent from variables gives an empty value, and values are
+                        // appended without URL encoding.
+                        Object value;
+                        variables.TryGetValue(p, out value);
+                        passedParamStrList.Add(p + "=" + value);
                     }
                     if (passedParamStrList.Count > 0)
                     {
