@@ -1080,7 +1080,7 @@ namespace ZALSALIN.DocGen.ViewModels
             OpenFileDialog dialog = new OpenFileDialog();
             dialog.InitialDirectory = folderToOpen;
             dialog.Title = "Open Project";
-            dialog.FileName = SelectedSavedProject.FileName;
+            dialog.FileName = SelectedSavedProject?.FileName ?? string.Empty;
             if (dialog.ShowDialog() == true)
             {
                 ProcessStartInfo startInfo = new ProcessStartInfo();
