@@ -1049,7 +1049,7 @@ namespace ZALSALIN.DocGen.ViewModels
                 // EditTemplates now holds tempToAdd, so this matches by ID rather than by
                 // reference.
                 SelectedEditTemplate = EditTemplates.SingleOrDefault(p => p.TemplateID == NewTemplate.TemplateID);
-                Save_Template_Async();
+                await Save_Template_Async();
 
                 EditingTemplate = true;
 
@@ -1246,7 +1246,7 @@ namespace ZALSALIN.DocGen.ViewModels
                     SelectedEditTemplate.Sections.Add(CopiedSection);
 
                     SelectedEditSection = EditSections.SingleOrDefault(p => p.SectionID == CopiedSection.SectionID);
-                    Save_Template_Async();
+                    await Save_Template_Async();
 
                     EditingTemplate = true;
 
@@ -1410,7 +1410,7 @@ namespace ZALSALIN.DocGen.ViewModels
 
 
                     SelectedEditSubSection = EditSubSections.SingleOrDefault(p => p.SubSectionID == CopiedSubSection.SubSectionID);
-                    Save_Template_Async();
+                    await Save_Template_Async();
 
                     EditingTemplate = true;
 
@@ -1536,7 +1536,7 @@ namespace ZALSALIN.DocGen.ViewModels
                     SelectedEditSubSection.Controls.Add(CopiedControl);
 
                     SelectedEditControl = EditControls.SingleOrDefault(p => p.ControlID == CopiedControl.ControlID);
-                    Save_Template_Async();
+                    await Save_Template_Async();
                     CopiedControl = null;
 
                     EditingTemplate = true;
@@ -1733,7 +1733,7 @@ namespace ZALSALIN.DocGen.ViewModels
                 // Selecting the new section empties the subsection and control lists, since it has
                 // none.
                 SelectedEditSection = NewSection;
-                Save_Template_Async();
+                await Save_Template_Async();
 
                 EditingTemplate = true;
 
@@ -1786,7 +1786,7 @@ namespace ZALSALIN.DocGen.ViewModels
                         EditSections.Remove(SelectedEditSection);
                     });
 
-                    Save_Template_Async();
+                    await Save_Template_Async();
 
                     EditingTemplate = true;
 
@@ -1857,7 +1857,7 @@ namespace ZALSALIN.DocGen.ViewModels
                 });
 
                 SelectedEditSubSection = NewSubSection;
-                Save_Template_Async();
+                await Save_Template_Async();
 
                 EditingTemplate = true;
 
@@ -1907,7 +1907,7 @@ namespace ZALSALIN.DocGen.ViewModels
                         EditSubSections.Remove(SelectedEditSubSection);
                     });
 
-                    Save_Template_Async();
+                    await Save_Template_Async();
 
                     EditingTemplate = true;
 
@@ -1942,7 +1942,7 @@ namespace ZALSALIN.DocGen.ViewModels
         /// <summary>
         /// Method to handle adding a new control to the selected subsection
         /// </summary>
-        private void Add_Control()
+        private async Task Add_Control()
         {
             if (SelectedEditSubSection != null)
             {
@@ -1996,7 +1996,7 @@ namespace ZALSALIN.DocGen.ViewModels
                 });
 
                 SelectedEditControl = NewControl;
-                Save_Template_Async();
+                await Save_Template_Async();
 
                 EditingTemplate = true;
 
@@ -2053,7 +2053,7 @@ namespace ZALSALIN.DocGen.ViewModels
                         EditControls.Remove(SelectedEditControl);
                     });
 
-                    Save_Template_Async();
+                    await Save_Template_Async();
 
                     EditingTemplate = true;
 
