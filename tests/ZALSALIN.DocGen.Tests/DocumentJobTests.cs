@@ -136,4 +136,29 @@ public class DocumentJobTests : IDisposable
 
         Assert.Equal("DoD\nNATO\nUSAF", _main.Acronyms);
     }
+
+    [Fact]
+    public void OutlineReportListsEverySubsectionInOneBody()
+    {
+        // The report is written to My Documents, here the test's data folder.
+        string home = Environment.GetEnvironmentVariable("HOME");
+        Environment.SetEnvironmentVariable("HOME", _data);
+        try
+        {
+            string docs = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments, Environment.SpecialFolderOption.DoNotVerify);
+            Directory.CreateDirectory(docs);
+            // The report ends with its message box, which the harness turns into an exception.
+            Assert.Equal("Reports Generated", Assert.Throws<InvalidOperationException>(() => Harness.Call(_main, "GenReports")).Message);
+
+            using (var doc = WordprocessingDocument.Open(Path.Combine(docs, "EVNELIA-ApplicationFiles-Memo.docx"), false))
+            {
+                Body body = Assert.Single(doc.MainDocumentPart.Document.Elements<Body>());
+                Assert.Equal(new[] { "1.0 - Heading - Addressing", "2.0 - Body - (Optional) - Content" }, body.Elements<Paragraph>().Select(p => p.InnerText));
+            }
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("HOME", home);
+        }
+    }
 }

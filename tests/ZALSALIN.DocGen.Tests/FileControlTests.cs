@@ -6,6 +6,7 @@ using Xunit;
 using ZALSALIN.DocGen.Models;
 using ZALSALIN.DocGen.Utility;
 using ZALSALIN.DocGen.Utility.Enumerators;
+using ZALSALIN.DocGen.ViewModels.SettingsViewModels;
 
 /// <summary>
 /// The data folder's file work: the package copies at start, package update and export, moving
@@ -64,6 +65,19 @@ public class FileControlTests : IDisposable
         FileControl.CopyAllFolders(false, old);
         Assert.True(File.Exists(Path.Combine(_data + "-moved", "Projects", "p.json")));
         Assert.True(File.Exists(Path.Combine(_data + "-moved", "HelpPages", "HtmlPages", "Writing a memo.htm")));
+    }
+
+    [Fact]
+    public void SavingTheDataFolderOntoItselfLeavesItAsItIs()
+    {
+        FileControl.CopyAllFolders(true, null);
+        var location = Harness.Make<SavedFilesLocationViewModel>();
+        // Browsing to the data folder's parent names the data folder itself again.
+        location.NewSaveLocation = _data;
+
+        Harness.Call(location, "SaveFileLocationSettings");
+
+        Assert.True(File.Exists(Data("TemplateDoc", "Memo.docx")));
     }
 
     [Theory]
