@@ -103,11 +103,10 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.Tasks
             for (int i = 0; i < sourceObjects.Count; i++)
             {
                 Dictionary<string, Object> objectVariables = new Dictionary<string, object>();
-                // Common parameters and header properties are added with Add, so a key present in
-                // both throws ArgumentException. Row values use the indexer and override either
-                // one.
+                // Header properties override common parameters of the same name, and row values
+                // override either one.
                 foreach (string key in commonParameters.Keys) objectVariables.Add(key, commonParameters[key]);
-                foreach (string key in headerProperties.Keys) objectVariables.Add(key, headerProperties[key]);
+                foreach (string key in headerProperties.Keys) objectVariables[key] = headerProperties[key];
                 foreach (string key in sourceObjects[i].Keys) objectVariables[key] = sourceObjects[i][key];
                 objectVariables = evaluateRowProperties(objectVariables);
                 Dictionary<string, string> attrValues = new Dictionary<string, string>();

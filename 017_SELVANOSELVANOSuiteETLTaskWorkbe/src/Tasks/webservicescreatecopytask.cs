@@ -82,7 +82,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.Tasks
             {
                 Dictionary<string, Object> objectVariables = new Dictionary<string, object>();
                 foreach (string key in commonParameters.Keys) objectVariables.Add(key, commonParameters[key]);
-                foreach (string key in headerProperties.Keys) objectVariables.Add(key, headerProperties[key]);
+                foreach (string key in headerProperties.Keys) objectVariables[key] = headerProperties[key];
                 foreach (string key in sourceObjects[i].Keys) objectVariables[key] = sourceObjects[i][key];
                 objectVariables = evaluateRowProperties(objectVariables);
                 Dictionary<string, string> attrValues = new Dictionary<string, string>();

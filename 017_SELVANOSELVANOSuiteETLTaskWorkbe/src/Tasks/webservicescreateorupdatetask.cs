@@ -157,14 +157,14 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.Tasks
                 Dictionary<string, object> localizedCommonParameters = new Dictionary<string, object>();
                 foreach (string k in commonParameters.Keys)
                 {
-                    // Add throws if a header property shares a key with a common parameter; row
-                    // values below use the indexer and override both.
+                    // Header properties override common parameters of the same name, and row values
+                    // below override both.
                     localizedCommonParameters.Add(k, commonParameters[k]);                    
                 }
 
                 foreach (string k in headerProperties.Keys)
                 {
-                    localizedCommonParameters.Add(k, headerProperties[k]);
+                    localizedCommonParameters[k] = headerProperties[k];
                 }
 
                 foreach (string k in source[i].Keys)
