@@ -170,16 +170,16 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.Tasks
                     }
                     foreach (string attr in binAttrValues.Keys)
                     {
+                        // An attribute's own options replace the set-attribute options for that
+                        // attribute only.
+                        string attributeOptions = setattributeoptions;
                         if (attributeoptionsExpressions[attr] != null)
                         {
-                            // An override stays in effect for the following separately set
-                            // attributes that have no options of their own, because it is not
-                            // reset in the loop.
-                            setattributeoptions = attributeoptionsExpressions[attr];
+                            attributeOptions = attributeoptionsExpressions[attr];
                         }
                         try
                         {
-                            context.getWebServicesClient().setAttribute(targetObjectId, attr, binAttrValues[attr], setattributeoptions);
+                            context.getWebServicesClient().setAttribute(targetObjectId, attr, binAttrValues[attr], attributeOptions);
                         }
                         catch (Exception e)
                         {
