@@ -80,14 +80,14 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
                     for (int j = 0; ((Element)rs.ChildElements[0].ChildElements[0].ChildElements[i]).Attributes != null && j < ((Element)rs.ChildElements[0].ChildElements[0].ChildElements[i]).Attributes.Length; j++)
                     {
 
-                        // Names and values are lowercased, so attributeName must be lowercase to
-                        // match and the returned values are lowercase.
+                        // Names and values are lowercased for the filter, so attributeName must be
+                        // lowercase to match; the returned values keep their case.
                         var name = ((Element)rs.ChildElements[0].ChildElements[0].ChildElements[i]).Attributes[j].Name.ToLower();
                         var value = ((Element)rs.ChildElements[0].ChildElements[0].ChildElements[i]).Attributes[j].Value.ToLower();
 
                         if(name == attributeName)
                         {
-                            retrievedAttributeValue = value;
+                            retrievedAttributeValue = ((Element)rs.ChildElements[0].ChildElements[0].ChildElements[i]).Attributes[j].Value;
                         }
 
                         dictionary[name] = value;
@@ -107,7 +107,7 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
 
                                 if(name == attributeName)
                                 {
-                                    retrievedAttributeValue = value;
+                                    retrievedAttributeValue = ((Element)rs.ChildElements[0].ChildElements[0].ChildElements[i].ChildElements[j]).Attributes[k].Value;
                                 }
 
                                 dictionary[name] = value;
