@@ -16,6 +16,8 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
         {
             // Parameters
             DateTime dt = getMandatoryParameter<DateTime>(0, true, true);
+            if (dt == DateTime.MinValue)
+                return null;
             TimeSpan ts = getMandatoryParameter<TimeSpan>(1, true, true);
 
             return dt.Subtract(ts).ToUniversalTime();

@@ -18,7 +18,7 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
 
             // Parameter
             object date = getMandatoryParameter<DateTime>(0, true, true);
-            if (date == null) return null;
+            if ((DateTime)date == DateTime.MinValue) return null;
 
             DateTime modelStartTime = new DateTime(1900, 1, 1, 0, 0, 0, DateTimeKind.Utc).ToUniversalTime();
             return (((DateTime)date) - modelStartTime).TotalDays + 2;

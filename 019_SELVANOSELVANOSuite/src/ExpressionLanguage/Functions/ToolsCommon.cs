@@ -464,6 +464,8 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
 		public override object evaluate()
 		{
 			DateTime dateTime = this.getMandatoryParameter<DateTime>(0, true, true);
+			if (dateTime == DateTime.MinValue)
+				return null;
 			bool convertToLocalTime = this.getOptionalParameter<bool>(1, true, false, true);
 			// The default pattern keeps milliseconds and the UTC offset, for example
 			// "2001-02-03T04:05:06.789+02:00".
