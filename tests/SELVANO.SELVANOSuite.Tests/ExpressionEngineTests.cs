@@ -64,6 +64,36 @@ namespace SELVANO.SELVANOSuite.Tests
         }
 
         [Fact]
+        public void DatasetRowsAndBuildHierarchyKeepEveryRow()
+        {
+            Dictionary<string, object> variables = new Dictionary<string, object> { { "none", null } };
+            variables["letters"] = eval<DataSet>("AddDatasetRow(AddDatasetRow(AddDatasetRow(CreateDataset(Array('n')), 'a'), 'b'), 'c')");
+            DataSet rest = eval<DataSet>("DatasetRows([letters], 1)", variables);
+            Assert.Equal(2, rest.rowsCount());
+            Assert.Equal("b", rest.getCell("n", 0));
+
+            // A top-level row has no parent id.
+            DataSet tree = eval<DataSet>("BuildHierarchy(AddDatasetRow(AddDatasetRow(CreateDataset(Array('id', 'parent')), 'A', [none]), 'B', 'A'), 'id', 'id', 'parent', 'hid', 'hparent', 'level')", variables);
+            Assert.Equal(2, tree.rowsCount());
+            Assert.Equal("A", tree.getCell("hparent", 1));
+            Assert.Equal(1, tree.getCell("level", 1));
+        }
+
+        [Fact]
+        public void AggregateIntervalsWeighsByTimeAndKeepsTheLastRow()
+        {
+            Dictionary<string, object> variables = new Dictionary<string, object>();
+            variables["days"] = eval<DataSet>("AddDatasetRow(AddDatasetRow(AddDatasetRow(CreateDataset(Array('v', 's', 'e')), 1.0, NewDateTime(2024, 1, 1), NewDateTime(2024, 1, 2)), " +
+                "2.0, NewDateTime(2024, 1, 2), NewDateTime(2024, 1, 3)), 3.0, NewDateTime(2024, 1, 3), NewDateTime(2024, 1, 4))");
+            DataSet average = eval<DataSet>("AggregateIntervals([days], 'averageskipempties', 'distribute', true, 'v', 's', 'e', Array(NewDateTime(2024, 1, 1), NewDateTime(2024, 1, 4)))", variables);
+            Assert.Equal(2.0, average.getCell("v", 0));
+
+            // The last row ends on the last target point.
+            DataSet sums = eval<DataSet>("AggregateIntervals([days], 'sum', 'end', false, 'v', 's', 'e', Array(NewDateTime(2024, 1, 1), NewDateTime(2024, 1, 3), NewDateTime(2024, 1, 4)))", variables);
+            Assert.Equal(new object[] { 1.0, 5.0 }, new[] { sums.getCell("v", 0), sums.getCell("v", 1) });
+        }
+
+        [Fact]
         public void ControlFunctions()
         {
             Dictionary<string, object> variables = new Dictionary<string, object> { { "x", 41 } };

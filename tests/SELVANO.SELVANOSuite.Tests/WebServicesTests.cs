@@ -73,6 +73,19 @@ namespace SELVANO.SELVANOSuite.Tests
         }
 
         [Fact]
+        public void SearchWithNotAndSubAttributes()
+        {
+            var wshttp = settings(server.Address("wshttp"));
+            string search = "<executesearch xmlns=\"http://www.selvano.com/SELVANOSuite/ExecuteSearch\"><scopepart query=\"[PG.1].subobjects\"><attribute name=\"name\"/>" +
+                "<criteria type=\"not\"><criteria type=\"comparison\" attribute=\"cost\" comparisontype=\"&gt;\" number=\"100\"/></criteria></scopepart></executesearch>";
+            Assert.Equal(new object[] { "PG.1.11", "PG.1.20", "PG.1.21" }, eval<DataArray>(wshttp, "ExecuteSearch(XmlDocument('" + search + "'))").getData().ToArray());
+
+            DataSet steps = eval<DataSet>(wshttp, "SubAttributesAsDataSet('PG.1.10', 'steps', Array('name', 'input_kind'))");
+            Assert.Equal("Open mail", steps.getCell("name", 0));
+            Assert.Equal("letter", steps.getCell("input_kind", 0));
+        }
+
+        [Fact]
         public void AttributesAndBinaryData()
         {
             // Signs in with the common account over SOAP.
