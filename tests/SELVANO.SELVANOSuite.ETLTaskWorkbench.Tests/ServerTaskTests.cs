@@ -92,6 +92,23 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.Tests
         }
 
         [Fact]
+        public void HeaderPropertyOverridesACommonParameterOfTheSameName()
+        {
+            string tasks = TaskFileTests.taskFile(
+                "<commonparameters><parameter name='identifierquery' value='[PG]' /></commonparameters>" +
+                "<webservicescreateorupdate>" +
+                "  <headerproperty name='identifierquery' value='[PG.1.10]' />" +
+                "  <headerproperty name='sourcedataset' expression=\"AddDatasetRow(CreateDataset(Array('note')), 'Found by ' + [identifierquery])\" />" +
+                "  <attribute name='note' expression='[note]' />" +
+                "</webservicescreateorupdate>");
+            using (QuaveFenContext context = newContext(ContextService.WebServices, ContextService.ExpressionEngine))
+            {
+                Assert.Equal("", TaskFileTests.executeTasks(context, tasks));
+                Assert.Equal("Found by [PG.1.10]", context.getWebServicesClient().getAttributeAsString("PG.1.10", "note", ""));
+            }
+        }
+
+        [Fact]
         public void CreateCopyThenUpdateTheCopy()
         {
             // The first row finds no object and copies Ship goods under the repository; the second finds that copy.
