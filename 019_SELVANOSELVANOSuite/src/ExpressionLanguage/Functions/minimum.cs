@@ -44,8 +44,13 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
           }
         }
       } 
+      // Every item was null
+      if (min == Double.MaxValue)
+      {
+        return null;
+      }
       // Whole numbers come back as Int64, so a minimum of 3.0 returns 3.
-      if (Math.Round(min) == min)
+      if (Math.Round(min) == min && min >= long.MinValue && min < long.MaxValue)
       {
         return Convert.ToInt64(min);
       }
