@@ -27,7 +27,7 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
 					throw new Exception("Multiple objects were returned in \"getattributes\"");
 				}
 
-				for (int i = 0; i < queryResultSet.ChildElements[0].ChildElements.Length; i++)
+				for (int i = 0; queryResultSet.ChildElements[0].ChildElements != null && i < queryResultSet.ChildElements[0].ChildElements.Length; i++)
 				{
 					returnList.Add(((ValueElement)((ResultObject)queryResultSet.ChildElements[0]).ChildElements[i]).Value);
 				}
