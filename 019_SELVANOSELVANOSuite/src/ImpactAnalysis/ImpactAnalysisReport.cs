@@ -835,7 +835,7 @@ namespace SELVANO.SELVANOSuite.ImpactAnalysis
                     }
                     else if (combinedLeftAttributes.ContainsKey(leftId) && combinedLeftAttributes[leftId].ContainsKey(attributeName))
                     {
-                        cell.rawValue = mapValue(combinedLeftAttributes[leftId][attributeName]) + closeTag;
+                        cell.rawValue = mapValue(combinedLeftAttributes[leftId][attributeName]);
                         cell.formattedValue = openTag + WebUtility.HtmlEncode(this.formatValue(mapValue(combinedLeftAttributes[leftId][attributeName]), this.getColumnDatatype(columnCount), this.getColumnFormatting(columnCount))) + closeTag;
                         cell.sortValue = mapValue(combinedLeftAttributes[leftId][attributeName]);
                     }
