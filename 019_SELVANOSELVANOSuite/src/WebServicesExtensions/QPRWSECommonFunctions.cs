@@ -784,7 +784,7 @@ namespace SELVANO.SELVANOSuite.WebServicesExtensions
 
 			if( input is string )
 			{
-				return "\"" + ( ( string )input ).Replace( "\\", "\\\\" ).Replace( "\"", "\\\"" ).Replace( "\r\n", "\\r\\n" ).Replace( "\r\n", "\\r\\n" ).Replace( "\n", "\\r\\n" ) + "\"";
+				return "\"" + Regex.Replace( ( ( string )input ).Replace( "\\", "\\\\" ).Replace( "\"", "\\\"" ).Replace( "\r\n", "\\r\\n" ).Replace( "\r\n", "\\r\\n" ).Replace( "\n", "\\r\\n" ), @"[\u0000-\u001F]", m => "\\u" + ( ( int )m.Value[0] ).ToString( "x4" ) ) + "\"";
 			}
 			if( input is bool )
 			{
