@@ -94,6 +94,19 @@ namespace SELVANO.SELVANOSuite.Tests
         }
 
         [Fact]
+        public void JoinsAndLookupsOnRepeatedOrMissingKeys()
+        {
+            Dictionary<string, object> variables = new Dictionary<string, object>();
+            variables["people"] = eval<DataSet>("AddDatasetRow(AddDatasetRow(CreateDataset(Array('name', 'age')), 'ann', 31), 'bob', 25)");
+            variables["visits"] = eval<DataSet>("AddDatasetRow(AddDatasetRow(AddDatasetRow(CreateDataset(Array('who', 'town')), 'ann', 'Oulu'), 'ann', 'Turku'), 'bob', 'Pori')");
+            DataSet joined = eval<DataSet>("InnerJoinEquals([people], [visits], 'name', 'who')", variables);
+            Assert.Equal(3, joined.rowsCount());
+            Assert.Equal("Turku", joined.getCell("town", 1));
+
+            Assert.Equal("none", eval<object>("GetDictionaryKey(Dictionary(Array('.txt'), Array('text')), '.pdf', 'none')"));
+        }
+
+        [Fact]
         public void ControlFunctions()
         {
             Dictionary<string, object> variables = new Dictionary<string, object> { { "x", 41 } };
