@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using SELVANO.SELVANOSuite.ExpressionLanguage;
 using SELVANO.SELVANOSuite.WebServicesExtensions;
@@ -70,6 +71,55 @@ namespace SELVANO.SELVANOSuite.Tests
                 Assert.Equal("Hello\nworld\n", context.getExpressionEngine().evaluateExpression<string>("ExecuteVBScript('hello.vbs world', [folder])", variables));
                 Exception e = Assert.ThrowsAny<Exception>(() => context.getExpressionEngine().evaluateExpression<string>("ExecuteVBScript('fail.vbs', [folder], 5000)", variables));
                 Assert.Contains("return code: 3, Output stream: [empty], Error stream: no input", e.InnerException.InnerException.Message);
+            }
+            Directory.Delete(folder, true);
+        }
+
+        [Fact]
+        public void WebpageAsImageZoomsUnderACommaDecimalCulture()
+        {
+            string installPath = newFolder();
+            Directory.CreateDirectory(Path.Combine(installPath, "bin"));
+            foreach (string file in new[] { "phantomjs.exe", "WebpageasimageFunctionScript.js" })
+            {
+                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file), Path.Combine(installPath, "bin", file));
+            }
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("fi-FI");
+            try
+            {
+                using (QuaveFenContext context = newContext(new Dictionary<string, string> { { "installpath", installPath } }, ContextService.ExpressionEngine, ContextService.WebpageScreenshotService))
+                {
+                    DataFile file = context.getExpressionEngine().evaluateExpression<DataFile>("WebpageAsImage('http://127.0.0.1/report', 40, 30, 1.5)");
+                    using (Image image = Image.FromStream(new MemoryStream(file.getData())))
+                    {
+                        Assert.Equal(new Size(60, 45), image.Size);
+                    }
+                }
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+            Directory.Delete(installPath, true);
+        }
+
+        [Fact]
+        public void ExecuteVbScriptReturnsOutputLongerThanThePipeBuffer()
+        {
+            string root = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(root, "EnterpriseApplications.sln"))) root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
+            string cscriptFolder = Path.Combine(root, "stubs", "cscript");
+            if (!Environment.GetEnvironmentVariable("PATH").StartsWith(cscriptFolder))
+            {
+                Environment.SetEnvironmentVariable("PATH", cscriptFolder + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
+            }
+            string folder = newFolder();
+            File.WriteAllText(Path.Combine(folder, "long.vbs"), "WScript.Echo \"" + new string('x', 100000) + "\"\r\n");
+            using (QuaveFenContext context = newContext(new Dictionary<string, string>(), ContextService.ExpressionEngine))
+            {
+                string output = context.getExpressionEngine().evaluateExpression<string>("ExecuteVBScript('long.vbs', [folder], 20000)", new Dictionary<string, object> { { "folder", folder } });
+                Assert.Equal(100001, output.Length);
             }
             Directory.Delete(folder, true);
         }
