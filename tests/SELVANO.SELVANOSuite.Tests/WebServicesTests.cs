@@ -137,6 +137,31 @@ namespace SELVANO.SELVANOSuite.Tests
         }
 
         [Fact]
+        public void ImpactAnalysisWithLinksDatesAndALaterMatchingLevel()
+        {
+            var configuration = new ImpactAnalysisConfiguration
+            {
+                modelsQuery = "[PG.1]",
+                columnFormats = new[] { new[] { "string" }, new[] { "date" } },
+                connections = new[]
+                {
+                    new[]
+                    {
+                        new ImpactAnalysisNode { elementTypes = new[] { "Process" }, filter = "cost>150", connectionToNext = new[] { "owner" }, attributes = new[] { "name", "created" }, attributeLabels = new[] { "Process", "Created" } },
+                        new ImpactAnalysisNode { elementTypes = new[] { "OrganizationItem" }, matchingLevel = 3, attributes = new[] { "name" }, attributeLabels = new[] { "Unit" }, portalLinkAttributes = new[] { "name" } }
+                    }
+                }
+            };
+            using (var context = new QuaveFenContext(settings(server.Address("wshttp")), new[] { ContextService.WebServices, ContextService.Logger }))
+            {
+                ResultDataTableCell[] cells = new ImpactAnalysisReport(configuration, context).runReport().rows.Single().cells;
+                Assert.Equal(new[] { "Ship goods", "2024-04-11", "Sales" }, cells.Select(c => c.rawValue).ToArray());
+                Assert.Equal(new DateTime(2024, 4, 11).ToString(), cells[1].formattedValue);
+                Assert.EndsWith(">Sales</a>", cells[2].formattedValue);
+            }
+        }
+
+        [Fact]
         public void ErrorsReachTheCaller()
         {
             var wrongPassword = settings(server.Address("wshttp"));
