@@ -40,8 +40,7 @@ namespace OpenXmlPowerTools
         /// <summary>
         /// Replaces every occurrence of search in the text of each paragraph of the body, headers
         /// and footers, also where it runs across several runs. The replacement takes the
-        /// formatting of the run the match starts in. A replacement that is a w:drawing element's
-        /// markup is put in as that element.
+        /// formatting of the run the match starts in.
         /// </summary>
         public WmlDocument SearchAndReplace(string search, string replace, bool matchCase)
         {
@@ -69,7 +68,6 @@ namespace OpenXmlPowerTools
         private static void ReplaceInParagraph(Paragraph para, string search, string replace, bool matchCase)
         {
             var comparison = matchCase ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase;
-            bool drawing = IsDrawing(replace);
             int from = 0;
             while (true)
             {
@@ -96,10 +94,7 @@ namespace OpenXmlPowerTools
                         if (first == null)
                         {
                             first = t;
-                            if (drawing)
-                                SplitForDrawing(t, rest.Substring(0, start), rest.Substring(start), replace);
-                            else
-                                SetText(t, rest.Insert(start, replace));
+                            SetText(t, rest.Insert(start, replace));
                         }
                         else
                         {
@@ -109,7 +104,7 @@ namespace OpenXmlPowerTools
                     pos += len;
                     if (left == 0) break;
                 }
-                from = at + (drawing ? 0 : replace.Length);
+                from = at + replace.Length;
             }
         }
 
@@ -117,32 +112,6 @@ namespace OpenXmlPowerTools
         {
             t.Text = value;
             t.Space = SpaceProcessingModeValues.Preserve;
-        }
-
-        private static bool IsDrawing(string replace)
-        {
-            return replace.StartsWith("<w:drawing", StringComparison.Ordinal);
-        }
-
-        /// <summary>
-        /// Puts the drawing in its own run after the run that holds t, with the text after the
-        /// match in a further run of the same formatting.
-        /// </summary>
-        private static void SplitForDrawing(Text t, string before, string after, string drawingXml)
-        {
-            var run = t.Ancestors<Run>().First();
-            SetText(t, before);
-            var drawingRun = new Run(new Drawing(drawingXml));
-            if (run.RunProperties != null)
-                drawingRun.PrependChild((RunProperties)run.RunProperties.CloneNode(true));
-            run.InsertAfterSelf(drawingRun);
-            if (after.Length > 0)
-            {
-                var afterRun = new Run(new Text(after) { Space = SpaceProcessingModeValues.Preserve });
-                if (run.RunProperties != null)
-                    afterRun.PrependChild((RunProperties)run.RunProperties.CloneNode(true));
-                drawingRun.InsertAfterSelf(afterRun);
-            }
         }
     }
 
