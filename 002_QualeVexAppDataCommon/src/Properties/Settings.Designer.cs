@@ -40,7 +40,7 @@ namespace QualeVex.AppData.Common.Properties
             }
             set
             {
-                this["NarrativeTemplateUri"] = (object)value;
+                this["NarrativeTemplateUri"] = value;
             }
         }
 
@@ -66,7 +66,7 @@ namespace QualeVex.AppData.Common.Properties
             }
             set
             {
-                this["TabularTemplateUri"] = (object)value;
+                this["TabularTemplateUri"] = value;
             }
         }
 
@@ -92,7 +92,7 @@ namespace QualeVex.AppData.Common.Properties
             }
             set
             {
-                this["ShouldInsertStyleSeparators"] = (object)value;
+                this["ShouldInsertStyleSeparators"] = value;
             }
         }
 
@@ -107,7 +107,7 @@ namespace QualeVex.AppData.Common.Properties
             }
             set
             {
-                this["ShouldMapParagraphs"] = (object)value;
+                this["ShouldMapParagraphs"] = value;
             }
         }
 
@@ -122,7 +122,7 @@ namespace QualeVex.AppData.Common.Properties
             }
             set
             {
-                this["ReportCardTemplateUri"] = (object)value;
+                this["ReportCardTemplateUri"] = value;
             }
         }
 
@@ -137,7 +137,7 @@ namespace QualeVex.AppData.Common.Properties
             }
             set
             {
-                this["ApplyNarrativeTemplate"] = (object)value;
+                this["ApplyNarrativeTemplate"] = value;
             }
         }
 
@@ -152,7 +152,7 @@ namespace QualeVex.AppData.Common.Properties
             }
             set
             {
-                this["ApplyTabularTemplate"] = (object)value;
+                this["ApplyTabularTemplate"] = value;
             }
         }
 
@@ -167,7 +167,7 @@ namespace QualeVex.AppData.Common.Properties
             }
             set
             {
-                this["ApplyReportCardTemplate"] = (object)value;
+                this["ApplyReportCardTemplate"] = value;
             }
         }
 
@@ -182,7 +182,7 @@ namespace QualeVex.AppData.Common.Properties
             }
             set
             {
-                this["DeletedText"] = (object)value;
+                this["DeletedText"] = value;
             }
         }
 
@@ -197,7 +197,7 @@ namespace QualeVex.AppData.Common.Properties
             }
             set
             {
-                this["YesChar"] = (object)value;
+                this["YesChar"] = value;
             }
         }
 
@@ -212,7 +212,7 @@ namespace QualeVex.AppData.Common.Properties
             }
             set
             {
-                this["NoChar"] = (object)value;
+                this["NoChar"] = value;
             }
         }
 
@@ -260,7 +260,7 @@ namespace QualeVex.AppData.Common.Properties
             }
             set
             {
-                this["ExcelTemplateUri"] = (object)value;
+                this["ExcelTemplateUri"] = value;
             }
         }
 
@@ -275,7 +275,7 @@ namespace QualeVex.AppData.Common.Properties
             }
             set
             {
-                this["NegotiationTrackerTemplateUri"] = (object)value;
+                this["NegotiationTrackerTemplateUri"] = value;
             }
         }
 
@@ -290,7 +290,7 @@ namespace QualeVex.AppData.Common.Properties
             }
             set
             {
-                this["AcceptRevisions"] = (object)value;
+                this["AcceptRevisions"] = value;
             }
         }
 
@@ -305,7 +305,7 @@ namespace QualeVex.AppData.Common.Properties
             }
             set
             {
-                this["ProjectReferenceNumbers"] = (object)value;
+                this["ProjectReferenceNumbers"] = value;
             }
         }
 
@@ -331,7 +331,7 @@ namespace QualeVex.AppData.Common.Properties
             }
             set
             {
-                this["TrelloToken"] = (object)value;
+                this["TrelloToken"] = value;
             }
         }
 
@@ -346,7 +346,7 @@ namespace QualeVex.AppData.Common.Properties
             }
             set
             {
-                this["DocumentTrackerColumnTemplateTypeString"] = (object)value;
+                this["DocumentTrackerColumnTemplateTypeString"] = value;
             }
         }
 
@@ -361,7 +361,7 @@ namespace QualeVex.AppData.Common.Properties
             }
             set
             {
-                this["DocumentTrackerWordTemplateUri"] = (object)value;
+                this["DocumentTrackerWordTemplateUri"] = value;
             }
         }
 
@@ -376,7 +376,7 @@ namespace QualeVex.AppData.Common.Properties
             }
             set
             {
-                this["DocumentTrackerSourceFolderPath"] = (object)value;
+                this["DocumentTrackerSourceFolderPath"] = value;
             }
         }
 
@@ -391,7 +391,7 @@ namespace QualeVex.AppData.Common.Properties
             }
             set
             {
-                this["FileNameComponentsString"] = (object)value;
+                this["FileNameComponentsString"] = value;
             }
         }
 
@@ -406,7 +406,7 @@ namespace QualeVex.AppData.Common.Properties
             }
             set
             {
-                this["DocumentTrackerRunUnitTests"] = (object)value;
+                this["DocumentTrackerRunUnitTests"] = value;
             }
         }
 
@@ -421,7 +421,7 @@ namespace QualeVex.AppData.Common.Properties
             }
             set
             {
-                this["DocumentTrackerEnforceUniqueDocIds"] = (object)value;
+                this["DocumentTrackerEnforceUniqueDocIds"] = value;
             }
         }
 
@@ -436,7 +436,7 @@ namespace QualeVex.AppData.Common.Properties
             }
             set
             {
-                this["NegotiationTrackerTypeString"] = (object)value;
+                this["NegotiationTrackerTypeString"] = value;
             }
         }
 
@@ -451,7 +451,7 @@ namespace QualeVex.AppData.Common.Properties
             }
             set
             {
-                this["NegotiationTrackerSourceFolderPath"] = (object)value;
+                this["NegotiationTrackerSourceFolderPath"] = value;
             }
         }
 
@@ -466,7 +466,7 @@ namespace QualeVex.AppData.Common.Properties
             }
             set
             {
-                this["NegotiationTrackerOutputFolderPath"] = (object)value;
+                this["NegotiationTrackerOutputFolderPath"] = value;
             }
         }
 
@@ -481,7 +481,7 @@ namespace QualeVex.AppData.Common.Properties
             }
             set
             {
-                this["ChangeLogComment"] = (object)value;
+                this["ChangeLogComment"] = value;
             }
         }
 
@@ -496,7 +496,7 @@ namespace QualeVex.AppData.Common.Properties
             }
             set
             {
-                this["ChangeLogUpdateModeString"] = (object)value;
+                this["ChangeLogUpdateModeString"] = value;
             }
         }
 
@@ -742,7 +742,7 @@ namespace QualeVex.AppData.Common.Properties
             }
             set
             {
-                this["CertificateThumbprint"] = (object)value;
+                this["CertificateThumbprint"] = value;
             }
         }
 
@@ -757,7 +757,7 @@ namespace QualeVex.AppData.Common.Properties
             }
             set
             {
-                this["CreateMailItem"] = (object)value;
+                this["CreateMailItem"] = value;
             }
         }
 
@@ -772,7 +772,7 @@ namespace QualeVex.AppData.Common.Properties
             }
             set
             {
-                this["ContainerSourceFolderPath"] = (object)value;
+                this["ContainerSourceFolderPath"] = value;
             }
         }
 
@@ -787,7 +787,7 @@ namespace QualeVex.AppData.Common.Properties
             }
             set
             {
-                this["ContainerDestFolderPath"] = (object)value;
+                this["ContainerDestFolderPath"] = value;
             }
         }
 
@@ -802,7 +802,7 @@ namespace QualeVex.AppData.Common.Properties
             }
             set
             {
-                this["ContainerSourceFolderTypeString"] = (object)value;
+                this["ContainerSourceFolderTypeString"] = value;
             }
         }
 
@@ -817,7 +817,7 @@ namespace QualeVex.AppData.Common.Properties
             }
             set
             {
-                this["ContainerDestFolderTypeString"] = (object)value;
+                this["ContainerDestFolderTypeString"] = value;
             }
         }
 
@@ -843,7 +843,7 @@ namespace QualeVex.AppData.Common.Properties
             }
             set
             {
-                this["SharePointDomainsFileName"] = (object)value;
+                this["SharePointDomainsFileName"] = value;
             }
         }
 
@@ -858,7 +858,7 @@ namespace QualeVex.AppData.Common.Properties
             }
             set
             {
-                this["ContainerDestSharePointDomainsFileName"] = (object)value;
+                this["ContainerDestSharePointDomainsFileName"] = value;
             }
         }
 
@@ -873,7 +873,7 @@ namespace QualeVex.AppData.Common.Properties
             }
             set
             {
-                this["ContainerSourceSharePointDomainsFileName"] = (object)value;
+                this["ContainerSourceSharePointDomainsFileName"] = value;
             }
         }
 
@@ -888,7 +888,7 @@ namespace QualeVex.AppData.Common.Properties
             }
             set
             {
-                this["ContainerSourceSharePointHost"] = (object)value;
+                this["ContainerSourceSharePointHost"] = value;
             }
         }
 
@@ -903,7 +903,7 @@ namespace QualeVex.AppData.Common.Properties
             }
             set
             {
-                this["ContainerDestSharePointHost"] = (object)value;
+                this["ContainerDestSharePointHost"] = value;
             }
         }
 
@@ -918,7 +918,7 @@ namespace QualeVex.AppData.Common.Properties
             }
             set
             {
-                this["DocumentTrackerSourceSharePointHost"] = (object)value;
+                this["DocumentTrackerSourceSharePointHost"] = value;
             }
         }
 
@@ -933,7 +933,7 @@ namespace QualeVex.AppData.Common.Properties
             }
             set
             {
-                this["DocumentTrackerModeString"] = (object)value;
+                this["DocumentTrackerModeString"] = value;
             }
         }
 
@@ -948,7 +948,7 @@ namespace QualeVex.AppData.Common.Properties
             }
             set
             {
-                this["DocumentTrackerIsCached"] = (object)value;
+                this["DocumentTrackerIsCached"] = value;
             }
         }
 
@@ -963,7 +963,7 @@ namespace QualeVex.AppData.Common.Properties
             }
             set
             {
-                this["DocumentTrackerIsCheckedOut"] = (object)value;
+                this["DocumentTrackerIsCheckedOut"] = value;
             }
         }
 
@@ -978,7 +978,7 @@ namespace QualeVex.AppData.Common.Properties
             }
             set
             {
-                this["SkipDocumentsWithLockedForm"] = (object)value;
+                this["SkipDocumentsWithLockedForm"] = value;
             }
         }
 
@@ -993,7 +993,7 @@ namespace QualeVex.AppData.Common.Properties
             }
             set
             {
-                this["NegotiationTrackerUsesFirstPartyOriginals"] = (object)value;
+                this["NegotiationTrackerUsesFirstPartyOriginals"] = value;
             }
         }
 
@@ -1008,7 +1008,7 @@ namespace QualeVex.AppData.Common.Properties
             }
             set
             {
-                this["UpdateFields"] = (object)value;
+                this["UpdateFields"] = value;
             }
         }
 
