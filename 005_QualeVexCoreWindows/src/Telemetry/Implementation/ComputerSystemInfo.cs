@@ -91,8 +91,7 @@ namespace QualeVex.Core.Windows.Telemetry.Implementation
         private static string GetDomainRoleName(global::System.Management.ManagementObject mo)
         {
             var roleIndex = mo.GetPropertyValue("DomainRole");
-            var asd = Enum.GetName(typeof(DomainRole), roleIndex);
-            return asd;
+            return Enum.GetName(typeof(DomainRole), roleIndex);
         }
 
         private static string GetDotNetFrameworkVersion()
