@@ -16,7 +16,7 @@ namespace GARTEBEX.Imaging.Model
         /// The second parameter is not used here. It exists so that subclasses can pass their own
         /// clone option through the same signature.
         /// </summary>
-        protected virtual void DeepCloneMembers(ImagingModelBase other, bool dummy)
+        protected virtual void DeepCloneMembers(ImagingModelBase other, bool cloneOnlyUserDefinedCracks)
         {
             if (other == null) return;
 
