@@ -30,7 +30,7 @@ namespace GARTEBEX.Imaging.Model
         {
             // The comma separates the parts, so a key ending in a comma can give the same bytes as
             // a different key with a different time.
-            var toSign = APIKey + _datePattern + Time;
+            var toSign = APIKey + _separator + Time;
             var bytes = Encoding.UTF8.GetBytes(toSign);
             return hasher.ComputeHash(bytes);
         }
@@ -44,20 +44,20 @@ namespace GARTEBEX.Imaging.Model
     {
         public System.Collections.Generic.List<string> Entitlements { get; set; }
 
-        private readonly string _listPattern = "|";
+        private readonly string _listSeparator = "|";
 
         public SignedEntitlements(System.Collections.Generic.List<string> entitlements)
         {
             Entitlements = entitlements;
             // The joined result is discarded. The call only throws early when Entitlements is
             // null.
-            string.Join(_listPattern, Entitlements.ToArray());
+            string.Join(_listSeparator, Entitlements.ToArray());
         }
 
         public override byte[] CalculateHash(IHash hasher)
         {
-            var listS = string.Join(_listPattern, Entitlements.ToArray());
-            var toSign = listS + _datePattern + Time;
+            var joinedEntitlements = string.Join(_listSeparator, Entitlements.ToArray());
+            var toSign = joinedEntitlements + _separator + Time;
             var bytes = Encoding.UTF8.GetBytes(toSign);
             return hasher.ComputeHash(bytes);
         }
@@ -65,7 +65,7 @@ namespace GARTEBEX.Imaging.Model
 
     public class SignedTime : SignedBase
     {
-        protected readonly string _datePattern = ",";
+        protected readonly string _separator = ",";
         /// <summary>
         /// "yyy" gives at least a three-digit year, and "hh" is a 12-hour clock with no AM/PM
         /// marker, so 01:00 and 13:00 format the same.
