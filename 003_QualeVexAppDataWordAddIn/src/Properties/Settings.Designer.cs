@@ -23,8 +23,8 @@ namespace QualeVex.AppData.WordAddIn.Properties {
             get
             {
                 var log4NetConfigUri = new Uri(Default.Log4NetConfigUri, UriKind.RelativeOrAbsolute);
-                var measureConfigFileUri = new Uri(AppDataUri, log4NetConfigUri);
-                return measureConfigFileUri.LocalPath;
+                var configFileUri = new Uri(AppDataUri, log4NetConfigUri);
+                return configFileUri.LocalPath;
             }
         }
 
