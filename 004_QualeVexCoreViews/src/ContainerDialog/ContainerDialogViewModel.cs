@@ -371,26 +371,24 @@ namespace QualeVex.Core.Views.ContainerDialog
         {
             get
             {
-                // This holds the destination client, despite its name.
-                var sourceFileServiceClient = DestFileServiceClient;
+                var destFileServiceClient = DestFileServiceClient;
                 // This is null while a SharePoint destination has no folder selected, which keeps
                 // OK disabled.
-                if (sourceFileServiceClient == null) return null;
+                if (destFileServiceClient == null) return null;
 
-                var sourceRootFolder = sourceFileServiceClient.Info.RootFolder;
+                var destRootFolder = destFileServiceClient.Info.RootFolder;
 
                 switch (DestFolderType)
                 {
                     case FolderType.Implicit:
-                        var rootFolder1 = sourceFileServiceClient.Path.GetFolderName(sourceRootFolder);
-                        return new RootItemInfo(sourceFileServiceClient.Path.GetFileName(rootFolder1),
-                            rootFolder1, sourceFileServiceClient);
+                        var parentFolder = destFileServiceClient.Path.GetFolderName(destRootFolder);
+                        return new RootItemInfo(destFileServiceClient.Path.GetFileName(parentFolder),
+                            parentFolder, destFileServiceClient);
 
                     case FolderType.Local:
                     case FolderType.SharePoint:
-                        var rootFolder2 = sourceRootFolder;
-                        return new RootItemInfo(sourceFileServiceClient.Path.GetFileName(rootFolder2),
-                            rootFolder2, sourceFileServiceClient);
+                        return new RootItemInfo(destFileServiceClient.Path.GetFileName(destRootFolder),
+                            destRootFolder, destFileServiceClient);
 
                     default:
                         throw new ArgumentOutOfRangeException();
@@ -690,8 +688,7 @@ namespace QualeVex.Core.Views.ContainerDialog
         /// </summary>
         internal async Task InitializeAsync()
         {
-            var sourceFolderType = SourceFolderType;
-            switch (sourceFolderType)
+            switch (SourceFolderType)
             {
                 case FolderType.Implicit:
                     await SourceItemInfoUserControlViewModel.UpdateItemInfosAsync(_trackerFileServiceClient, _settings.FilePredicate);
@@ -712,8 +709,7 @@ namespace QualeVex.Core.Views.ContainerDialog
 
             // DestFolderType is Implicit when there is no destination section. So this runs only
             // for CreateContainer with a SharePoint destination.
-            var destFolderType = DestFolderType;
-            switch (destFolderType)
+            switch (DestFolderType)
             {
                 case FolderType.SharePoint:
                     await InitializeDestSharePointFolderAsync();
