@@ -171,9 +171,9 @@ namespace QualeVex.Core.Views.DocumentTrackerDialog
                     ObservableDomains.Select(domain => domain.Host).Contains(value))
                     return;
 
-                var newDocumentTracker = new SharePointDomain(value);
-                ObservableDomains.Add(newDocumentTracker);
-                SelectedDomain = newDocumentTracker;
+                var newDomain = new SharePointDomain(value);
+                ObservableDomains.Add(newDomain);
+                SelectedDomain = newDomain;
             }
         }
 
