@@ -91,7 +91,7 @@ namespace QualeVex.Core.Views.DocPropertiesDialog
         /// Returns rows in grid order, not in the order they were selected.
         /// </summary>
         public IEnumerable<CustomXmlElement> SelectedCustomXmlElements =>
-            this.CustomXmlElements.Where(ccs => this.SelectedItems.Contains(ccs));
+            this.CustomXmlElements.Where(item => this.SelectedItems.Contains(item));
 
         public ObservableCollection<object> SelectedItems
         {
@@ -230,9 +230,9 @@ namespace QualeVex.Core.Views.DocPropertiesDialog
             var lastSelectedItemIndex = this.CustomXmlElements.IndexOf(lastSelectedItem);
 
             // MoveUpCanExecute ensures the first row is not selected, so this index is at least 0.
-            var ccsUp = this.CustomXmlElements[firstSelectedItemIndex - 1];
+            var itemAbove = this.CustomXmlElements[firstSelectedItemIndex - 1];
             this.CustomXmlElements.RemoveAt(firstSelectedItemIndex - 1);
-            this.CustomXmlElements.Insert(lastSelectedItemIndex, ccsUp);
+            this.CustomXmlElements.Insert(lastSelectedItemIndex, itemAbove);
         }
 
         bool MoveUpCanExecute()
@@ -253,9 +253,9 @@ namespace QualeVex.Core.Views.DocPropertiesDialog
             var lastSelectedItem = this.CustomXmlElements.LastOrDefault(item => this.SelectedItems.Contains(item));
             var lastSelectedItemIndex = this.CustomXmlElements.IndexOf(lastSelectedItem);
 
-            var ccsDown = this.CustomXmlElements[lastSelectedItemIndex + 1];
+            var itemBelow = this.CustomXmlElements[lastSelectedItemIndex + 1];
             this.CustomXmlElements.RemoveAt(lastSelectedItemIndex + 1);
-            this.CustomXmlElements.Insert(firstSelectedItemIndex, ccsDown);
+            this.CustomXmlElements.Insert(firstSelectedItemIndex, itemBelow);
         }
 
         /// <summary>
