@@ -299,8 +299,7 @@ namespace QualeVex.Core.Views.DocPropertiesDialog
             var sb = new StringBuilder();
             sb.Append(char.ToUpper(tag[0]));
             sb.Append(new string(tag.Skip(1).ToArray()));
-            var result = sb.ToString();
-            return result;
+            return sb.ToString();
         }
 
         protected void OnPropertyChanged(PropertyChangedEventArgs args)

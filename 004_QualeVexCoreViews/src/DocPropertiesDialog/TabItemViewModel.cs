@@ -63,8 +63,7 @@ namespace QualeVex.Core.Views.DocPropertiesDialog
         /// </summary>
         public XElement GetXElement()
         {
-            var element = new XElement(this.Name, this.CustomXmlElementsViewModel?.GetXElements());
-            return element;
+            return new XElement(this.Name, this.CustomXmlElementsViewModel?.GetXElements());
         }
     }
 }
