@@ -7,7 +7,7 @@ using System.Threading;
 using System.Timers;
 using System.Windows.Forms;
 
-public partial class SettingsForm2 : Form
+public partial class ExamForm : Form
 {
     /// <summary>
     /// Layout constants are compile-time values, so every use is fixed when the code is built.
@@ -80,7 +80,7 @@ public partial class SettingsForm2 : Form
     /// </summary>
     public ViewMode Alignment;
 
-    public SettingsForm2() :
+    public ExamForm() :
         base()
     {
         // Controls are created here, so no field above may be used before this call returns.

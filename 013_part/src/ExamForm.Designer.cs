@@ -1,7 +1,7 @@
 using System.Drawing;
 using System.Windows.Forms;
 
-public partial class SettingsForm2
+public partial class ExamForm
 {
     private void InitializeComponent()
     {
