@@ -6,7 +6,7 @@ using System.Drawing;
 /// <summary>
 /// Status and PortName are public; the other fields are private to the form.
 /// </summary>
-public class MainForm3 : Form
+public class PortForm : Form
 {
     private IContainer components;
     /// <summary>
@@ -27,7 +27,7 @@ public class MainForm3 : Form
     private RadioButton radioButton6;
     private RadioButton radioButton7;
 
-    public MainForm3()
+    public PortForm()
     {
         InitializeComponent();
     }
@@ -55,4 +55,4 @@ public class MainForm3 : Form
         StartPosition = FormStartPosition.CenterParent;
         Text = "Port";
     }
-} // MainForm3
+}
