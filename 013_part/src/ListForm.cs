@@ -3,7 +3,7 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using System.Drawing;
 
-public class ListForm2 : Form
+public class ListForm : Form
 {
     private IContainer components;
     private ListView listView1;
@@ -21,7 +21,7 @@ public class ListForm2 : Form
     /// </summary>
     private int[] columnWidths;
 
-    public ListForm2()
+    public ListForm()
     {
         InitializeComponent();
     }

@@ -2,7 +2,7 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using System.Drawing;
 
-public class OptionsForm2 : Form
+public class OptionsForm : Form
 {
     /// <summary>
     /// loaded defaults to false, and Accepted is the public result field.
@@ -20,7 +20,7 @@ public class OptionsForm2 : Form
     private PictureBox pictureBox1;
     private Label label4;
 
-    public OptionsForm2()
+    public OptionsForm()
     {
         InitializeComponent();
     }

@@ -1,7 +1,7 @@
 /// <summary>
 /// All fields are private and default to 0 or null until they are set.
 /// </summary>
-public class TaskRecord2
+public class TaskRecord
 {
     private Options options;
     private int id;

@@ -1,7 +1,7 @@
 using System.Drawing;
 using System.Windows.Forms;
 
-public partial class ResultForm2
+public partial class ResultForm
 {
     private void InitializeComponent()
     {

@@ -1,7 +1,7 @@
 using System.ComponentModel;
 using System.Windows.Forms;
 
-public partial class ResultForm2 : Form
+public partial class ResultForm : Form
 {
     private IContainer components;
     private Label labelTitle;
@@ -11,7 +11,7 @@ public partial class ResultForm2 : Form
     private Label labelMessage;
     private Button buttonOk;
 
-    public ResultForm2()
+    public ResultForm()
         : base()
     {
         // Every label and the button are null until this call creates them.
