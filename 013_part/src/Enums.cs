@@ -1,4 +1,4 @@
-public enum Alignment2
+public enum Alignment
 {
     Left = 0,
     Center = 1,

@@ -76,7 +76,7 @@ public partial class ExamForm : Form
     private ViewMode secondaryMode;
     private string activeKey;
     /// <summary>
-    /// This field named Alignment is typed ViewMode, not Alignment2.
+    /// This field named Alignment is typed ViewMode, not Alignment.
     /// </summary>
     public ViewMode Alignment;
 

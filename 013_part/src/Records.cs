@@ -63,7 +63,7 @@ public class ProblemRecord
     private Difficulty difficulty;
     private int number;
     private string title;
-    private Alignment2 alignment;
+    private Alignment alignment;
     private string answer;
 }
 
