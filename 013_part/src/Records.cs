@@ -152,7 +152,7 @@ public class CodeRecord
     private int code;
 }
 
-public class PaperRecord2
+public class PaperScoreRecord
 {
     private Difficulty difficulty;
     private int number;
