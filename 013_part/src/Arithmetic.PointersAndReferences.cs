@@ -75,8 +75,8 @@ public partial class Arithmetic
             }
             else
             {
-                long a = left.ToInt642();
-                long b = right.ToInt642();
+                long a = left.ToInt64();
+                long b = right.ToInt64();
                 longSum = checkOverflow ? checked(a + b) : unchecked(a + b);
             }
             address = new IntPtr(longSum);
@@ -99,7 +99,7 @@ public partial class Arithmetic
         }
 
         /// <summary>
-        /// boxedObject and inner must stay in step, because ToPointer2 reads boxedObject while the
+        /// boxedObject and inner must stay in step, because ToPointer reads boxedObject while the
         /// numeric conversions read inner.
         /// </summary>
         public override void SetObject(object value)
@@ -159,8 +159,8 @@ public partial class Arithmetic
             }
             else
             {
-                long a = left.ToInt642();
-                long b = right.ToInt642();
+                long a = left.ToInt64();
+                long b = right.ToInt64();
                 if (a == b)
                 {
                     result = CompareEqual;
@@ -193,7 +193,7 @@ public partial class Arithmetic
             return inner.ToUInt16();
         }
 
-        public override unsafe void* ToPointer2()
+        public override unsafe void* ToPointer()
         {
             return Pointer.Unbox(boxedObject);
         }
@@ -371,9 +371,9 @@ public partial class Arithmetic
             return value;
         }
 
-        public override long ToInt642()
+        public override long ToInt64()
         {
-            long value = inner.ToInt642();
+            long value = inner.ToInt64();
             Thread.MemoryBarrier();
             return value;
         }

@@ -326,14 +326,14 @@ public partial class Arithmetic
 		/// <summary>
 		/// Values above long.MaxValue come back negative, keeping the same 64 bits.
 		/// </summary>
-		public override long ToInt642() { return (long)ulongValue; }
+		public override long ToInt64() { return (long)ulongValue; }
 
 		public override IValue Clone() { return new UInt64Operand(ulongValue); }
 
 		/// <summary>
 		/// Built from the 64-bit value, so the upper 32 bits that ToInt32 would drop are kept.
 		/// </summary>
-		public override ValueBase ToSequence() { return new BinaryOperations(ToInt642()); }
+		public override ValueBase ToSequence() { return new BinaryOperations(ToInt64()); }
 
 		public override ushort ToUInt16() { return (ushort)ulongValue; }
 
@@ -427,7 +427,7 @@ public partial class Arithmetic
 
 		public override Object GetObject() { return boxedObject; }
 
-		public override long ToInt642() { return inner.ToInt642(); }
+		public override long ToInt64() { return inner.ToInt64(); }
 
 		/// <summary>
 		/// Subtracts two pointer-typed operands and returns the difference as a pointer of the same
@@ -501,8 +501,8 @@ public partial class Arithmetic
 				}
 				else
 				{
-					long leftNumber = left.ToInt642();
-					long rightNumber = right.ToInt642();
+					long leftNumber = left.ToInt64();
+					long rightNumber = right.ToInt64();
 					if (!checkOverflow)
 					{
 						result = leftNumber - rightNumber;

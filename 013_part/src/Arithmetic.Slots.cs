@@ -193,7 +193,7 @@ public partial class Arithmetic
 			return inner.ConvertTo(type, invokeConstructors);
 		}
 
-		public override unsafe void* ToPointer2()
+		public override unsafe void* ToPointer()
 		{
 			return handle.ToPointer();
 		}
@@ -229,9 +229,9 @@ public partial class Arithmetic
 			return new BinaryOperations(value.ToInt64());
 		}
 
-		public override long ToInt642()
+		public override long ToInt64()
 		{
-			return inner.ToInt642();
+			return inner.ToInt64();
 		}
 
 		public override bool ToBoolean()
@@ -316,7 +316,7 @@ public partial class Arithmetic
 			return inner.ToDouble();
 		}
 
-		public override unsafe void* ToPointer2()
+		public override unsafe void* ToPointer()
 		{
 			return handle.ToPointer();
 		}
@@ -337,9 +337,9 @@ public partial class Arithmetic
 			return inner.ToByte();
 		}
 
-		public override long ToInt642()
+		public override long ToInt64()
 		{
-			return inner.ToInt642();
+			return inner.ToInt64();
 		}
 
 		public override UIntPtr ToNativeUInt()
@@ -434,7 +434,7 @@ public partial class Arithmetic
 				long value = ToInt32();
 				return new IntPtr(value);
 			}
-			long value2 = ToInt642();
+			long value2 = ToInt64();
 			return new IntPtr(value2);
 		}
 
@@ -464,9 +464,9 @@ public partial class Arithmetic
 			inner = CreateFromEnum(enumValue);
 		}
 
-		public override long ToInt642()
+		public override long ToInt64()
 		{
-			return inner.ToInt642();
+			return inner.ToInt64();
 		}
 
 		public override ushort ToUInt16()
@@ -569,7 +569,7 @@ public partial class Arithmetic
 			return new UIntPtr((ulong)Marshal.ReadInt64(Pointer));
 		}
 
-		public override long ToInt642()
+		public override long ToInt64()
 		{
 			return Marshal.ReadInt64(Pointer);
 		}

@@ -30,7 +30,7 @@ public partial class Arithmetic
         }
         public static Arithmetic.IValue OnesComplement(Arithmetic.IValue bannedBytes)
         {
-            return new Arithmetic.BinaryOperations(~bannedBytes.ToInt642());
+            return new Arithmetic.BinaryOperations(~bannedBytes.ToInt64());
         }
         public override nint ToNativeInt()
         {
@@ -60,8 +60,8 @@ public partial class Arithmetic
         {
             long num;
             if (!isUnsigned) {
-                long num2 = left.ToInt642();
-                long num3 = right.ToInt642();
+                long num2 = left.ToInt64();
+                long num3 = right.ToInt64();
                 if (checkOverflow) {
                     // Throws OverflowException, for example for long.MaxValue * 2.
                     num = checked(num2 * num3);
@@ -90,18 +90,18 @@ public partial class Arithmetic
         public static Arithmetic.IValue Negate(Arithmetic.IValue bannedBytes)
         {
             // In an unchecked context, long.MinValue negates to itself.
-            return new BinaryOperations(-bannedBytes.ToInt642());
+            return new BinaryOperations(-bannedBytes.ToInt64());
         }
         public static Arithmetic.IValue Xor(Arithmetic.IValue bannedBytes, Arithmetic.IValue blacklist)
         {
-            return new BinaryOperations(bannedBytes.ToInt642() ^ blacklist.ToInt642());
+            return new BinaryOperations(bannedBytes.ToInt64() ^ blacklist.ToInt64());
         }
         public static Arithmetic.IValue ShiftRight(Arithmetic.IValue value, Arithmetic.IValue shift, bool isUnsigned)
         {
             if (!isUnsigned) {
                 // The shift count is masked to 0..63, so a count of 65 shifts by 1. A signed shift
                 // copies the sign bit: -8 >> 1 is -4.
-                return new BinaryOperations(value.ToInt642() >> (shift.ToInt32() & 0x3F));
+                return new BinaryOperations(value.ToInt64() >> (shift.ToInt32() & 0x3F));
             }
             ulong num = value.ToUInt64();
             int n = shift.ToInt32();
@@ -132,7 +132,7 @@ public partial class Arithmetic
             // A double holds exact integers only up to 2^53, so larger values are rounded.
             return longValue;
         }
-        public override long ToInt642()
+        public override long ToInt64()
         {
             return longValue;
         }
@@ -145,7 +145,7 @@ public partial class Arithmetic
     private sealed class SingleValue : Arithmetic.ValueBase
     {
         private float singleValue;
-        public override long ToInt642()
+        public override long ToInt64()
         {
             // The fraction is truncated toward zero: -2.7 becomes -2. Out-of-range values and NaN
             // give an unspecified result in an unchecked context.
@@ -295,7 +295,7 @@ public partial class Arithmetic
     private sealed partial class DoubleValue : Arithmetic.ValueBase
     {
         private double doubleValue;
-        public override long ToInt642()
+        public override long ToInt64()
         {
             return (long)doubleValue;
         }

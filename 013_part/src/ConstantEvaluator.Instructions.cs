@@ -206,7 +206,7 @@ public partial class ConstantEvaluator {
 		int leaveOffset = this.reader.ReadInt32();
 		// The leave target is pushed first so it is resumed only after every collected handler has
 		// run.
-		this.reader.PushPosition(this.evalStack.PopLast().ToInt322());
+		this.reader.PushPosition(this.evalStack.PopLast().ToInt32());
 		List<int> handlerOffsets = new List<int>();
 		// Unwinds every scope whose key is below the leave offset, innermost first, and keeps the
 		// entries tagged 2.
@@ -235,7 +235,7 @@ public partial class ConstantEvaluator {
 
 	private void NewArray() {
 		Type elementType = this.ResolveType(this.reader.ReadInt32());
-		this.evalStack.AddItem(new ConstantEvaluator.ArrayValue(Array.CreateInstance(elementType, this.evalStack.PopLast().ToInt322())));
+		this.evalStack.AddItem(new ConstantEvaluator.ArrayValue(Array.CreateInstance(elementType, this.evalStack.PopLast().ToInt32())));
 	}
 
 	private void LoadInt64() {

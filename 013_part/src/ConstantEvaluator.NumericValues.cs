@@ -21,7 +21,7 @@ public partial class ConstantEvaluator
             return (short)int64Value;
         }
 
-        public override long ToInt642()
+        public override long ToInt64()
         {
             return int64Value;
         }
@@ -39,8 +39,8 @@ public partial class ConstantEvaluator
             }
             else
             {
-                long a = left.ToInt642();
-                long b = right.ToInt642();
+                long a = left.ToInt64();
+                long b = right.ToInt64();
                 result = checkOverflow ? checked(a + b) : a + b;
             }
             return new Int64Value(result);
@@ -48,10 +48,10 @@ public partial class ConstantEvaluator
 
         public static StackValue BitwiseNot(StackValue value)
         {
-            return new Int64Value(~value.ToInt642());
+            return new Int64Value(~value.ToInt64());
         }
 
-        public override int ToInt322()
+        public override int ToInt32()
         {
             return (int)int64Value;
         }
@@ -96,8 +96,8 @@ public partial class ConstantEvaluator
             }
             else
             {
-                long a = left.ToInt642();
-                long b = right.ToInt642();
+                long a = left.ToInt64();
+                long b = right.ToInt64();
                 if (a == b)
                 {
                     result = 4;
@@ -118,7 +118,7 @@ public partial class ConstantEvaluator
 
         public static StackValue BitwiseAnd(StackValue left, StackValue right)
         {
-            return new Int64Value(left.ToInt642() & right.ToInt642());
+            return new Int64Value(left.ToInt64() & right.ToInt64());
         }
 
         public static StackValue Subtract(StackValue left, StackValue right, bool checkOverflow, bool isUnsigned)
@@ -134,8 +134,8 @@ public partial class ConstantEvaluator
             }
             else
             {
-                long a = left.ToInt642();
-                long b = right.ToInt642();
+                long a = left.ToInt64();
+                long b = right.ToInt64();
                 result = checkOverflow ? checked(a - b) : a - b;
             }
             return new Int64Value(result);
@@ -153,7 +153,7 @@ public partial class ConstantEvaluator
             else
             {
                 // long.MinValue / -1 has no long result and throws OverflowException.
-                result = left.ToInt642() / right.ToInt642();
+                result = left.ToInt64() / right.ToInt64();
             }
             return new Int64Value(result);
         }
@@ -179,8 +179,8 @@ public partial class ConstantEvaluator
             }
             else
             {
-                long a = left.ToInt642();
-                long b = right.ToInt642();
+                long a = left.ToInt64();
+                long b = right.ToInt64();
                 result = checkOverflow ? checked(a * b) : a * b;
             }
             return new Int64Value(result);
@@ -195,7 +195,7 @@ public partial class ConstantEvaluator
         public static StackValue Negate(StackValue value)
         {
             // In an unchecked context long.MinValue negates to itself.
-            return new Int64Value(-value.ToInt642());
+            return new Int64Value(-value.ToInt64());
         }
 
         public override void AssignFrom(object value)
@@ -207,7 +207,7 @@ public partial class ConstantEvaluator
 
         public static StackValue BitwiseOr(StackValue left, StackValue right)
         {
-            return new Int64Value(left.ToInt642() | right.ToInt642());
+            return new Int64Value(left.ToInt64() | right.ToInt64());
         }
 
         public override IntPtr ToIntPtr()
@@ -239,8 +239,8 @@ public partial class ConstantEvaluator
 
         public static StackValue ShiftLeft(StackValue left, StackValue right)
         {
-            long value = left.ToInt642();
-            int shift = right.ToInt322();
+            long value = left.ToInt64();
+            int shift = right.ToInt32();
             // Only the low six bits of the count are used, the same rule C# applies to long
             // shifts. A count of 65 shifts by 1, and -1 shifts by 63.
             return new Int64Value(value << (shift & 63));
@@ -252,7 +252,7 @@ public partial class ConstantEvaluator
             {
                 return new Int64Value((long)(left.ToUInt64() % right.ToUInt64()));
             }
-            return new Int64Value(left.ToInt642() % right.ToInt642());
+            return new Int64Value(left.ToInt64() % right.ToInt64());
         }
 
         public override UIntPtr ToNativeUInt()
@@ -273,11 +273,11 @@ public partial class ConstantEvaluator
                 // The unsigned shift fills with zeros: -8 >> 1 gives 0x7FFFFFFFFFFFFFFC. The
                 // signed shift copies the sign bit and gives -4.
                 ulong value = left.ToUInt64();
-                int shift = right.ToInt322();
+                int shift = right.ToInt32();
                 return new Int64Value((long)(value >> (shift & 63)));
             }
-            long signedValue = left.ToInt642();
-            int signedShift = right.ToInt322();
+            long signedValue = left.ToInt64();
+            int signedShift = right.ToInt32();
             return new Int64Value(signedValue >> (signedShift & 63));
         }
 
@@ -369,7 +369,7 @@ public partial class ConstantEvaluator
             return (char)(ushort)singleValue;
         }
 
-        public override int ToInt322()
+        public override int ToInt32()
         {
             // In an unchecked context NaN or an out-of-range float gives an unspecified integer,
             // not an exception.
@@ -443,7 +443,7 @@ public partial class ConstantEvaluator
             return (sbyte)singleValue;
         }
 
-        public override long ToInt642()
+        public override long ToInt64()
         {
             return (long)singleValue;
         }
@@ -492,7 +492,7 @@ public partial class ConstantEvaluator
             return doubleValue;
         }
 
-        public override int ToInt322()
+        public override int ToInt32()
         {
             return (int)doubleValue;
         }

@@ -173,7 +173,7 @@ public partial class ConstantEvaluator
 		{
 		}
 
-		public virtual long ToInt642()
+		public virtual long ToInt64()
 		{
 			return Convert.ToInt64(GetBoxedValue());
 		}
@@ -218,7 +218,7 @@ public partial class ConstantEvaluator
 			return Convert.ToSByte(GetBoxedValue());
 		}
 
-		public virtual int ToInt322()
+		public virtual int ToInt32()
 		{
 			return Convert.ToInt32(GetBoxedValue());
 		}
@@ -311,8 +311,8 @@ public partial class ConstantEvaluator
 
 		public static StackValue Add(StackValue @this, StackValue that)
 		{
-			int num = @this.ToInt322();
-			int num2 = that.ToInt322();
+			int num = @this.ToInt32();
+			int num2 = that.ToInt32();
 			int val = num2;
 			int val2 = num;
 			int val3 = val2 ^ val;
@@ -341,14 +341,14 @@ public partial class ConstantEvaluator
 
 		public static StackValue Negate(StackValue @this)
 		{
-			int num = @this.ToInt322();
+			int num = @this.ToInt32();
 			return new Int32Value(-num);
 		}
 
 		public static StackValue And(StackValue @this, StackValue that)
 		{
-			int num = @this.ToInt322();
-			int num2 = that.ToInt322();
+			int num = @this.ToInt32();
+			int num2 = that.ToInt32();
 			int val4 = num & num2;
 			return new Int32Value(val4);
 		}
@@ -366,7 +366,7 @@ public partial class ConstantEvaluator
 		public static StackValue Not(StackValue @this)
 		{
 			StackValue obj = @this;
-			int a_ = obj.ToInt322();
+			int a_ = obj.ToInt32();
 			int num = ~a_;
 			return new Int32Value(num);
 		}
@@ -388,8 +388,8 @@ public partial class ConstantEvaluator
 				uint num2 = other.ToUInt32();
 				return new Int32Value((int)(num % num2));
 			}
-			int num3 = that.ToInt322();
-			int num4 = other.ToInt322();
+			int num3 = that.ToInt32();
+			int num4 = other.ToInt32();
 			int num5 = num4;
 			int val = num5;
 			int num6 = num3 % val;
@@ -420,8 +420,8 @@ public partial class ConstantEvaluator
 				}
 				return new Int32Value(num);
 			}
-			int num7 = this_.ToInt322();
-			int num8 = other.ToInt322();
+			int num7 = this_.ToInt32();
+			int num8 = other.ToInt32();
 			if (ovf)
 			{
 				int num9 = checked(num7 + num8);
@@ -435,7 +435,7 @@ public partial class ConstantEvaluator
 			return new Int32Value(num);
 		}
 
-		public sealed override int ToInt322()
+		public sealed override int ToInt32()
 		{
 			return int32Value;
 		}
@@ -457,8 +457,8 @@ public partial class ConstantEvaluator
 				}
 				return new Int32Value((int)num7);
 			}
-			int num2 = this_.ToInt322();
-			int num3 = other.ToInt322();
+			int num2 = this_.ToInt32();
+			int num3 = other.ToInt32();
 			int num4;
 			if (!ovf)
 			{
@@ -492,8 +492,8 @@ public partial class ConstantEvaluator
 			}
 			else
 			{
-				int num4 = that.ToInt322();
-				int num5 = other.ToInt322();
+				int num4 = that.ToInt32();
+				int num5 = other.ToInt32();
 				value = num4 / num5;
 			}
 			return new Int32Value(value);
@@ -510,16 +510,16 @@ public partial class ConstantEvaluator
 			{
 				StackValue atc = that;
 				uint num = atc.ToUInt32();
-				int num2 = other.ToInt322();
+				int num2 = other.ToInt32();
 				int num3 = checked(num2 & 0x1F);
 				// Logical shift: the bits are treated as unsigned, so zeros fill from the left.
 				// For example, -8 shifted by 1 gives 0x7FFFFFFC, not -4. The shift count is masked
 				// to 0..31, so a count of 33 shifts by 1.
 				return new Int32Value((int)num >>> num3);
 			}
-			int num4 = that.ToInt322();
+			int num4 = that.ToInt32();
 			StackValue atc2 = other;
-			int num5 = atc2.ToInt322();
+			int num5 = atc2.ToInt32();
 			// The mask keeps the count in 0..31. Without it, a count of 32 or more would give a
 			// result that depends on the runtime.
 			int num6 = num5 & 0x1F;
@@ -527,14 +527,14 @@ public partial class ConstantEvaluator
 		}
 
 		/// <summary>
-		/// Zero-extends, so -1 becomes 4294967295. ToInt642 sign-extends instead.
+		/// Zero-extends, so -1 becomes 4294967295. ToInt64 sign-extends instead.
 		/// </summary>
 		public override ulong ToUInt64()
 		{
 			return (uint)int32Value;
 		}
 
-		public override long ToInt642()
+		public override long ToInt64()
 		{
 			int obj = int32Value;
 			long result = obj;
@@ -578,8 +578,8 @@ public partial class ConstantEvaluator
 			}
 			else
 			{
-				int num3 = that.ToInt322();
-				int num4 = other.ToInt322();
+				int num3 = that.ToInt32();
+				int num4 = other.ToInt32();
 				if (num3 == num4)
 				{
 					result = 4;
@@ -603,8 +603,8 @@ public partial class ConstantEvaluator
 
 		public static StackValue Or(StackValue this_, StackValue rhs)
 		{
-			int num = this_.ToInt322();
-			int val = rhs.ToInt322();
+			int num = this_.ToInt32();
+			int val = rhs.ToInt32();
 			int val3 = num | val;
 			return new Int32Value(val3);
 		}
@@ -630,8 +630,8 @@ public partial class ConstantEvaluator
 				}
 				return new Int32Value((int)num8);
 			}
-			int num3 = this_.ToInt322();
-			int num4 = rhs.ToInt322();
+			int num3 = this_.ToInt32();
+			int num4 = rhs.ToInt32();
 			if (!ovf)
 			{
 				int val = num3;
@@ -647,8 +647,8 @@ public partial class ConstantEvaluator
 
 		public static StackValue ShiftLeft(StackValue this_, StackValue rhs)
 		{
-			int num = this_.ToInt322();
-			int obj = rhs.ToInt322();
+			int num = this_.ToInt32();
+			int obj = rhs.ToInt32();
 			int num2 = obj;
 			int num3 = num2 & 0x1F;
 			int num4 = num << num3;
@@ -662,8 +662,8 @@ public partial class ConstantEvaluator
 
 		public static StackValue ExclusiveOr(StackValue this_, StackValue that)
 		{
-			long num = this_.ToInt642();
-			long num2 = that.ToInt642();
+			long num = this_.ToInt64();
+			long num2 = that.ToInt64();
 			long val = num2;
 			long num3 = num ^ val;
 			return new Int64Value(num3);

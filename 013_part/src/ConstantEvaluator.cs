@@ -41,7 +41,7 @@ public partial class ConstantEvaluator
 		ConstantEvaluator.StackValue typedValue = this.WrapValue(value, type);
 		Type elementType = array.GetType().GetElementType();
 		object element = this.WrapValue(typedValue, elementType).GetBoxedValue();
-		array.SetValue(element, index.ToInt322());
+		array.SetValue(element, index.ToInt32());
 	}
 
 	private void LoadField()
@@ -294,7 +294,7 @@ public partial class ConstantEvaluator
 	{
 		// This is the filter's result. Zero means declined, so the handler search continues after
 		// the current filter entry.
-		if (this.evalStack.PopLast().ToInt322() == 0)
+		if (this.evalStack.PopLast().ToInt32() == 0)
 		{
 			this.HandleException();
 			return;
