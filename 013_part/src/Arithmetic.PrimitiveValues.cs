@@ -333,7 +333,7 @@ public partial class Arithmetic
 		/// <summary>
 		/// Built from the 64-bit value, so the upper 32 bits that ToInt32 would drop are kept.
 		/// </summary>
-		public override ValueBase ToSequence() { return new BinaryOperations(ToInt64()); }
+		public override ValueBase ToSequence() { return new Int64Value(ToInt64()); }
 
 		public override ushort ToUInt16() { return (ushort)ulongValue; }
 
@@ -420,7 +420,7 @@ public partial class Arithmetic
 			{
 				return new ValueFactory(pointer.ToInt32());
 			}
-			return new BinaryOperations(pointer.ToInt64());
+			return new Int64Value(pointer.ToInt64());
 		}
 
 		public override Boolean ToBoolean() { return boxedObject != null; }

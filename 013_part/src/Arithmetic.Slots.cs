@@ -226,7 +226,7 @@ public partial class Arithmetic
 			{
 				return new ValueFactory(value.ToInt32());
 			}
-			return new BinaryOperations(value.ToInt64());
+			return new Int64Value(value.ToInt64());
 		}
 
 		public override long ToInt64()
@@ -366,7 +366,7 @@ public partial class Arithmetic
 				// throws on a 64-bit value above uint.MaxValue.
 				return new ValueFactory((int)value.ToUInt32());
 			}
-			return new BinaryOperations((long)value.ToUInt64());
+			return new Int64Value((long)value.ToUInt64());
 		}
 
 		public UIntPtrSlot(UIntPtr value)
@@ -412,9 +412,9 @@ public partial class Arithmetic
 			case TypeCode.Int32:
 				return new ValueFactory(Convert.ToInt32(value));
 			case TypeCode.UInt64:
-				return new BinaryOperations((long)Convert.ToUInt64(value));
+				return new Int64Value((long)Convert.ToUInt64(value));
 			case TypeCode.Int64:
-				return new BinaryOperations(Convert.ToInt64(value));
+				return new Int64Value(Convert.ToInt64(value));
 			default:
 				throw new InvalidOperationException();
 			}

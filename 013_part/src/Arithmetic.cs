@@ -5,7 +5,7 @@ using System.Windows.Forms;
 using Timer = System.Windows.Forms.Timer;
 public partial class Arithmetic
 {
-    private sealed partial class BinaryOperations : Arithmetic.ValueBase
+    private sealed partial class Int64Value : Arithmetic.ValueBase
     {
         public override sbyte ToSByte()
         {
@@ -28,9 +28,9 @@ public partial class Arithmetic
             // becomes ulong.MaxValue.
             return (ulong)longValue > (ulong)num;
         }
-        public static Arithmetic.IValue OnesComplement(Arithmetic.IValue bannedBytes)
+        public static Arithmetic.IValue OnesComplement(Arithmetic.IValue value)
         {
-            return new Arithmetic.BinaryOperations(~bannedBytes.ToInt64());
+            return new Arithmetic.Int64Value(~value.ToInt64());
         }
         public override nint ToNativeInt()
         {
@@ -85,33 +85,33 @@ public partial class Arithmetic
                 // negative.
                 num = (long)num6;
             }
-            return new BinaryOperations(num);
+            return new Int64Value(num);
         }
-        public static Arithmetic.IValue Negate(Arithmetic.IValue bannedBytes)
+        public static Arithmetic.IValue Negate(Arithmetic.IValue value)
         {
             // In an unchecked context, long.MinValue negates to itself.
-            return new BinaryOperations(-bannedBytes.ToInt64());
+            return new Int64Value(-value.ToInt64());
         }
-        public static Arithmetic.IValue Xor(Arithmetic.IValue bannedBytes, Arithmetic.IValue blacklist)
+        public static Arithmetic.IValue Xor(Arithmetic.IValue left, Arithmetic.IValue right)
         {
-            return new BinaryOperations(bannedBytes.ToInt64() ^ blacklist.ToInt64());
+            return new Int64Value(left.ToInt64() ^ right.ToInt64());
         }
         public static Arithmetic.IValue ShiftRight(Arithmetic.IValue value, Arithmetic.IValue shift, bool isUnsigned)
         {
             if (!isUnsigned) {
                 // The shift count is masked to 0..63, so a count of 65 shifts by 1. A signed shift
                 // copies the sign bit: -8 >> 1 is -4.
-                return new BinaryOperations(value.ToInt64() >> (shift.ToInt32() & 0x3F));
+                return new Int64Value(value.ToInt64() >> (shift.ToInt32() & 0x3F));
             }
             ulong num = value.ToUInt64();
             int n = shift.ToInt32();
             // An unsigned shift fills with zeros: -8 shifted by 1 gives 0x7FFFFFFFFFFFFFFC once
             // its bits are read back as a long.
-            return new BinaryOperations((long)(num >> (n & 0x3F)));
+            return new Int64Value((long)(num >> (n & 0x3F)));
         }
         public override Arithmetic.IValue Clone()
         {
-            return new BinaryOperations(longValue);
+            return new Int64Value(longValue);
         }
         public override int ToInt32()
         {
@@ -214,10 +214,10 @@ public partial class Arithmetic
             float num2 = (isUnsigned ? right.ToUnsigned() : right).ToSingle();
             return new SingleValue(num * num2);
         }
-        public static Arithmetic.IValue NegateSingle(Arithmetic.IValue bannedBytes)
+        public static Arithmetic.IValue NegateSingle(Arithmetic.IValue value)
         {
             // Subtracting from zero gives +0 for a zero operand, where unary minus would give -0.
-            return new Arithmetic.SingleValue(0f - bannedBytes.ToSingle());
+            return new Arithmetic.SingleValue(0f - value.ToSingle());
         }
         public override double ToDouble()
         {
@@ -390,10 +390,10 @@ public partial class Arithmetic
             // Dividing by zero yields Infinity or NaN rather than throwing.
             return new Arithmetic.DoubleValue(num / num2);
         }
-        public static Arithmetic.IValue NegateDouble(Arithmetic.IValue bannedBytes)
+        public static Arithmetic.IValue NegateDouble(Arithmetic.IValue value)
         {
             // Subtracting from zero gives +0 for a zero operand, where unary minus would give -0.
-            return new Arithmetic.DoubleValue(0.0 - bannedBytes.ToDouble());
+            return new Arithmetic.DoubleValue(0.0 - value.ToDouble());
         }
         public override bool ToBoolean()
         {
