@@ -242,12 +242,12 @@ public partial class ConstantEvaluator {
 		this.evalStack.AddItem(new ConstantEvaluator.Int64Value(this.reader.ReadInt64()));
 	}
 
-	private void CombineValues() {
+	private void Xor() {
 		ConstantEvaluator.StackValue right = this.evalStack.PopLast();
 		ConstantEvaluator.StackValue left = this.evalStack.PopLast();
 		TypeCode typeCode = this.CompareTypeCodes(left, right);
 		if (typeCode == TypeCode.Int32) {
-			this.evalStack.AddItem(ConstantEvaluator.Int32Value.Add(left, right));
+			this.evalStack.AddItem(ConstantEvaluator.Int32Value.ExclusiveOr(left, right));
 			return;
 		}
 		if (typeCode == TypeCode.Int64) {

@@ -309,7 +309,7 @@ public partial class ConstantEvaluator
 			return (ushort)int32Value;
 		}
 
-		public static StackValue Add(StackValue @this, StackValue that)
+		public static StackValue ExclusiveOr(StackValue @this, StackValue that)
 		{
 			int num = @this.ToInt32();
 			int num2 = that.ToInt32();

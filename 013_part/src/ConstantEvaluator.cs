@@ -60,14 +60,14 @@ public partial class ConstantEvaluator
 		stack.AddItem(this.WrapValue(value, type));
 	}
 
-	private void PushConstants()
+	private void LoadInt32()
 	{
 		ConstantEvaluator.EvalStack stack = this.evalStack;
 		ConstantEvaluator.Int32Value constant = new ConstantEvaluator.Int32Value(this.reader.ReadInt32());
 		stack.AddItem(constant);
 	}
 
-	private void ExecuteArithmetic()
+	private void ShiftLeft()
 	{
 		// The shift count is on top. The result type follows the shifted value, and only Int32 and
 		// Int64 are accepted.
@@ -85,7 +85,7 @@ public partial class ConstantEvaluator
 		throw new System.InvalidOperationException();
 	}
 
-	private void ExecuteComparison()
+	private void And()
 	{
 		ConstantEvaluator.StackValue rhs = this.evalStack.PopLast();
 		ConstantEvaluator.StackValue lhs = this.evalStack.PopLast();
@@ -101,7 +101,7 @@ public partial class ConstantEvaluator
 		throw new System.InvalidOperationException();
 	}
 
-	private void ReadBranchTargets()
+	private void AddExceptionClause()
 	{
 		byte tag = this.reader.ReadByte();
 		int tryStart = this.reader.ReadInt32();
@@ -113,7 +113,7 @@ public partial class ConstantEvaluator
 		this.Scopes.InsertEntry(tryStart, tryEnd, tag, handlerOffset, handlerLength);
 	}
 
-	private void ExecuteUnary()
+	private void Not()
 	{
 		ConstantEvaluator.EvalStack stack = this.evalStack;
 		ConstantEvaluator.StackValue value = stack.PopLast();
@@ -169,7 +169,7 @@ public partial class ConstantEvaluator
 				}
 				else if (b == 1)
 				{
-					// The filter entry is remembered so ExecuteThrow can jump to its handler, or
+					// The filter entry is remembered so EndFilter can jump to its handler, or
 					// resume the scan after it if the filter declines.
 					this.currentFrame = item;
 					this.evalStack.AddItem(new ConstantEvaluator.ObjectValue(this.pendingException));
@@ -207,7 +207,7 @@ public partial class ConstantEvaluator
 		stack.AddItem(this.WrapValue(atc, atc.GetClrType()));
 	}
 
-	private void StoreLocal()
+	private void LoadLocal()
 	{
 		short item = this.reader.ReadInt16();
 		// The slot stays in place. Only a copy is pushed.
@@ -246,7 +246,7 @@ public partial class ConstantEvaluator
 		this.evalStack.AddItem(atc);
 	}
 
-	private void ExecuteBranchCondition()
+	private void Multiply()
 	{
 		ConstantEvaluator.StackValue rhs = this.evalStack.PopLast();
 		ConstantEvaluator.StackValue lhs = this.evalStack.PopLast();
@@ -272,7 +272,7 @@ public partial class ConstantEvaluator
 		throw new System.InvalidOperationException();
 	}
 
-	private void ExecuteObjectOperation()
+	private void Remainder()
 	{
 		ConstantEvaluator.StackValue rhs = this.evalStack.PopLast();
 		ConstantEvaluator.StackValue lhs = this.evalStack.PopLast();
@@ -290,7 +290,7 @@ public partial class ConstantEvaluator
 		throw new System.InvalidOperationException();
 	}
 
-	private void ExecuteThrow()
+	private void EndFilter()
 	{
 		// This is the filter's result. Zero means declined, so the handler search continues after
 		// the current filter entry.
@@ -306,7 +306,7 @@ public partial class ConstantEvaluator
 		this.currentFrame = null;
 	}
 
-	private void ExecuteReturn()
+	private void LoadLocalAddress()
 	{
 		short index = this.reader.ReadInt16();
 		ConstantEvaluator.StackValue local = this.evalStack.GetAt(index);
