@@ -89,8 +89,7 @@ public partial class ConstantEvaluator
 
 		public ArgumentBuffer()
 		{
-			List<GCHandle> list = new List<GCHandle>();
-			handles = list;
+			handles = new List<GCHandle>();
 		}
 
 		public void Dispose()
@@ -107,10 +106,9 @@ public partial class ConstantEvaluator
 		{
 			// Pinning throws ArgumentException for objects that are not blittable, and in that
 			// case nothing is added.
-			GCHandle gCHandle = GCHandle.Alloc(value, GCHandleType.Pinned);
-			GCHandle gCHandle2 = gCHandle;
-			handles.Add(gCHandle2);
-			return gCHandle2.AddrOfPinnedObject();
+			GCHandle handle = GCHandle.Alloc(value, GCHandleType.Pinned);
+			handles.Add(handle);
+			return handle.AddrOfPinnedObject();
 		}
 	}
 
@@ -155,11 +153,10 @@ public partial class ConstantEvaluator
 		public override string ToString()
 		{
 			object obj = GetBoxedValue();
-			object obj2 = obj;
 			// A null boxed value gives null, not an empty string.
-			if (obj2 != null)
+			if (obj != null)
 			{
-				return Convert.ToString(obj2);
+				return Convert.ToString(obj);
 			}
 			return null;
 		}
@@ -292,11 +289,9 @@ public partial class ConstantEvaluator
 
 		public sealed override bool ToBoolean()
 		{
-			int obj = int32Value;
-			int num = 0;
 			// The unsigned comparison is true for every non-zero value, including negative ones.
 			// So -5 gives true.
-			return (uint)obj > (uint)num;
+			return (uint)int32Value > 0;
 		}
 
 		public sealed override TypeCode GetTypeCode()
@@ -313,10 +308,7 @@ public partial class ConstantEvaluator
 		{
 			int num = @this.ToInt32();
 			int num2 = that.ToInt32();
-			int val = num2;
-			int val2 = num;
-			int val3 = val2 ^ val;
-			return new Int32Value(val3);
+			return new Int32Value(num ^ num2);
 		}
 
 		public override nint ToNativeInt()
@@ -349,8 +341,7 @@ public partial class ConstantEvaluator
 		{
 			int num = @this.ToInt32();
 			int num2 = that.ToInt32();
-			int val4 = num & num2;
-			return new Int32Value(val4);
+			return new Int32Value(num & num2);
 		}
 
 		public sealed override byte ToByte()
@@ -365,10 +356,8 @@ public partial class ConstantEvaluator
 
 		public static StackValue Not(StackValue @this)
 		{
-			StackValue obj = @this;
-			int a_ = obj.ToInt32();
-			int num = ~a_;
-			return new Int32Value(num);
+			int num = @this.ToInt32();
+			return new Int32Value(~num);
 		}
 
 		public sealed override char ToChar()
@@ -390,10 +379,7 @@ public partial class ConstantEvaluator
 			}
 			int num3 = that.ToInt32();
 			int num4 = other.ToInt32();
-			int num5 = num4;
-			int val = num5;
-			int num6 = num3 % val;
-			return new Int32Value(num6);
+			return new Int32Value(num3 % num4);
 		}
 
 		/// <summary>
@@ -410,13 +396,11 @@ public partial class ConstantEvaluator
 				uint num4 = other.ToUInt32();
 				if (ovf)
 				{
-					uint num5 = checked(num2 + num4);
-					num = (int)num5;
+					num = (int)checked(num2 + num4);
 				}
 				else
 				{
-					uint num6 = num2 + num4;
-					num = (int)num6;
+					num = (int)(num2 + num4);
 				}
 				return new Int32Value(num);
 			}
@@ -424,13 +408,11 @@ public partial class ConstantEvaluator
 			int num8 = other.ToInt32();
 			if (ovf)
 			{
-				int num9 = checked(num7 + num8);
-				num = num9;
+				num = checked(num7 + num8);
 			}
 			else
 			{
-				int num10 = num7 + num8;
-				num = num10;
+				num = num7 + num8;
 			}
 			return new Int32Value(num);
 		}
@@ -462,18 +444,13 @@ public partial class ConstantEvaluator
 			int num4;
 			if (!ovf)
 			{
-				int val = num2;
-				int val2 = num3;
-				int val3 = val * val2;
-				num4 = val3;
+				num4 = num2 * num3;
 			}
 			else
 			{
-				int num5 = checked(num2 * num3);
-				num4 = num5;
+				num4 = checked(num2 * num3);
 			}
-			int num6 = num4;
-			return new Int32Value(num6);
+			return new Int32Value(num4);
 		}
 
 		/// <summary>
@@ -487,8 +464,7 @@ public partial class ConstantEvaluator
 			{
 				uint num = that.ToUInt32();
 				uint num2 = other.ToUInt32();
-				uint num3 = num / num2;
-				value = (int)num3;
+				value = (int)(num / num2);
 			}
 			else
 			{
@@ -508,8 +484,7 @@ public partial class ConstantEvaluator
 		{
 			if (un)
 			{
-				StackValue atc = that;
-				uint num = atc.ToUInt32();
+				uint num = that.ToUInt32();
 				int num2 = other.ToInt32();
 				int num3 = checked(num2 & 0x1F);
 				// Logical shift: the bits are treated as unsigned, so zeros fill from the left.
@@ -518,8 +493,7 @@ public partial class ConstantEvaluator
 				return new Int32Value((int)num >>> num3);
 			}
 			int num4 = that.ToInt32();
-			StackValue atc2 = other;
-			int num5 = atc2.ToInt32();
+			int num5 = other.ToInt32();
 			// The mask keeps the count in 0..31. Without it, a count of 32 or more would give a
 			// result that depends on the runtime.
 			int num6 = num5 & 0x1F;
@@ -536,9 +510,7 @@ public partial class ConstantEvaluator
 
 		public override long ToInt64()
 		{
-			int obj = int32Value;
-			long result = obj;
-			return result;
+			return int32Value;
 		}
 
 		public sealed override StackValue Copy()
@@ -605,8 +577,7 @@ public partial class ConstantEvaluator
 		{
 			int num = this_.ToInt32();
 			int val = rhs.ToInt32();
-			int val3 = num | val;
-			return new Int32Value(val3);
+			return new Int32Value(num | val);
 		}
 
 		/// <summary>
@@ -634,25 +605,16 @@ public partial class ConstantEvaluator
 			int num4 = rhs.ToInt32();
 			if (!ovf)
 			{
-				int val = num3;
-				int val2 = num4;
-				int val3 = val - val2;
-				int num5 = val3;
-				return new Int32Value(num5);
+				return new Int32Value(num3 - num4);
 			}
-			int num6 = checked(num3 - num4);
-			int num7 = num6;
-			return new Int32Value(num7);
+			return new Int32Value(checked(num3 - num4));
 		}
 
 		public static StackValue ShiftLeft(StackValue this_, StackValue rhs)
 		{
 			int num = this_.ToInt32();
-			int obj = rhs.ToInt32();
-			int num2 = obj;
-			int num3 = num2 & 0x1F;
-			int num4 = num << num3;
-			return new Int32Value(num4);
+			int num2 = rhs.ToInt32();
+			return new Int32Value(num << (num2 & 0x1F));
 		}
 	}
 
@@ -664,9 +626,7 @@ public partial class ConstantEvaluator
 		{
 			long num = this_.ToInt64();
 			long num2 = that.ToInt64();
-			long val = num2;
-			long num3 = num ^ val;
-			return new Int64Value(num3);
+			return new Int64Value(num ^ num2);
 		}
 	}
 }
