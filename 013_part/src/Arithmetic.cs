@@ -23,10 +23,9 @@ public partial class Arithmetic
         }
         public override bool ToBoolean()
         {
-            int num = 0;
             // The unsigned compare makes every nonzero bit pattern true, negatives included: -1
             // becomes ulong.MaxValue.
-            return (ulong)longValue > (ulong)num;
+            return (ulong)longValue > 0;
         }
         public static Arithmetic.IValue OnesComplement(Arithmetic.IValue value)
         {
@@ -119,8 +118,7 @@ public partial class Arithmetic
         }
         public override ushort ToUInt16()
         {
-            long num = longValue;
-            return (ushort)num;
+            return (ushort)longValue;
         }
         public override float ToSingle()
         {
@@ -160,8 +158,7 @@ public partial class Arithmetic
             if (IntPtr.Size == 8) {
                 return (nuint)(ulong)singleValue;
             }
-            float num = singleValue;
-            return (nuint)(uint)num;
+            return (nuint)(uint)singleValue;
         }
         public static Arithmetic.IValue DivideSingles(Arithmetic.IValue left, Arithmetic.IValue right, bool isUnsigned)
         {
@@ -252,23 +249,19 @@ public partial class Arithmetic
             if (IntPtr.Size == 8) {
                 return (nint)(long)singleValue;
             }
-            float num = singleValue;
-            return (nint)(int)num;
+            return (nint)(int)singleValue;
         }
         public override int ToInt32()
         {
-            float num = singleValue;
-            return (int)num;
+            return (int)singleValue;
         }
         public override uint ToUInt32()
         {
-            float num = singleValue;
-            return (uint)num;
+            return (uint)singleValue;
         }
         public override ushort ToUInt16()
         {
-            float num = singleValue;
-            return (ushort)num;
+            return (ushort)singleValue;
         }
         public override Arithmetic.IValue Clone()
         {
@@ -284,8 +277,7 @@ public partial class Arithmetic
         {
             // A null value gives 0. A value that does not implement IConvertible throws
             // InvalidCastException.
-            float num = Convert.ToSingle(value);
-            singleValue = num;
+            singleValue = Convert.ToSingle(value);
         }
         public SingleValue(float value)
         {
@@ -305,8 +297,7 @@ public partial class Arithmetic
         }
         public override int ToInt32()
         {
-            double num = doubleValue;
-            return (int)num;
+            return (int)doubleValue;
         }
         public override short ToInt16()
         {
@@ -316,10 +307,9 @@ public partial class Arithmetic
         {
             long result;
             if (IntPtr.Size != 8) {
-                double num = doubleValue;
                 // On 32-bit processes the value goes through int, so it is limited to the int
                 // range.
-                result = (int)num;
+                result = (int)doubleValue;
             }
             else {
                 result = (long)doubleValue;
@@ -328,8 +318,7 @@ public partial class Arithmetic
         }
         public override uint ToUInt32()
         {
-            double num = doubleValue;
-            return (uint)num;
+            return (uint)doubleValue;
         }
         public override byte ToByte()
         {
