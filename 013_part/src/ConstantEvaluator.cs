@@ -48,23 +48,19 @@ public partial class ConstantEvaluator
 	{
 		int token = this.reader.ReadInt32();
 		FieldInfo field = this.drd(token);
-		ConstantEvaluator.EvalStack stack = this.evalStack;
-		stack.AddItem(new ConstantEvaluator.FieldAccess(field, this));
+		this.evalStack.AddItem(new ConstantEvaluator.FieldAccess(field, this));
 	}
 
 	private void ConvertTop()
 	{
 		Type type = this.ResolveType(this.reader.ReadInt32());
-		ConstantEvaluator.EvalStack stack = this.evalStack;
 		object value = this.evalStack.PopLast().GetBoxedValue();
-		stack.AddItem(this.WrapValue(value, type));
+		this.evalStack.AddItem(this.WrapValue(value, type));
 	}
 
 	private void LoadInt32()
 	{
-		ConstantEvaluator.EvalStack stack = this.evalStack;
-		ConstantEvaluator.Int32Value constant = new ConstantEvaluator.Int32Value(this.reader.ReadInt32());
-		stack.AddItem(constant);
+		this.evalStack.AddItem(new ConstantEvaluator.Int32Value(this.reader.ReadInt32()));
 	}
 
 	private void ShiftLeft()
@@ -115,8 +111,7 @@ public partial class ConstantEvaluator
 
 	private void Not()
 	{
-		ConstantEvaluator.EvalStack stack = this.evalStack;
-		ConstantEvaluator.StackValue value = stack.PopLast();
+		ConstantEvaluator.StackValue value = this.evalStack.PopLast();
 		switch (value.GetTypeCode())
 		{
 		case System.TypeCode.Int32:
@@ -131,9 +126,7 @@ public partial class ConstantEvaluator
 
 	private void DuplicateTop()
 	{
-		ConstantEvaluator.EvalStack stack = this.evalStack;
-		ConstantEvaluator.StackValue copy = this.evalStack.GetLast().Copy();
-		stack.AddItem(copy);
+		this.evalStack.AddItem(this.evalStack.GetLast().Copy());
 	}
 
 	private void HandleException()
@@ -203,8 +196,7 @@ public partial class ConstantEvaluator
 	private void CastAndPush()
 	{
 		ConstantEvaluator.StackValue atc = this.evalStack.PopLast();
-		ConstantEvaluator.EvalStack stack = this.evalStack;
-		stack.AddItem(this.WrapValue(atc, atc.GetClrType()));
+		this.evalStack.AddItem(this.WrapValue(atc, atc.GetClrType()));
 	}
 
 	private void LoadLocal()
@@ -219,10 +211,9 @@ public partial class ConstantEvaluator
 	{
 		int item = this.reader.ReadInt32();
 		Type left = this.ResolveType(item);
-		ConstantEvaluator.EvalStack stack = this.evalStack;
 		ConstantEvaluator.StackValue atc = this.evalStack.PopLast();
 		object obj = atc.GetMember(left, false);
-		stack.AddItem(this.WrapValue(obj, left));
+		this.evalStack.AddItem(this.WrapValue(obj, left));
 	}
 
 	private void CheckFloatConversion()
