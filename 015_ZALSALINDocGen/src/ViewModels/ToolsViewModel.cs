@@ -650,7 +650,7 @@ namespace ZALSALIN.DocGen.ViewModels
                 // message is shown.
                 if (ZALSALIN.DocGen.Utility.FileControl.IsValidWindowsFileName(SelectedEditTemplate.Type))
                 {
-                    string dllPath = System.IO.Path.Combine(Properties.Settings.Default.FileSaveLocation, "TemplateJSON", $"{SelectedEditTemplate.Type}" + ".json");
+                    string jsonPath = System.IO.Path.Combine(Properties.Settings.Default.FileSaveLocation, "TemplateJSON", $"{SelectedEditTemplate.Type}" + ".json");
                     // The repository copy lives three levels above the working directory. For a
                     // working directory \w\x\y\z, GetParent gives \w\x\y, .Parent gives \w\x, and
                     // ".." resolves to \w, so the snapshot is \w\TemplateJSON\{Type}.json. The
@@ -710,7 +710,7 @@ namespace ZALSALIN.DocGen.ViewModels
                             // File.Move without the overwrite flag throws IOException when a file
                             // with the new Type already exists, and the save stops here before
                             // anything is written.
-                            File.Move(oldTempPath, dllPath);
+                            File.Move(oldTempPath, jsonPath);
                         }
 
                         if (MainVm.IsDebug)
@@ -876,10 +876,10 @@ namespace ZALSALIN.DocGen.ViewModels
 
             string templateJson = JsonConvert.SerializeObject(NewTemplate, Newtonsoft.Json.Formatting.Indented);
 
-            string dllPath = System.IO.Path.Combine(Properties.Settings.Default.FileSaveLocation, "TemplateJSON", $"{NewTemplate.Type}" + ".json");
+            string jsonPath = System.IO.Path.Combine(Properties.Settings.Default.FileSaveLocation, "TemplateJSON", $"{NewTemplate.Type}" + ".json");
 
 
-            File.WriteAllText(dllPath, templateJson);
+            File.WriteAllText(jsonPath, templateJson);
 
             // EditTemplates is bound to the view and this method runs inside Task.Run, so the
             // change is marshalled to the UI thread.
@@ -1035,9 +1035,9 @@ namespace ZALSALIN.DocGen.ViewModels
 
                 string templateJson = JsonConvert.SerializeObject(tempToAdd, Newtonsoft.Json.Formatting.Indented);
 
-                string dllPath = System.IO.Path.Combine(Properties.Settings.Default.FileSaveLocation, "TemplateJSON", $"{NewTemplate.Type}" + ".json");
+                string jsonPath = System.IO.Path.Combine(Properties.Settings.Default.FileSaveLocation, "TemplateJSON", $"{NewTemplate.Type}" + ".json");
 
-                File.WriteAllText(dllPath, templateJson);
+                File.WriteAllText(jsonPath, templateJson);
 
                 Application.Current.Dispatcher.Invoke(() =>
                 {
@@ -1571,11 +1571,11 @@ namespace ZALSALIN.DocGen.ViewModels
                 // Nothing is changed unless the user confirms.
                 if (MessageBox.Show("Are you sure you want to delete this template? You cannot get undo this action", "Delete Template", MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.Yes)
                 {
-                    string dllPath = System.IO.Path.Combine(Properties.Settings.Default.FileSaveLocation, "TemplateJSON", $"{SelectedEditTemplate.Type}" + ".json");
+                    string jsonPath = System.IO.Path.Combine(Properties.Settings.Default.FileSaveLocation, "TemplateJSON", $"{SelectedEditTemplate.Type}" + ".json");
 
                     // File.Delete does not throw when the file is absent, but it does when the
                     // TemplateJSON folder is missing.
-                    File.Delete(dllPath);
+                    File.Delete(jsonPath);
 
                     if (SelectedEditTemplate.IsActive)
                     {
@@ -2662,15 +2662,15 @@ namespace ZALSALIN.DocGen.ViewModels
 
                     if (originalDoc != null)
                     {
-                        string dllPath = System.IO.Path.Combine(Properties.Settings.Default.FileSaveLocation, "HelpPages", "HelpPages.json");
+                        string jsonPath = System.IO.Path.Combine(Properties.Settings.Default.FileSaveLocation, "HelpPages", "HelpPages.json");
                         DirectoryInfo directoryInfo = Directory.GetParent(Directory.GetCurrentDirectory()).Parent;
                         string documentsPath = System.IO.Path.GetFullPath(System.IO.Path.Combine(directoryInfo.ToString(), @".."));
                         string repoSnapshot = System.IO.Path.Combine(documentsPath.ToString(), "HelpPages", "HelpPages.json");
-                        if (File.Exists(dllPath))
+                        if (File.Exists(jsonPath))
                         {
                             // HelpPages.json is read back from disk and only the matching entry is
                             // updated, so every other entry keeps what is on disk.
-                            string loadFileString = File.ReadAllText(dllPath);
+                            string loadFileString = File.ReadAllText(jsonPath);
                             var tempHelpList = JsonConvert.DeserializeObject<HelpDocumentList>(loadFileString);
 
                             if (tempHelpList != null)
@@ -2702,7 +2702,7 @@ namespace ZALSALIN.DocGen.ViewModels
 
                             // The repository copy receives the same JSON.
                             var jsonContractresolver = JsonConvert.SerializeObject(tempHelpList, Newtonsoft.Json.Formatting.Indented);
-                            File.WriteAllText(dllPath, jsonContractresolver);
+                            File.WriteAllText(jsonPath, jsonContractresolver);
                             if (MainVm.IsDebug)
                             {
                                 File.WriteAllText(repoSnapshot.ToLower(), jsonContractresolver);
@@ -2712,7 +2712,7 @@ namespace ZALSALIN.DocGen.ViewModels
 
                         //Save out the html
                         //see if the doc name changed, if so then remove the old doc
-                        string dllHelpFilePath = System.IO.Path.Combine(Properties.Settings.Default.FileSaveLocation, "HelpPages", "HtmlPages", $"{originalDoc.DocName}" + ".htm");
+                        string helpFilePath = System.IO.Path.Combine(Properties.Settings.Default.FileSaveLocation, "HelpPages", "HtmlPages", $"{originalDoc.DocName}" + ".htm");
                         string repoSnapshot1 = System.IO.Path.Combine(documentsPath.ToString(), "HelpPages", "HtmlPages", $"{originalDoc.DocName}" + ".htm");
                         // On rename, the old .htm is moved onto the new name with overwrite and
                         // rewritten with the current HTML, and template references to the old name
@@ -2722,9 +2722,9 @@ namespace ZALSALIN.DocGen.ViewModels
                             string removeHelpFilePath = System.IO.Path.Combine(Properties.Settings.Default.FileSaveLocation, "HelpPages", "HtmlPages", $"{OldHelpPageName}" + ".htm");
                             if (File.Exists(removeHelpFilePath))
                             {
-                                File.Move(removeHelpFilePath, dllHelpFilePath, true);
+                                File.Move(removeHelpFilePath, helpFilePath, true);
 
-                                File.WriteAllText(dllHelpFilePath, SelectedEditHelpPage.Html);
+                                File.WriteAllText(helpFilePath, SelectedEditHelpPage.Html);
 
                                 //Update the TEMPLATES to have the new help page, removing the old name
                                 UpdateTemplateHelpPages(OldHelpPageName, originalDoc.DocName);
@@ -2745,10 +2745,10 @@ namespace ZALSALIN.DocGen.ViewModels
                         {
                             // Without a rename, an existing .htm is replaced with the current
                             // HTML.
-                            if (File.Exists(dllHelpFilePath))
+                            if (File.Exists(helpFilePath))
                             {
-                                File.Delete(dllHelpFilePath);
-                                File.WriteAllText(dllHelpFilePath, SelectedEditHelpPage.Html);
+                                File.Delete(helpFilePath);
+                                File.WriteAllText(helpFilePath, SelectedEditHelpPage.Html);
                             }
 
                             if (MainVm.IsDebug)
@@ -2869,10 +2869,10 @@ namespace ZALSALIN.DocGen.ViewModels
                 newDocument.DocType = HelpDocumentType.AppInfo;
             }
 
-            string dllHelpFilePath = System.IO.Path.Combine(Properties.Settings.Default.FileSaveLocation, "HelpPages", "HtmlPages", $"{newDocument.DocName}" + ".htm");
+            string helpFilePath = System.IO.Path.Combine(Properties.Settings.Default.FileSaveLocation, "HelpPages", "HtmlPages", $"{newDocument.DocName}" + ".htm");
             // An empty .htm is written at once, so the page has a file under its name before any
             // edit.
-            File.WriteAllText(dllHelpFilePath, newDocument.Html);
+            File.WriteAllText(helpFilePath, newDocument.Html);
 
             if (MainVm.IsDebug)
             {
@@ -2941,8 +2941,8 @@ namespace ZALSALIN.DocGen.ViewModels
                 GroupedHelpPages = SelectedEditHelpPage.GroupedHelpPages,
                 Html = SelectedEditHelpPage.Html,
             };
-            string dllHelpFilePath = System.IO.Path.Combine(Properties.Settings.Default.FileSaveLocation, "HelpPages", "HtmlPages", $"{newDocument.DocName}" + ".htm");
-            File.WriteAllText(dllHelpFilePath, newDocument.Html);
+            string helpFilePath = System.IO.Path.Combine(Properties.Settings.Default.FileSaveLocation, "HelpPages", "HtmlPages", $"{newDocument.DocName}" + ".htm");
+            File.WriteAllText(helpFilePath, newDocument.Html);
 
             if (MainVm.IsDebug)
             {
@@ -2991,11 +2991,11 @@ namespace ZALSALIN.DocGen.ViewModels
             // Nothing is deleted unless the user confirms.
             if (SelectedEditHelpPage != null && MessageBox.Show("Are you sure you want to delete this help page? You cannot get undo this action", "Delete Help page", MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.Yes)
             {
-                string dllHelpFilePath = System.IO.Path.Combine(Properties.Settings.Default.FileSaveLocation, "HelpPages", "HtmlPages", $"{SelectedEditHelpPage.DocName}" + ".htm");
+                string helpFilePath = System.IO.Path.Combine(Properties.Settings.Default.FileSaveLocation, "HelpPages", "HtmlPages", $"{SelectedEditHelpPage.DocName}" + ".htm");
 
-                if (File.Exists(dllHelpFilePath))
+                if (File.Exists(helpFilePath))
                 {
-                    File.Delete(dllHelpFilePath);
+                    File.Delete(helpFilePath);
                 }
 
                 if (MainVm.IsDebug)
