@@ -51,9 +51,9 @@ public partial class Tools : UserControl
     {
         // Two rows by four columns. GetCurrentTable below finds the new table only if the caret
         // lands inside it.
-        this.radRichTextBox.InsertTable(2, 4);
+        this.richTextEditor.InsertTable(2, 4);
 
-        Table table = this.radRichTextBox.Document.CaretPosition.GetCurrentTable();
+        Table table = this.richTextEditor.Document.CaretPosition.GetCurrentTable();
 
         // Outer and cell borders are set separately; without the cell borders the inner grid lines
         // stay hidden.
@@ -62,14 +62,14 @@ public partial class Tools : UserControl
         table.Style.TableCellProperties.Borders = new TableCellBorders(new Telerik.Windows.Documents.Model.Border(Telerik.Windows.Documents.Model.BorderStyle.Single, Colors.Black));
         
         // Redraws so the border changes made on the document model show at once.
-        this.radRichTextBox.UpdateEditorLayout();
+        this.richTextEditor.UpdateEditorLayout();
     }
     #endregion
 
     #region Bullet
     private void InsertBullet_Click(object sender, RoutedEventArgs e)
     {
-        var editor = this.radRichTextBox.ActiveDocumentEditor;
+        var editor = this.richTextEditor.ActiveDocumentEditor;
 
         // Plain text rather than a list, so no list indent or numbering applies.
         editor.Insert(char.ConvertFromUtf32(0x2022) + "    "); // •
@@ -81,7 +81,7 @@ public partial class Tools : UserControl
     {
         // Editing the default style gives zero spacing and single line spacing to every paragraph
         // that sets none of its own.
-        var styleDefinition = this.radRichTextBox.Document.StyleRepository[RadDocumentDefaultStyles.DefaultDocumentStyleName];
+        var styleDefinition = this.richTextEditor.Document.StyleRepository[RadDocumentDefaultStyles.DefaultDocumentStyleName];
 
         //Space Settings for Rich Text Box
         styleDefinition.ParagraphProperties.AutomaticSpacingAfter = false;
@@ -97,7 +97,7 @@ public partial class Tools : UserControl
     {
         // This editor's paragraphs use the "NormalWeb" style, so that style is changed instead of
         // the default.
-        var styleDefinition = this.radRichTextBox2.Document.StyleRepository["NormalWeb"];
+        var styleDefinition = this.htmlEditor.Document.StyleRepository["NormalWeb"];
 
         //Space Settings for Rich Text Box
         styleDefinition.ParagraphProperties.AutomaticSpacingAfter = false;
@@ -113,24 +113,24 @@ public partial class Tools : UserControl
 
     #region Editor - HTML Editor
     #region Table
-    private void InsertTable2_Click(object sender, RoutedEventArgs e)
+    private void InsertHtmlTable_Click(object sender, RoutedEventArgs e)
     {
-        this.radRichTextBox2.InsertTable(2, 4);
+        this.htmlEditor.InsertTable(2, 4);
 
-        Table table = this.radRichTextBox2.Document.CaretPosition.GetCurrentTable();
+        Table table = this.htmlEditor.Document.CaretPosition.GetCurrentTable();
 
         table.Borders = new TableBorders(new Telerik.Windows.Documents.Model.Border(Telerik.Windows.Documents.Model.BorderStyle.Single, Colors.Black));
 
         table.Style.TableCellProperties.Borders = new TableCellBorders(new Telerik.Windows.Documents.Model.Border(Telerik.Windows.Documents.Model.BorderStyle.Single, Colors.Black));
 
-        this.radRichTextBox2.UpdateEditorLayout();
+        this.htmlEditor.UpdateEditorLayout();
     }
     #endregion
 
     #region Bullet
-    private void InsertBullet2_Click(object sender, RoutedEventArgs e)
+    private void InsertHtmlBullet_Click(object sender, RoutedEventArgs e)
     {
-        var editor = this.radRichTextBox2.ActiveDocumentEditor;
+        var editor = this.htmlEditor.ActiveDocumentEditor;
 
         editor.Insert(char.ConvertFromUtf32(0x2022) + " "); // •
     }
@@ -140,29 +140,29 @@ public partial class Tools : UserControl
 
     #region In Development
 
-    private void listBox1_SelectionChanged(object sender, SelectionChangedEventArgs e)
+    private void sectionListBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
     {
-        listBox1.ScrollIntoView(listBox1.SelectedItem);
+        sectionListBox.ScrollIntoView(sectionListBox.SelectedItem);
     }
 
-    private void listBox2_SelectionChanged(object sender, SelectionChangedEventArgs e)
+    private void subSectionListBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
     {
-        listBox2.ScrollIntoView(listBox2.SelectedItem);
+        subSectionListBox.ScrollIntoView(subSectionListBox.SelectedItem);
     }
 
-    private void listBox3_SelectionChanged(object sender, SelectionChangedEventArgs e)
+    private void controlListBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
     {
-        listBox3.ScrollIntoView(listBox3.SelectedItem);
+        controlListBox.ScrollIntoView(controlListBox.SelectedItem);
     }
 
-    private void listBox4_SelectionChanged(object sender, SelectionChangedEventArgs e)
+    private void optionListBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
     {
-        listBox4.ScrollIntoView(listBox4.SelectedItem);
+        optionListBox.ScrollIntoView(optionListBox.SelectedItem);
     }
 
-    private void listBox5_SelectionChanged(object sender, SelectionChangedEventArgs e)
+    private void helpPageListBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
     {
-        listBox5.ScrollIntoView(listBox5.SelectedItem);
+        helpPageListBox.ScrollIntoView(helpPageListBox.SelectedItem);
     }
 
     #endregion
