@@ -1641,7 +1641,7 @@ namespace ZALSALIN.DocGen.ViewModels
                                                         // body are filled in, and within them only direct
                                                         // child runs. Paragraphs in tables and runs inside
                                                         // hyperlinks keep their exported properties.
-                                                        foreach (var paragraph in ((OpenXmlElement)wordDoc2.MainDocumentPart.Document.Body).Elements<Paragraph>())
+                                                        foreach (var paragraph in wordDoc2.MainDocumentPart.Document.Body.Elements<Paragraph>())
                                                         {
                                                             var styleDefinitionsPart = wordDoc2.MainDocumentPart.StyleDefinitionsPart;
                                                             var styles = styleDefinitionsPart.Styles;
@@ -1991,10 +1991,10 @@ namespace ZALSALIN.DocGen.ViewModels
         /// </summary>
         static string AddImageToBody(string relationshipId, long originalWidthPixels, long originalHeightPixels)
         {
-            const long maxWidthEMU = (long)((int)(6.0 * 914400L)); // 6 inches in EMUs
+            const long maxWidthEMU = (long)(6.0 * 914400L); // 6 inches in EMUs
 
             // Calculate aspect ratio
-            double aspectRatio = (double)originalHeightPixels / (double)originalWidthPixels;
+            double aspectRatio = (double)originalHeightPixels / originalWidthPixels;
 
             // Check if the image width exceeds 6 inches
             if (originalWidthPixels > maxWidthEMU)
@@ -2014,8 +2014,8 @@ namespace ZALSALIN.DocGen.ViewModels
 
             // 7772400 EMU is 8.5 in. Subtracting both 1 in margins leaves 5943600 EMU (6.5 in),
             // the width every inserted picture gets.
-            long horizontalMarginEMU = (long)((int)(1.0 * 914400L)); // 1 inch in EMUs
-            long verticalMarginEMU = (long)((int)(1.0 * 914400L)); // 1 inch in EMUs
+            long horizontalMarginEMU = (long)(1.0 * 914400L); // 1 inch in EMUs
+            long verticalMarginEMU = (long)(1.0 * 914400L); // 1 inch in EMUs
 
             // Max width of the page (assuming standard page width)
             long maxPageWidthEMU = 7772400;
@@ -2101,8 +2101,8 @@ namespace ZALSALIN.DocGen.ViewModels
             // Calculate aspect ratio
             double aspectRatio = (double)originalHeightPixels / (double)originalWidthPixels;
 
-            long horizontalMarginEMU = (long)((int)(1.0 * 914400L)); // 1 inch in EMUs
-            long verticalMarginEMU = (long)((int)(1.0 * 914400L)); // 1 inch in EMUs
+            long horizontalMarginEMU = (long)(1.0 * 914400L); // 1 inch in EMUs
+            long verticalMarginEMU = (long)(1.0 * 914400L); // 1 inch in EMUs
 
             // Max width of the page (assuming standard page width)
             long maxPageWidthEMU = 7772400;
