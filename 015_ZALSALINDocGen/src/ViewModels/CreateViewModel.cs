@@ -588,7 +588,6 @@ namespace ZALSALIN.DocGen.ViewModels
                                 }
                                 break;
                             case ControlType.DatePicker:
-                                var date = item.UserInputDate;
                                 item.HasError = false;
                                 break;
                             case ControlType.RadioButton:
@@ -1898,15 +1897,13 @@ namespace ZALSALIN.DocGen.ViewModels
         }
         static string ReplaceTokenWithImage(WordprocessingDocument wordDoc, string base64String)
         {
-            string rId = null;
-            rId = InsertImage(wordDoc.MainDocumentPart, base64String);
+            string rId = InsertImage(wordDoc.MainDocumentPart, base64String);
 
             return rId;
         }
         static string ReplaceTokenWithImageFromRTB(WordprocessingDocument wordDoc, ImagePart imagePart)
         {
-            string rId = null;
-            rId = InsertImageFromRTB(wordDoc.MainDocumentPart, imagePart);
+            string rId = InsertImageFromRTB(wordDoc.MainDocumentPart, imagePart);
 
             return rId;
         }
@@ -2096,11 +2093,6 @@ namespace ZALSALIN.DocGen.ViewModels
         /// </summary>
         static string AddImageFromRTBToBody(string relationshipId, long originalWidthPixels, long originalHeightPixels)
         {
-            const long maxWidthEMU = (long)((int)(6.0 * 914400L)); // 6 inches in EMUs
-
-            // Calculate aspect ratio
-            double aspectRatio = (double)originalHeightPixels / (double)originalWidthPixels;
-
             long horizontalMarginEMU = (long)(1.0 * 914400L); // 1 inch in EMUs
             long verticalMarginEMU = (long)(1.0 * 914400L); // 1 inch in EMUs
 

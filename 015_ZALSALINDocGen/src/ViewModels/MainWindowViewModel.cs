@@ -339,7 +339,6 @@ namespace ZALSALIN.DocGen.ViewModels
         /// </summary>
         private void Show_Text()
         {
-            string modifiedString = MyRichText;
         }
 
         private void Copy_Acronyms()
@@ -1774,7 +1773,6 @@ namespace ZALSALIN.DocGen.ViewModels
             if (DialogWindowType.ViewAcronyms == windowType)
             {
                 //this is a very rudimentary acronym checker that doesnt check letter counts, at the moment I found it works best considering the input we were getting.
-                string document = "";
                 // A token of 2 to 15 letters, digits or hyphens counts if it has two capitals in a
                 // row, or if it starts and ends with a capital. Example: "The NASA and ESA-UK
                 // teams met the PhD" yields ESA-UK, NASA and PhD, while "The" and "Nasa" do not
