@@ -1,6 +1,5 @@
 using ZALSALIN.DocGen.Models;
 using ZALSALIN.DocGen.Utility;
-using ZALSALIN.DocGen.View;
 using log4net;
 using Microsoft.Win32;
 using Newtonsoft.Json;

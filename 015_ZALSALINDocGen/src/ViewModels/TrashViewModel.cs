@@ -1,4 +1,3 @@
-using ZALSALIN.DocGen.Helpers;
 using ZALSALIN.DocGen.Models;
 using ZALSALIN.DocGen.Utility;
 using ZALSALIN.DocGen.Utility.Enumerators;

@@ -1,4 +1,3 @@
-using ZALSALIN.DocGen.Utility.Helpers;
 namespace ZALSALIN.DocGen.Utility.Enumerators
 {
     public enum IconType

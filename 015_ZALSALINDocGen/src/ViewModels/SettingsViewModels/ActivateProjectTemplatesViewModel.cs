@@ -1,4 +1,3 @@
-using ZALSALIN.DocGen.Helpers;
 using ZALSALIN.DocGen.Models;
 using ZALSALIN.DocGen.Properties;
 using ZALSALIN.DocGen.Utility;
