@@ -655,8 +655,8 @@ namespace ZALSALIN.DocGen.ViewModels
                     // ".." resolves to \w, so the snapshot is \w\TemplateJSON\{Type}.json. The
                     // same rule is used for help pages and for deletes.
                     DirectoryInfo directoryInfo = Directory.GetParent(Directory.GetCurrentDirectory()).Parent;
-                    string documentsPath = System.IO.Path.GetFullPath(System.IO.Path.Combine(directoryInfo.ToString(), ".."));
-                    string repoSnapshot = System.IO.Path.Combine(documentsPath.ToString(), "TemplateJSON", $"{SelectedEditTemplate.Type}" + ".json");
+                    string repoPath = System.IO.Path.GetFullPath(System.IO.Path.Combine(directoryInfo.ToString(), ".."));
+                    string repoSnapshot = System.IO.Path.Combine(repoPath, "TemplateJSON", $"{SelectedEditTemplate.Type}" + ".json");
 
                     List<string> tokenCheck = new List<string>();
                     if (SelectedEditTemplate.TemplateID.ToString() == "00000000-0000-0000-0000-000000000000")
@@ -714,7 +714,7 @@ namespace ZALSALIN.DocGen.ViewModels
 
                         if (MainVm.IsDebug)
                         {
-                            string oldRepoPath = System.IO.Path.Combine(documentsPath.ToString(), "TemplateJSON", $"{OldType}" + ".json");
+                            string oldRepoPath = System.IO.Path.Combine(repoPath, "TemplateJSON", $"{OldType}" + ".json");
                             if (File.Exists(oldRepoPath))
                             {
                                 File.Move(oldRepoPath, repoSnapshot);
@@ -1584,8 +1584,8 @@ namespace ZALSALIN.DocGen.ViewModels
                     if (MainVm.IsDebug)
                     {
                         DirectoryInfo directoryInfo = Directory.GetParent(Directory.GetCurrentDirectory()).Parent;
-                        string documentsPath = System.IO.Path.GetFullPath(System.IO.Path.Combine(directoryInfo.ToString(), ".."));
-                        string repoSnapshot = System.IO.Path.Combine(documentsPath.ToString(), "TemplateJSON", $"{SelectedEditTemplate.Type}" + ".json");
+                        string repoPath = System.IO.Path.GetFullPath(System.IO.Path.Combine(directoryInfo.ToString(), ".."));
+                        string repoSnapshot = System.IO.Path.Combine(repoPath, "TemplateJSON", $"{SelectedEditTemplate.Type}" + ".json");
 
                         if (File.Exists(repoSnapshot))
                         {
@@ -2663,8 +2663,8 @@ namespace ZALSALIN.DocGen.ViewModels
                     {
                         string jsonPath = System.IO.Path.Combine(Properties.Settings.Default.FileSaveLocation, "HelpPages", "HelpPages.json");
                         DirectoryInfo directoryInfo = Directory.GetParent(Directory.GetCurrentDirectory()).Parent;
-                        string documentsPath = System.IO.Path.GetFullPath(System.IO.Path.Combine(directoryInfo.ToString(), @".."));
-                        string repoSnapshot = System.IO.Path.Combine(documentsPath.ToString(), "HelpPages", "HelpPages.json");
+                        string repoPath = System.IO.Path.GetFullPath(System.IO.Path.Combine(directoryInfo.ToString(), @".."));
+                        string repoSnapshot = System.IO.Path.Combine(repoPath, "HelpPages", "HelpPages.json");
                         if (File.Exists(jsonPath))
                         {
                             // HelpPages.json is read back from disk and only the matching entry is
@@ -2712,7 +2712,7 @@ namespace ZALSALIN.DocGen.ViewModels
                         //Save out the html
                         //see if the doc name changed, if so then remove the old doc
                         string helpFilePath = System.IO.Path.Combine(Properties.Settings.Default.FileSaveLocation, "HelpPages", "HtmlPages", $"{originalDoc.DocName}" + ".htm");
-                        string repoSnapshot1 = System.IO.Path.Combine(documentsPath.ToString(), "HelpPages", "HtmlPages", $"{originalDoc.DocName}" + ".htm");
+                        string repoSnapshot1 = System.IO.Path.Combine(repoPath, "HelpPages", "HtmlPages", $"{originalDoc.DocName}" + ".htm");
                         // On rename, the old .htm is moved onto the new name with overwrite and
                         // rewritten with the current HTML, and template references to the old name
                         // are updated. When the old file is absent, none of this happens.
@@ -2731,7 +2731,7 @@ namespace ZALSALIN.DocGen.ViewModels
 
                             if (MainVm.IsDebug)
                             {
-                                string removeHelpFileRepo = System.IO.Path.Combine(documentsPath.ToString(), "HelpPages", "HtmlPages", $"{OldHelpPageName}" + ".htm");
+                                string removeHelpFileRepo = System.IO.Path.Combine(repoPath, "HelpPages", "HtmlPages", $"{OldHelpPageName}" + ".htm");
                                 if (File.Exists(removeHelpFileRepo))
                                 {
                                     File.Move(removeHelpFileRepo, repoSnapshot1, true);
@@ -2876,9 +2876,9 @@ namespace ZALSALIN.DocGen.ViewModels
             if (MainVm.IsDebug)
             {
                 DirectoryInfo directoryInfo = Directory.GetParent(Directory.GetCurrentDirectory()).Parent;
-                string documentsPath = System.IO.Path.GetFullPath(System.IO.Path.Combine(directoryInfo.ToString(), @".."));
+                string repoPath = System.IO.Path.GetFullPath(System.IO.Path.Combine(directoryInfo.ToString(), @".."));
                 //save out to repo
-                string repoSnapshot = System.IO.Path.Combine(documentsPath.ToString(), "HelpPages", "HtmlPages", $"{newDocument.DocName}" + ".htm");
+                string repoSnapshot = System.IO.Path.Combine(repoPath, "HelpPages", "HtmlPages", $"{newDocument.DocName}" + ".htm");
 
                 // File.Delete does not throw when the repository file is absent.
                 File.Delete(repoSnapshot);
@@ -2946,9 +2946,9 @@ namespace ZALSALIN.DocGen.ViewModels
             if (MainVm.IsDebug)
             {
                 DirectoryInfo directoryInfo = Directory.GetParent(Directory.GetCurrentDirectory()).Parent;
-                string documentsPath = System.IO.Path.GetFullPath(System.IO.Path.Combine(directoryInfo.ToString(), @".."));
+                string repoPath = System.IO.Path.GetFullPath(System.IO.Path.Combine(directoryInfo.ToString(), @".."));
                 //save out to repo
-                string repoSnapshot = System.IO.Path.Combine(documentsPath.ToString(), "HelpPages", "HtmlPages", $"{newDocument.DocName}" + ".htm");
+                string repoSnapshot = System.IO.Path.Combine(repoPath, "HelpPages", "HtmlPages", $"{newDocument.DocName}" + ".htm");
 
                 File.Delete(repoSnapshot);
 
@@ -3000,8 +3000,8 @@ namespace ZALSALIN.DocGen.ViewModels
                 if (MainVm.IsDebug)
                 {
                     DirectoryInfo directoryInfo = Directory.GetParent(Directory.GetCurrentDirectory()).Parent;
-                    string documentsPath = System.IO.Path.GetFullPath(System.IO.Path.Combine(directoryInfo.ToString(), ".."));
-                    string repoSnapshot = System.IO.Path.Combine(documentsPath.ToString(), "HelpPages", "HtmlPages", $"{SelectedEditHelpPage.DocName}" + ".htm");
+                    string repoPath = System.IO.Path.GetFullPath(System.IO.Path.Combine(directoryInfo.ToString(), ".."));
+                    string repoSnapshot = System.IO.Path.Combine(repoPath, "HelpPages", "HtmlPages", $"{SelectedEditHelpPage.DocName}" + ".htm");
 
                     if (File.Exists(repoSnapshot))
                     {
