@@ -2712,7 +2712,7 @@ namespace ZALSALIN.DocGen.ViewModels
                         //Save out the html
                         //see if the doc name changed, if so then remove the old doc
                         string helpFilePath = System.IO.Path.Combine(Properties.Settings.Default.FileSaveLocation, "HelpPages", "HtmlPages", $"{originalDoc.DocName}" + ".htm");
-                        string repoSnapshot1 = System.IO.Path.Combine(repoPath, "HelpPages", "HtmlPages", $"{originalDoc.DocName}" + ".htm");
+                        string repoHelpFilePath = System.IO.Path.Combine(repoPath, "HelpPages", "HtmlPages", $"{originalDoc.DocName}" + ".htm");
                         // On rename, the old .htm is moved onto the new name with overwrite and
                         // rewritten with the current HTML, and template references to the old name
                         // are updated. When the old file is absent, none of this happens.
@@ -2734,9 +2734,9 @@ namespace ZALSALIN.DocGen.ViewModels
                                 string removeHelpFileRepo = System.IO.Path.Combine(repoPath, "HelpPages", "HtmlPages", $"{OldHelpPageName}" + ".htm");
                                 if (File.Exists(removeHelpFileRepo))
                                 {
-                                    File.Move(removeHelpFileRepo, repoSnapshot1, true);
+                                    File.Move(removeHelpFileRepo, repoHelpFilePath, true);
 
-                                    File.WriteAllText(repoSnapshot1, SelectedEditHelpPage.Html);
+                                    File.WriteAllText(repoHelpFilePath, SelectedEditHelpPage.Html);
                                 }
                             }
                         }
@@ -2752,10 +2752,10 @@ namespace ZALSALIN.DocGen.ViewModels
 
                             if (MainVm.IsDebug)
                             {
-                                if (File.Exists(repoSnapshot1))
+                                if (File.Exists(repoHelpFilePath))
                                 {
-                                    File.Delete(repoSnapshot1);
-                                    File.WriteAllText(repoSnapshot1, SelectedEditHelpPage.Html);
+                                    File.Delete(repoHelpFilePath);
+                                    File.WriteAllText(repoHelpFilePath, SelectedEditHelpPage.Html);
                                 }
 
                             }
