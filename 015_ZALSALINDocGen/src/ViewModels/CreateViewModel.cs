@@ -1279,21 +1279,21 @@ namespace ZALSALIN.DocGen.ViewModels
             try
             {
                 log.Info("[Create]: [DocX to PDF]: Converting DocX preview to PDF preview for viewing.");
-                Microsoft.Office.Interop.Word.Application doc = new Microsoft.Office.Interop.Word.Application();
-                var myDocs = doc.Documents;
-                Microsoft.Office.Interop.Word.Document myDoc1;
-                myDoc1 = myDocs.Open(inputfilepath, ReadOnly: true);
-                doc.Visible = false;
+                Microsoft.Office.Interop.Word.Application wordApplication = new Microsoft.Office.Interop.Word.Application();
+                var myDocs = wordApplication.Documents;
+                Microsoft.Office.Interop.Word.Document document;
+                document = myDocs.Open(inputfilepath, ReadOnly: true);
+                wordApplication.Visible = false;
                 // From and To (1, 1) only apply to a from/to range and are ignored for the whole
                 // document. The final false means the PDF is not written as PDF/A.
-                myDoc1.ExportAsFixedFormat(outputfilepath, Microsoft.Office.Interop.Word.WdExportFormat.wdExportFormatPDF, false, Microsoft.Office.Interop.Word.WdExportOptimizeFor.wdExportOptimizeForPrint,
+                document.ExportAsFixedFormat(outputfilepath, Microsoft.Office.Interop.Word.WdExportFormat.wdExportFormatPDF, false, Microsoft.Office.Interop.Word.WdExportOptimizeFor.wdExportOptimizeForPrint,
                     Microsoft.Office.Interop.Word.WdExportRange.wdExportAllDocument, 1, 1,
                     Microsoft.Office.Interop.Word.WdExportItem.wdExportDocumentWithMarkup, true, true,
                     Microsoft.Office.Interop.Word.WdExportCreateBookmarks.wdExportCreateWordBookmarks, true, true, false);
-                myDoc1.Close(Microsoft.Office.Interop.Word.WdSaveOptions.wdDoNotSaveChanges);
+                document.Close(Microsoft.Office.Interop.Word.WdSaveOptions.wdDoNotSaveChanges);
                 // Quit(false) ends the Word instance this method started without prompting to
                 // save.
-                doc.Quit(false);
+                wordApplication.Quit(false);
             }
             catch (Exception ex)
             {
@@ -1626,23 +1626,23 @@ namespace ZALSALIN.DocGen.ViewModels
                                                 // text editor. It is turned into a standalone docx
                                                 // in memory so it can be inserted whole.
                                                 Telerik.Windows.Documents.Model.RadDocument radDocument = xaml.Import(control.UserInputRichText);
-                                                using (MemoryStream memoryStream1 = new MemoryStream())
+                                                using (MemoryStream richTextStream = new MemoryStream())
                                                 {
                                                     Telerik.Windows.Documents.FormatProviders.OpenXml.Docx.DocxFormatProvider docx = new Telerik.Windows.Documents.FormatProviders.OpenXml.Docx.DocxFormatProvider();
-                                                    docx.Export(radDocument, memoryStream1);
+                                                    docx.Export(radDocument, richTextStream);
 
                                                     // Export left the position at the end, and Open
                                                     // reads the package from the stream.
-                                                    memoryStream1.Position = 0;
-                                                    using (WordprocessingDocument wordDoc2 = WordprocessingDocument.Open(memoryStream1, true))
+                                                    richTextStream.Position = 0;
+                                                    using (WordprocessingDocument richTextDoc = WordprocessingDocument.Open(richTextStream, true))
                                                     {
                                                         // Only paragraphs that are direct children of the
                                                         // body are filled in, and within them only direct
                                                         // child runs. Paragraphs in tables and runs inside
                                                         // hyperlinks keep their exported properties.
-                                                        foreach (var paragraph in wordDoc2.MainDocumentPart.Document.Body.Elements<Paragraph>())
+                                                        foreach (var paragraph in richTextDoc.MainDocumentPart.Document.Body.Elements<Paragraph>())
                                                         {
-                                                            var styleDefinitionsPart = wordDoc2.MainDocumentPart.StyleDefinitionsPart;
+                                                            var styleDefinitionsPart = richTextDoc.MainDocumentPart.StyleDefinitionsPart;
                                                             var styles = styleDefinitionsPart.Styles;
 
                                                             // The defaults are re-read from the same styles part
@@ -1711,7 +1711,7 @@ namespace ZALSALIN.DocGen.ViewModels
                                                             // The insert throws when the placeholder is missing.
                                                             // The catch below logs it, doc stays as it was, and
                                                             // the merge continues with the next control.
-                                                            doc = AltChunkHelper.InsertAltChunkAtPlaceholder(doc, wordDoc2, control.ReplaceToken);
+                                                            doc = AltChunkHelper.InsertAltChunkAtPlaceholder(doc, richTextDoc, control.ReplaceToken);
                                                             doc.Save();
                                                         }
                                                         catch (Exception)
