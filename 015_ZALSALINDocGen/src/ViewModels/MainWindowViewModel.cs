@@ -1638,11 +1638,11 @@ namespace ZALSALIN.DocGen.ViewModels
                 }
 
                 //look for the existing documents
-                string path2 = Path.Combine(Properties.Settings.Default.FileSaveLocation, "PublishedDocuments", pro.ProjectName + "-" + pro.WizardTemplate.Type + ".pdf");
+                string pdfPath = Path.Combine(Properties.Settings.Default.FileSaveLocation, "PublishedDocuments", pro.ProjectName + "-" + pro.WizardTemplate.Type + ".pdf");
 
-                if (File.Exists(path2))
+                if (File.Exists(pdfPath))
                 {
-                    pro.FixedDocument = string.Format(@"file:///{0}", path2 + "#toolbar=0");
+                    pro.FixedDocument = string.Format(@"file:///{0}", pdfPath + "#toolbar=0");
                 }
             }
 
