@@ -496,19 +496,19 @@ namespace ZALSALIN.DocGen.ViewModels
                             DocumentFormat.OpenXml.Wordprocessing.Paragraph paragraph = new DocumentFormat.OpenXml.Wordprocessing.Paragraph();
                             DocumentFormat.OpenXml.Wordprocessing.Run run = new DocumentFormat.OpenXml.Wordprocessing.Run();
 
-                            string subSecContent = subSecStr.ToString() + "- " + subSec.Title;
+                            string subSecContent = subSecStr + "- " + subSec.Title;
 
                             if (!requiredTag)
                             {
-                                subSecContent = subSecStr.ToString() + "- (Optional) - " + subSec.Title;
+                                subSecContent = subSecStr + "- (Optional) - " + subSec.Title;
                             }
                             else
                             {
-                                subSecContent = subSecStr.ToString() + "- " + subSec.Title;
+                                subSecContent = subSecStr + "- " + subSec.Title;
                             }
 
                             // Add content to the run
-                            run.Append(new DocumentFormat.OpenXml.Wordprocessing.Text(subSecContent.ToString()));
+                            run.Append(new DocumentFormat.OpenXml.Wordprocessing.Text(subSecContent));
 
                             // Append the run to the paragraph
                             paragraph.Append(run);
@@ -808,7 +808,7 @@ namespace ZALSALIN.DocGen.ViewModels
             {
                 if (!ActiveProjects.Any(p => p.ProjectName == dlg.FileName))
                 {
-                    stringPath = Path.Combine(Properties.Settings.Default.FileSaveLocation, "Projects", RemoveWhiteSpace.RemoveWhiteSpaceWithRegex(dlg.SafeFileName.ToString()));
+                    stringPath = Path.Combine(Properties.Settings.Default.FileSaveLocation, "Projects", RemoveWhiteSpace.RemoveWhiteSpaceWithRegex(dlg.SafeFileName));
                     projectName = Path.GetFullPath(dlg.FileName);
 
                     string data = File.ReadAllText(projectName);
@@ -840,7 +840,7 @@ namespace ZALSALIN.DocGen.ViewModels
                             project.IsPublished = false;
                             project.IsTrashed = false;
                             project.FileName = RemoveWhiteSpace.RemoveWhiteSpaceWithRegex(project.ProjectName) + "_" + project.ID.ToString() + ".json";
-                            stringPath = Path.Combine(Properties.Settings.Default.FileSaveLocation, "Projects", RemoveWhiteSpace.RemoveWhiteSpaceWithRegex(project.FileName.ToString()));
+                            stringPath = Path.Combine(Properties.Settings.Default.FileSaveLocation, "Projects", RemoveWhiteSpace.RemoveWhiteSpaceWithRegex(project.FileName));
                         }
 
                         // The project is added to ActiveProjects, CreateVm.FilteredProjects and
