@@ -280,14 +280,14 @@ namespace SPListDb
 
             // With 3 columns, index 2 closes its quote and then adds CRLF, while indices 0 and 1
             // only close the quote. Every field is quoted and separated by ';'.
-            Action<string, int> write_cell = (cell_text, monotonous_column_number) =>
+            Action<string, int> write_cell = (cell_text, column_number) =>
             {
                 // Первый элемент без отделителя ячейки
-                csv_text.Append(0 < monotonous_column_number ? ";\"" : "\"");
+                csv_text.Append(0 < column_number ? ";\"" : "\"");
                 // Экранирование кавычки внутри контента ячейки удвоением кавычки
                 csv_text.Append(cell_text.Replace("\"", "\"\""));
                 // Последний элемент включает конец строки, остальные - только закрывающую кавычку
-                csv_text.Append(col_cnt == monotonous_column_number + 1 ? "\"\r\n" : "\"");
+                csv_text.Append(col_cnt == column_number + 1 ? "\"\r\n" : "\"");
             }; // write_cell = (cell_text, column_number) ...
 
             ProcessTable(listData, (column_caption, column_number) => write_cell(column_caption, column_number),
