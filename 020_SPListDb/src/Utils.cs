@@ -51,7 +51,7 @@ namespace SPListDb
                     // Надо: a) выделить домен из логина
                     //       b) выделить собственно аккаунт из логина
                     //       c) воспользоваться для получения учётки
-                    int start_of_3rd_part = user.IndexOf('\\');     // формат domain\user
+                    int backslash_i = user.IndexOf('\\');     // формат domain\user
                     // When the login contains both a backslash and an '@', the backslash form
                     // wins; a leading separator at index 0 is ignored and the whole login is used
                     // without a domain.
@@ -59,11 +59,11 @@ namespace SPListDb
                     String domain = string.Empty;
                    
                     // Выделяем домен
-                    if ( 0 < start_of_3rd_part )
+                    if ( 0 < backslash_i )
                     {
-                        domain = user.Substring(0, start_of_3rd_part);
-                        user = user.Substring(start_of_3rd_part + 1);
-                    } // if ( 0 < start_of_3rd_part ) ...
+                        domain = user.Substring(0, backslash_i);
+                        user = user.Substring(backslash_i + 1);
+                    } // if ( 0 < backslash_i ) ...
                     else if ( 0 < last_at_i )
                     {
                         domain = user.Substring(last_at_i + 1); // Всё что за '@' - не входит в логин! и входит в домен
