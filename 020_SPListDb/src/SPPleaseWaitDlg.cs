@@ -33,10 +33,9 @@ namespace SPListDb
 			m_parent.Enabled = false;
 			// Centers on the parent. A parent at X=100 with width 600 and a dialog width of 200
 			// gives X=300.
-			var newLoc = new System.Drawing.Point(
+			Location = new System.Drawing.Point(
 				m_parent.Location.X + (m_parent.Size.Width - Width) / 2,
 				m_parent.Location.Y + (m_parent.Size.Height - Height) / 2);
-			Location = newLoc;
 		}
 
 		void SPPleaseWaitDlg_FormClosed(object sender, FormClosedEventArgs e)
