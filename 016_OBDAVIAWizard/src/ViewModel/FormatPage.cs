@@ -40,16 +40,16 @@ namespace OBDAVIAWizard.ViewModel
                 {
                     try
                     {
-                        var Empty = Params2KeepEmptyConverter.Check(Results);
-                        var emptyRtf = Array2NotEmptyConverter.Check(Results.RtfBodyTpl);
-                        var emptyTxt = Results.UseAttachedDocAsMsgText;
+                        var keepEmpty = Params2KeepEmptyConverter.Check(Results);
+                        var hasRtf = Array2NotEmptyConverter.Check(Results.RtfBodyTpl);
+                        var useText = Results.UseAttachedDocAsMsgText;
 
-                        Trace.WriteLine($"FormatPage.AddBody, KeepEmpty='{Empty}', UseRtf='{emptyRtf}', UseText='{emptyTxt}'");
+                        Trace.WriteLine($"FormatPage.AddBody, KeepEmpty='{keepEmpty}', UseRtf='{hasRtf}', UseText='{useText}'");
 
                         // A non-null parameter together with an existing RTF body skips the
                         // editor, so the stored body is not reopened; a null parameter always
                         // opens it.
-                        if (isCheckedObj != null && emptyRtf)
+                        if (isCheckedObj != null && hasRtf)
                             return;
 
                         // The body goes to OnEditBody by ref, so it is copied to a local first and
