@@ -1038,11 +1038,11 @@ namespace OBDAVIAWizard.ViewModel
             // DocShortName is the file name without folder, query part or extension. Example:
             // "C:\docs\Letter.v2.docx?x=1" gives "Letter.v2.docx?x=1", then "Letter.v2.docx", then
             // "Letter.v2". DocFullName must be non-null here.
-            var finfo = DocFullName.Length;
-            var sb = new StringBuilder(finfo);
+            var nameLen = DocFullName.Length;
+            var sb = new StringBuilder(nameLen);
             // Adding 1 turns "no separator found" (-1) into index 0, so the whole string is kept.
             var fidx = DocFullName.LastIndexOfAny(new[] { '\\', '/' }) + 1;
-            sb.Append(DocFullName, fidx, finfo - fidx);
+            sb.Append(DocFullName, fidx, nameLen - fidx);
             // Trim the parameter part (after '?' symbol or empty)...
             var pidx = sb.ToString().IndexOf('?');
             if (0 <= pidx)
