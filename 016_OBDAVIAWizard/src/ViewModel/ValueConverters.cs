@@ -42,7 +42,7 @@ public override object Convert(object value, Type targetType, object parameter, 
 var path = (string) value;
 // A value starting with FIELD" is a merge-field expression, not a file path, so it is shown as it
 // stands.
-if (path.StartsWith("FIELD\""))
+if (path.StartsWith(Literals.FIELD_QUOT))
 return path;
 return new FileInfo(path).Name;
 }
@@ -56,7 +56,7 @@ public class Attachment2PathConverter: ConverterBase
 public override object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
 {
 var path = (string) value;
-if (path.StartsWith("FIELD\""))
+if (path.StartsWith(Literals.FIELD_QUOT))
 return REx.DependsOnMergeField ;
 return new FileInfo(path).FullName;
 }
@@ -72,7 +72,7 @@ public override object Convert(object value, Type targetType, object parameter, 
 var path = (string) value;
 // Returns -2 for a merge-field attachment and -1 for a missing file, so these cannot be mistaken
 // for a real length.
-if (path.StartsWith("FIELD\""))
+if (path.StartsWith(Literals.FIELD_QUOT))
 return -2;
 var fl = new FileInfo(path);
 return fl.Exists ? fl.Length : -1;
@@ -87,7 +87,7 @@ public class Attachment2SizeConverter: ConverterBase
 public override object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
 {
 var path = (string)value;
-if (path.StartsWith("FIELD\""))
+if (path.StartsWith(Literals.FIELD_QUOT))
 return REx.DependsOnMergeField;
 var fl = new FileInfo(path);
 if (!fl.Exists)
