@@ -157,7 +157,7 @@ public class LogLevel2NameConverter: ConverterBase
 /// <summary>
 /// Lists every defined OBDAVIALogLevel in enum order.
 /// </summary>
-public static OBDAVIALogLevel[] GetLogLevels() { return ((OBDAVIALogLevel[]) Enum.GetValues(typeof (OBDAVIALogLevel))).Cast<OBDAVIALogLevel>().ToArray(); }
+public static OBDAVIALogLevel[] GetLogLevels() { return (OBDAVIALogLevel[]) Enum.GetValues(typeof (OBDAVIALogLevel)); }
 
 public override object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
 {
