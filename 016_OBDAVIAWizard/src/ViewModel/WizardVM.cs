@@ -473,11 +473,11 @@ namespace OBDAVIAWizard.ViewModel {
 				}
 				// All gives Model.RecCount, and Custom gives last - first + 1, e.g. 3..7 gives 5.
 				// Any other range counts as 1, and Current uses its own text instead of a count.
-				uint recInfo = (uint)(Range == OBDAVIARange.All
+				uint recInfo = Range == OBDAVIARange.All
 				                      ? Model.RecCount
 				                      : Range == OBDAVIARange.Custom
 				                      ? RecLast < RecFirst ? 0 : RecLast - RecFirst + 1
-				                      : 1);
+				                      : 1;
 				if (Range != OBDAVIARange.Current) {
 					return string.Format(Properties.Resources.SendNMsgs, recInfo);
 				}
