@@ -67,7 +67,7 @@ namespace OBDAVIAWizard.View
                 return iChar < 0x20 || iChar > 0x7F;
             };
 
-            Func<string, string> cleanPwd = (curPwd) =>
+            Func<string, string> badChars = (curPwd) =>
             {
                 // Builds the message suffix from the rejected characters only, so the user sees
                 // which ones to remove.
@@ -86,7 +86,7 @@ namespace OBDAVIAWizard.View
             // Bad character:
             if (pwd.Any(c => isCharBad(c)))
             {
-                return s_errors[OBDAVIAPwdLimitError.BadChar].Append(" (" + cleanPwd(pwd) + ")");
+                return s_errors[OBDAVIAPwdLimitError.BadChar].Append(" (" + badChars(pwd) + ")");
             }
 
             // Unequal password pair:
