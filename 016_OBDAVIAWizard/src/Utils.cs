@@ -405,8 +405,7 @@ namespace OBDAVIAWizard
         {
             // The same string is passed twice so that any check comparing a password with its
             // confirmation always matches; only the limit rules are tested.
-            var info = InputPwdDlg.GetLimitErrorInfo(pwd, pwd);
-            return info.Item1;
+            return InputPwdDlg.GetLimitErrorInfo(pwd, pwd).Item1;
         }
 
         public string InputPassword(IntPtr hWndParent, string langName, string pwd)
