@@ -181,11 +181,11 @@ namespace OBDAVIAWizard.ViewModel
         {
             get
             {
-                return _checkAllAtts ?? (_checkAllAtts = new RelayCommand<CheckBox>(cmbEnableAtts =>
+                return _checkAllAtts ?? (_checkAllAtts = new RelayCommand<CheckBox>(checkEnableAtts =>
                         {
                             try
                             {
-                                var ischecked = cmbEnableAtts.IsChecked ?? false;
+                                var ischecked = checkEnableAtts.IsChecked ?? false;
                                 foreach (var att in AttachInfos)
                                 {
                                     att.IsEnabled = ischecked;
