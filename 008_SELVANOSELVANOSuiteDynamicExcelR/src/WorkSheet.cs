@@ -1034,7 +1034,7 @@ namespace SELVANO.SELVANOSuite.DynamicExcelReports
             BookPart = this.excelWorkbook.document.WorkbookPart;
             var pivotTables = BookPart.PivotTableCacheDefinitionParts;
 
-            Dictionary<PivotTableCacheDefinitionPart, string> kiitoskorts = new Dictionary<PivotTableCacheDefinitionPart, string>();
+            Dictionary<PivotTableCacheDefinitionPart, string> pivotCachesToDelete = new Dictionary<PivotTableCacheDefinitionPart, string>();
 
             foreach (var pivotTable in pivotTables)
             {
@@ -1043,13 +1043,13 @@ namespace SELVANO.SELVANOSuite.DynamicExcelReports
                 var result = pivotTable.PivotCacheDefinition.Descendants<CacheSource>().Where(s => s.WorksheetSource != null && (string)s.WorksheetSource.Sheet == this.worksheetName).Count();
                 if (result > 0)
                 {
-                    kiitoskorts.Add(pivotTable, pivotTable.ToString());
+                    pivotCachesToDelete.Add(pivotTable, pivotTable.ToString());
                 }
             }
 
-            foreach (KeyValuePair<PivotTableCacheDefinitionPart, string> kiitoskort in kiitoskorts)
+            foreach (KeyValuePair<PivotTableCacheDefinitionPart, string> pivotCache in pivotCachesToDelete)
             {
-                BookPart.DeletePart(kiitoskort.Key);
+                BookPart.DeletePart(pivotCache.Key);
             }
 
 
