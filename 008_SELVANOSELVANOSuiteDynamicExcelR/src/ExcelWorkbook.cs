@@ -31,7 +31,7 @@ namespace SELVANO.SELVANOSuite.DynamicExcelReports
         public List<String> subWorksheets = new List<String>();
         public Dictionary<String, uint> cellStyles = new Dictionary<string, uint>();
         public Dictionary<String, WorkSheet> worksheets = new Dictionary<string, WorkSheet>();
-        public bool reportSettingsTabProcessed;
+        public bool reportSettingsTagProcessed;
         public String dateFormat;
 
         public ExcelWorkbook(String reportPath, byte[] templateData, Dictionary<String, Object> reportInputParameters, 

@@ -54,7 +54,7 @@ namespace SELVANO.SELVANOSuite.DynamicExcelReports
 
 
                 //check that this tag appers not more than once in the file
-                if (worksheet.excelWorkbook.reportSettingsTabProcessed)
+                if (worksheet.excelWorkbook.reportSettingsTagProcessed)
                 {
                     // The flag lives on the workbook, so a second REPORTSETTINGS tag on any sheet
                     // processed with the same workbook is rejected.
@@ -62,7 +62,7 @@ namespace SELVANO.SELVANOSuite.DynamicExcelReports
                 }
                 // The flag is set before the remaining checks, so even a tag that then fails
                 // counts as the one allowed occurrence.
-                worksheet.excelWorkbook.reportSettingsTabProcessed = true;
+                worksheet.excelWorkbook.reportSettingsTagProcessed = true;
 
                 //if the name is given then name cannot be empty
                 if (name != null && name.Length == 0)
