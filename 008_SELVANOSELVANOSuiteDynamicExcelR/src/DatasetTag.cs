@@ -76,7 +76,7 @@ namespace SELVANO.SELVANOSuite.DynamicExcelReports
                     // The first insertion starts one row below the tag so the tag row itself is
                     // overwritten; after that, the offset drops to 0 and each block goes straight
                     // after the previous one.
-                    uint columnOffset = 1;
+                    uint rowOffset = 1;
 
                     Dictionary<String, object> arguments = new Dictionary<string, object>();
 
@@ -97,14 +97,14 @@ namespace SELVANO.SELVANOSuite.DynamicExcelReports
                         // Shift everything below down to make room: with the offset at 1 and a
                         // 3-row header sheet, rows from the tag row + 1 onward move by 2, since
                         // the tag row is reused.
-                        worksheet.moveRangeInWorksheet(copyRowNumber + columnOffset, copyColumnNumber, worksheet.getLastRowNumber(), copyColumnNumber + worksheet.getLastColumnNumber(), (int)(insertedHeaderSheet.getLastRowNumber() - columnOffset), 0);
+                        worksheet.moveRangeInWorksheet(copyRowNumber + rowOffset, copyColumnNumber, worksheet.getLastRowNumber(), copyColumnNumber + worksheet.getLastColumnNumber(), (int)(insertedHeaderSheet.getLastRowNumber() - rowOffset), 0);
                         uint insertedHeaderSheetRows = worksheet.copyWorksheetContentsBetweenWorkbooks(copyRowNumber, copyColumnNumber, insertedHeaderSheet);
 
                         // The temporary workbook is disposed only after its contents are copied
                         // into this sheet.
                         reportInstance.Dispose();
 
-                        columnOffset = 0;
+                        rowOffset = 0;
                         // Later blocks start right under the rows that were actually copied, not
                         // under the template's last row number.
                         copyRowNumber = copyRowNumber + insertedHeaderSheetRows;
@@ -137,14 +137,14 @@ namespace SELVANO.SELVANOSuite.DynamicExcelReports
 
                         // Steps must stay in this order: make room, clear the target row (the tag
                         // row on the first pass), then copy the rendered row template in.
-                        worksheet.moveRangeInWorksheet(copyRowNumber + columnOffset, copyColumnNumber, worksheet.getLastRowNumber(), copyColumnNumber + worksheet.getLastColumnNumber(), (int)(insertedRowSheet.getLastRowNumber() - columnOffset), 0);
+                        worksheet.moveRangeInWorksheet(copyRowNumber + rowOffset, copyColumnNumber, worksheet.getLastRowNumber(), copyColumnNumber + worksheet.getLastColumnNumber(), (int)(insertedRowSheet.getLastRowNumber() - rowOffset), 0);
 
                         worksheet.clearRange(copyRowNumber, copyColumnNumber, copyRowNumber, copyColumnNumber + worksheet.getLastColumnNumber());
                         uint insertedArgsSheetRows = worksheet.copyWorksheetContentsBetweenWorkbooks(copyRowNumber, copyColumnNumber, insertedRowSheet);
 
                         reportRowInstance.Dispose();
 
-                        columnOffset = 0;
+                        rowOffset = 0;
                         copyRowNumber = copyRowNumber + insertedArgsSheetRows;
                         loopIndex++;
                     }

@@ -102,7 +102,7 @@ namespace SELVANO.SELVANOSuite.DynamicExcelReports
 
                 string[] attributesArray = context.getWebServicesClient().parseQueriedAttributes(attributes);
 
-                uint columnOffset = 1;
+                uint rowOffset = 1;
                 int loopIndex = 0;
                 Dictionary<String, object> arguments = new Dictionary<string, object>();
                 foreach (Services.ResultObject queryObject in result.ChildElements)
@@ -161,13 +161,13 @@ namespace SELVANO.SELVANOSuite.DynamicExcelReports
 
                     // Same order as in the dataset tag: make room, clear the target row, copy in,
                     // with the first block reusing the tag row.
-                    worksheet.moveRangeInWorksheet(copyRowNumber + columnOffset, copyColumnNumber, worksheet.getLastRowNumber(), copyColumnNumber + worksheet.getLastColumnNumber(), (int)(insertedWorksheet.getLastRowNumber() - columnOffset), 0);
+                    worksheet.moveRangeInWorksheet(copyRowNumber + rowOffset, copyColumnNumber, worksheet.getLastRowNumber(), copyColumnNumber + worksheet.getLastColumnNumber(), (int)(insertedWorksheet.getLastRowNumber() - rowOffset), 0);
                     worksheet.clearRange(copyRowNumber, copyColumnNumber, copyRowNumber, copyColumnNumber + worksheet.getLastColumnNumber());
                     uint insertedSheetRows = worksheet.copyWorksheetContentsBetweenWorkbooks(copyRowNumber, copyColumnNumber, insertedWorksheet);
 
                     reportInstance.Dispose();
 
-                    columnOffset = 0;
+                    rowOffset = 0;
                     copyRowNumber = copyRowNumber + insertedSheetRows;
 
                     loopIndex++;
