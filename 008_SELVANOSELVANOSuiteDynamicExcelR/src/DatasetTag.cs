@@ -70,8 +70,6 @@ namespace SELVANO.SELVANOSuite.DynamicExcelReports
 
                     uint copyRowNumber = rowNumber;
                     uint copyColumnNumber = (uint)WorksheetAccessor.GetColumnNumber(cell.CellReference);
-                    UInt32 currentRowIndex = (uint)(cell.Parent as Row).RowIndex;
-                    int currentColumnIndex = WorksheetAccessor.GetColumnNumber(cell.CellReference);
 
                     // The first insertion starts one row below the tag so the tag row itself is
                     // overwritten; after that, the offset drops to 0 and each block goes straight
