@@ -56,8 +56,8 @@ namespace SELVANO.SELVANOSuite.DynamicExcelReports
 
                 // The hyperlink key is the cell reference, for example column 3 and row 5 give
                 // "C5".
-                string relationshipId = WorksheetAccessor.GetColumnId((int)columnNumber) + rowNumber.ToString();
-                worksheet.addHyperlink(relationshipId, hyperlinktooltip, uri);
+                string cellReference = WorksheetAccessor.GetColumnId((int)columnNumber) + rowNumber.ToString();
+                worksheet.addHyperlink(cellReference, hyperlinktooltip, uri);
 
                 this.setContents(hyperlinktext, false);
 
