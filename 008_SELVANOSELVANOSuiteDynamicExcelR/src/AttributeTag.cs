@@ -82,7 +82,7 @@ namespace SELVANO.SELVANOSuite.DynamicExcelReports{
                         {
                             if (!innerExpressionArguments.Keys.Contains(variableName))
                             {
-                                innerExpressionArguments.Add(variableName, (object)worksheet.sheetParametersAndVariables[variableName]);
+                                innerExpressionArguments.Add(variableName, worksheet.sheetParametersAndVariables[variableName]);
                             }
                         }
                         // Within the expression, "value" is the fetched attribute. It takes

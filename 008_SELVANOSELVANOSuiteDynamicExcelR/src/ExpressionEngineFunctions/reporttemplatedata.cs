@@ -28,8 +28,7 @@ namespace SELVANO.SELVANOSuite.DynamicExcelReports.ExpressionEngineFunctions
             MemoryStream ms = new MemoryStream();
             ms.Write(fileData, 0, fileData.Length);
 
-            DataFile df = new DataFile(ms.ToArray());
-            return df;
+            return new DataFile(ms.ToArray());
         }
     }
 }
