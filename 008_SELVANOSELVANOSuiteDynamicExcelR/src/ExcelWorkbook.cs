@@ -168,10 +168,10 @@ namespace SELVANO.SELVANOSuite.DynamicExcelReports
 
                 // Views whose active tab points past the remaining sheet count are dropped, e.g.
                 // with 3 sheets left, ActiveTab 3 is removed.
-                uint ds = (uint)document.WorkbookPart.Workbook.Descendants<Sheet>().Count();
+                uint sheetCount = (uint)document.WorkbookPart.Workbook.Descendants<Sheet>().Count();
                 foreach (OpenXmlElement element in document.WorkbookPart.Workbook.BookViews.ChildElements)
                 {
-                    if (((WorkbookView)element).ActiveTab != null && ((WorkbookView)element).ActiveTab.Value >= ds)
+                    if (((WorkbookView)element).ActiveTab != null && ((WorkbookView)element).ActiveTab.Value >= sheetCount)
                     {
                         element.Remove();
                     }
