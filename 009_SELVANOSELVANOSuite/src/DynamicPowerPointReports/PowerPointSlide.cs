@@ -124,11 +124,11 @@ namespace SELVANO.SELVANOSuite.DynamicPowerPointReports
                     // Here tags are processed
                     for (int i = 0; i < continuousTextBlocks.Count; i++)
                     {
-                        int textTagTagIsAt = continuousTextBlocks[i].IndexOf(tag);
-                        if (textTagTagIsAt > -1)
+                        int tagPosition = continuousTextBlocks[i].IndexOf(tag);
+                        if (tagPosition > -1)
                         {
-                            int endIndex = textTagTagIsAt + tag.Length;
-                            Text textElement = this.adjustTextElementForTag(partsToProcess, textTagTagIsAt,
+                            int endIndex = tagPosition + tag.Length;
+                            Text textElement = this.adjustTextElementForTag(partsToProcess, tagPosition,
                                 endIndex, i);
                             textElement.Text = QPRWSECommonFunctions.convertObjectToString(parametersAndVariables[parName],
                                 report.dateFormat);
