@@ -64,9 +64,8 @@ namespace SELVANO.SELVANOSuite.DynamicPowerPointReports
                 {
                     this.processTags(partsToProcess, new string[] { "parameter", "par", "variable", "var", "reportsettings", "loop" });
                 }
-                catch (SlideLoopExistsException ex)
+                catch (SlideLoopExistsException)
                 {
-                    string str = ex.Message;
                     return true;
                 }
                 // The notes stay in the list, so the second pass also runs over the notes, now
