@@ -455,11 +455,11 @@ namespace SELVANO.SELVANOSuite.DynamicPowerPointReports
         /// Instantiate the given tag type
         /// </summary>
         /// <param name="tagType">The tag type</param>
-        /// <param name="report">The report information</param>
+        /// <param name="slide">The slide where the tag is located</param>
         /// <param name="context">The web service context</param>
         /// <returns>The instantiated tag type</returns>
         /// <exception cref="System.Exception">Thrown if the tag name parameter was unknown</exception>
-        public static TagBase instantiate(string tagType, PowerPointSlide report, IContextManager context)
+        public static TagBase instantiate(string tagType, PowerPointSlide slide, IContextManager context)
         {
             // Tag type names are case-insensitive; after expanding abbreviations, "image" becomes
             // the class name "ImageTag" in this namespace.
@@ -472,7 +472,7 @@ namespace SELVANO.SELVANOSuite.DynamicPowerPointReports
 
 
             object[] args = new object[2];
-            args[0] = report;
+            args[0] = slide;
             args[1] = context;
 
 
