@@ -26,10 +26,10 @@ namespace SELVANO.SELVANOSuite.DynamicPowerPointReports
                 String screenTip = getParameterAsString("screentip");
                 String target = getParameterAsString("target");
 
-                ((DocumentFormat.OpenXml.OpenXmlLeafTextElement)this.textElement).Text = text;
+                this.textElement.Text = text;
                 // The cast assumes the placeholder text sits directly inside a Drawing Run; any
                 // other parent throws and is reported through the ContextException below.
-                DocumentFormat.OpenXml.Drawing.Run run = (DocumentFormat.OpenXml.Drawing.Run)((DocumentFormat.OpenXml.OpenXmlElement)this.textElement).Parent;
+                DocumentFormat.OpenXml.Drawing.Run run = (DocumentFormat.OpenXml.Drawing.Run)this.textElement.Parent;
 
                 if (String.IsNullOrEmpty(address))
                 {
