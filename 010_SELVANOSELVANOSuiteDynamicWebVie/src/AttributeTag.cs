@@ -75,26 +75,26 @@ namespace SELVANO.SELVANOSuite.DynamicWebViews
                         // Here the expression sees the template parameters and variables plus
                         // "value". It does not see the tag's own pre-evaluated parameters, and a
                         // template variable named "value" is shadowed.
-                        object tmp = template.context.getExpressionEngine().evaluateExpression<object>(expression, data);
-                        if (tmp == null)
+                        object expressionResult = template.context.getExpressionEngine().evaluateExpression<object>(expression, data);
+                        if (expressionResult == null)
                         {
                             result = "";
                         }
-                        else if (tmp is DateTime)
+                        else if (expressionResult is DateTime)
                         {
-                            DateTime tmp2 = (DateTime)tmp;
+                            DateTime dateResult = (DateTime)expressionResult;
                             // The date is converted to local time before formatting, unlike the
                             // other tags.
-                            tmp2 = tmp2.ToLocalTime();
-                            result = tmp2.ToString(template.dateFormat);
+                            dateResult = dateResult.ToLocalTime();
+                            result = dateResult.ToString(template.dateFormat);
                         }
-                        else if (tmp is string)
+                        else if (expressionResult is string)
                         {
-                            result = (string)tmp;
+                            result = (string)expressionResult;
                         }
                         else
                         {
-                            result = Convert.ToString(tmp, System.Globalization.CultureInfo.InvariantCulture);
+                            result = Convert.ToString(expressionResult, System.Globalization.CultureInfo.InvariantCulture);
                         }
                     }
                 }
@@ -114,18 +114,18 @@ namespace SELVANO.SELVANOSuite.DynamicWebViews
                         foreach (string relation in relations)
                         {
                             nextObjectIds = new HashSet<string>();
-                            string[] tmp1 = new string[currentObjectIds.Count];
-                            currentObjectIds.CopyTo(tmp1);
-                            SELVANOWebServices.ResultSet tmp2 = template.context.getWebServicesClient().queryObjects("[" + string.Join(WEB_SERVICE_SEPARATOR[0], tmp1) + "]", "", sortBy,
+                            string[] currentObjectIdArray = new string[currentObjectIds.Count];
+                            currentObjectIds.CopyTo(currentObjectIdArray);
+                            SELVANOWebServices.ResultSet relatedResultSet = template.context.getWebServicesClient().queryObjects("[" + string.Join(WEB_SERVICE_SEPARATOR[0], currentObjectIdArray) + "]", "", sortBy,
                                 "related(relation=\"" + relation + "\")"
                                 , options);
-                            for (int i = 0; tmp2 != null && tmp2.ChildElements != null && i < tmp2.ChildElements.Length; i++)
+                            for (int i = 0; relatedResultSet != null && relatedResultSet.ChildElements != null && i < relatedResultSet.ChildElements.Length; i++)
                             {
                                 // Only the first value element of each result is read. It holds a
                                 // comma-separated id list, and duplicates collapse in the set.
-                                if (tmp2.ChildElements[i].ChildElements != null && tmp2.ChildElements[i].ChildElements.Length > 0 && ((SELVANOWebServices.ValueElement)((SELVANOWebServices.ResultObject)tmp2.ChildElements[i]).ChildElements[0]).Value != "")
+                                if (relatedResultSet.ChildElements[i].ChildElements != null && relatedResultSet.ChildElements[i].ChildElements.Length > 0 && ((SELVANOWebServices.ValueElement)((SELVANOWebServices.ResultObject)relatedResultSet.ChildElements[i]).ChildElements[0]).Value != "")
                                 {
-                                    foreach (string id in ((SELVANOWebServices.ValueElement)((SELVANOWebServices.ResultObject)tmp2.ChildElements[i]).ChildElements[0]).Value.Split(WEB_SERVICE_SEPARATOR, StringSplitOptions.RemoveEmptyEntries))
+                                    foreach (string id in ((SELVANOWebServices.ValueElement)((SELVANOWebServices.ResultObject)relatedResultSet.ChildElements[i]).ChildElements[0]).Value.Split(WEB_SERVICE_SEPARATOR, StringSplitOptions.RemoveEmptyEntries))
                                     {
                                         nextObjectIds.Add(id);
                                     }
