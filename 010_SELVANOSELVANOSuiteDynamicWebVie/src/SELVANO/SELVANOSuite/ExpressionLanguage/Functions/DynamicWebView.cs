@@ -44,8 +44,8 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
                 parameters[parameterNames[i]] = parameterValues[i];
             }
 
-            DynamicWebViewsContext context2 = new DynamicWebViewsContext(context.getApplicationSettings(), context.getFileStore());
-            using (TemplateFile templateFile = new TemplateFile(templateName, null, parameters, context2))
+            DynamicWebViewsContext webViewsContext = new DynamicWebViewsContext(context.getApplicationSettings(), context.getFileStore());
+            using (TemplateFile templateFile = new TemplateFile(templateName, null, parameters, webViewsContext))
             {
                 return templateFile.getContents();
             }
