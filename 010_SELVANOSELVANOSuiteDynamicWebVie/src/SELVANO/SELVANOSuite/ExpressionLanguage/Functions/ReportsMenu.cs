@@ -148,12 +148,10 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
 			templateParameters.Add("reportitems", reportItems);
 
 			context.getApplicationSettings();
-			string template = "";
 			using (TemplateFile tpl = new TemplateFile(templateName, null, templateParameters, (DynamicWebViewsContext)context))
 			{
-				template = tpl.getContents();
+				return tpl.getContents();
 			}
-			return template;
         }
 
 		private string readMenuItemTagAsString(XElement menuItem, string property, string defaultValue, Dictionary<string, object> expressionArguments)
