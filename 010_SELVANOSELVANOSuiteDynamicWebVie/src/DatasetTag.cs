@@ -108,7 +108,7 @@ namespace SELVANO.SELVANOSuite.DynamicWebViews
                     dataToPassToRows["loopindex"] = rowIndex;
 
                     // Adding row as array
-                    dataToPassToRows["dataarray"] = (object[])dataSet.getRow(i).getData();
+                    dataToPassToRows["dataarray"] = dataSet.getRow(i).getData();
 
                     // Expanding columns as variables
                     for (int j = 0; j < dataSet.columnsCount(); j++)
