@@ -185,7 +185,7 @@ namespace SELVANO.SELVANOSuite.DynamicWebViews
                 {
                     // Sorting applies only when sortvalue is given. Otherwise objects keep the
                     // order returned by the query or the list.
-                    usedTemplates.Sort(new SourcesComparer(sortValues));
+                    usedTemplates.Sort(new SortValueComparer(sortValues));
                 }
 
                 List<string> stringResults = new List<string>();

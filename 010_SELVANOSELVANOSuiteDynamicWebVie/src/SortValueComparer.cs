@@ -10,11 +10,11 @@ using SELVANO.SELVANOSuite.WebServicesExtensions;
 
 namespace SELVANO.SELVANOSuite.DynamicWebViews
 {	
-	public class SourcesComparer : IComparer<TemplateFile>
+	public class SortValueComparer : IComparer<TemplateFile>
 	{
 		private Dictionary<TemplateFile, object> sortingData;
 
-		public SourcesComparer(Dictionary<TemplateFile, object> sortingData)
+		public SortValueComparer(Dictionary<TemplateFile, object> sortingData)
 		{
 			this.sortingData = sortingData;
 		}
