@@ -54,7 +54,7 @@ namespace SELVANO.SELVANOSuite.DynamicExcelReports
 
                 // The sheet is looked up by exact, case-sensitive name among the workbook's
                 // sheets.
-                if (subSheet == null || ((Workbook)(this.worksheet.excelWorkbook.document.WorkbookPart.Workbook)).Descendants<Sheet>().Where(s => (string)s.Name == subSheet).Count()==0)
+                if (subSheet == null || this.worksheet.excelWorkbook.document.WorkbookPart.Workbook.Descendants<Sheet>().Where(s => (string)s.Name == subSheet).Count()==0)
                 {
                     throw(new Exception("Worksheet \""+subSheet+"\" was not found."));
                 }
