@@ -10,7 +10,7 @@ namespace SELVANO.SELVANOSuite.DynamicPowerPointReports
     /// <summary>
     /// Implements a processor for the attribute tag
     /// </summary>
-    public partial class AttributeTag : TagBase
+    public class AttributeTag : TagBase
     {
         /// <summary>
         /// The web service attribute separator which is ","
