@@ -6,8 +6,8 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
     using System.Collections.Generic;
 
     /// <summary>
-    /// Expression function that loads and runs a task workbench, taking its path and optional
-    /// settings.
+    /// Expression function that runs a task file, taking its text and an optional log file
+    /// location.
     /// </summary>
     public class executetasks : ExpressionFunctionBase
     {
@@ -20,15 +20,15 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
 
         public override object evaluate()
         {
-            string workbenchpath = getMandatoryParameter<string>(0, false, false);
-            string settings = getOptionalParameter<string>(1, "", true, true);
-            // A null setting is turned into an empty string so the engine always gets a string.
-            if (settings == null)
+            string configurationFileContents = getMandatoryParameter<string>(0, false, false);
+            string defaultLogFileLocation = getOptionalParameter<string>(1, "", true, true);
+            // A null log location is turned into an empty string so the engine always gets a string.
+            if (defaultLogFileLocation == null)
             {
-                settings = "";
+                defaultLogFileLocation = "";
             }
 
-            TaskEngine taskEngine = new TaskEngine(workbenchpath, settings, context);
+            TaskEngine taskEngine = new TaskEngine(configurationFileContents, defaultLogFileLocation, context);
             try
             {
                 taskEngine.readConfiguration();
