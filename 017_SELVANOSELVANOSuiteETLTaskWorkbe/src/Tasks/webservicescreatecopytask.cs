@@ -86,7 +86,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.Tasks
                 foreach (string key in sourceObjects[i].Keys) objectVariables[key] = sourceObjects[i][key];
                 objectVariables = evaluateRowProperties(objectVariables);
                 Dictionary<string, string> attrValues = new Dictionary<string, string>();
-                Dictionary<string, string> binAttrValues = new Dictionary<string, string>();
+                Dictionary<string, string> separateAttrValues = new Dictionary<string, string>();
 
                 foreach (string key in attributeExpressions.Keys)
                 {
@@ -96,7 +96,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.Tasks
                         string attrValue = context.getExpressionEngine().evaluateExpression<string>(attributeExpressions[key], objectVariables);
                         if (setAttributeSeparatelyExpressions[key])
                         {
-                            binAttrValues.Add(key, attrValue);
+                            separateAttrValues.Add(key, attrValue);
                         }
                         else
                         {
@@ -168,7 +168,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.Tasks
                     {
                         throw new Exception("Error occurred when setting attributes", e);
                     }
-                    foreach (string attr in binAttrValues.Keys)
+                    foreach (string attr in separateAttrValues.Keys)
                     {
                         // An attribute's own options replace the set-attribute options for that
                         // attribute only.
@@ -179,7 +179,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.Tasks
                         }
                         try
                         {
-                            context.getWebServicesClient().setAttribute(targetObjectId, attr, binAttrValues[attr], attributeOptions);
+                            context.getWebServicesClient().setAttribute(targetObjectId, attr, separateAttrValues[attr], attributeOptions);
                         }
                         catch (Exception e)
                         {
@@ -198,7 +198,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.Tasks
                     context.getLogger().writeLog("Copying object " + getMandatoryProperty<string>("createcopyobjectids"), LogLevel.Verbose);
                     // Union never yields duplicate keys here, because each key was put into only
                     // one of the two dictionaries.
-                    Dictionary<string, string> allAttributes = attrValues.Union(binAttrValues).ToDictionary(pair => pair.Key, pair => pair.Value);
+                    Dictionary<string, string> allAttributes = attrValues.Union(separateAttrValues).ToDictionary(pair => pair.Key, pair => pair.Value);
                     // Get parent
                     string parent = "";
                     // The first parent attribute present wins, in the order of PARENT_ATTRIBUTES.

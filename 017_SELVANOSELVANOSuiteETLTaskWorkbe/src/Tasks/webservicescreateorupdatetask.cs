@@ -153,7 +153,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.Tasks
             for (int i = 0; i < source.Count; i++)
             {
                 Dictionary<string, string> attributes = new Dictionary<string, string>();
-                Dictionary<string, string> binaryAttributes = new Dictionary<string, string>();
+                Dictionary<string, string> separateAttributes = new Dictionary<string, string>();
                 Dictionary<string, object> localizedCommonParameters = new Dictionary<string, object>();
                 foreach (string k in commonParameters.Keys)
                 {
@@ -182,7 +182,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.Tasks
                         string value = context.getExpressionEngine().evaluateExpression<string>(attributeExpressions[k], localizedCommonParameters);
                         if (setAttributeSeparatelyExpressions[k])
                         {
-                            binaryAttributes.Add(k, value);
+                            separateAttributes.Add(k, value);
                         }
                         else
                         {
@@ -267,7 +267,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.Tasks
 
                             // Attributes marked setseparately are sent one by one after the bulk
                             // update, each with its own call.
-                            foreach (string attributeName in binaryAttributes.Keys)
+                            foreach (string attributeName in separateAttributes.Keys)
                             {
                                 string attributeOptions = options;
                                 if (attributeoptionsExpressions[attributeName] != null)
@@ -277,7 +277,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.Tasks
 
                                 try
                                 {
-                                    context.getWebServicesClient().setAttribute(id, attributeName, binaryAttributes[attributeName], attributeOptions);
+                                    context.getWebServicesClient().setAttribute(id, attributeName, separateAttributes[attributeName], attributeOptions);
                                 }
                                 catch (Exception exception)
                                 {
@@ -301,7 +301,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.Tasks
                     // On create, separately set attributes are merged back into one call. Union
                     // compares key/value pairs, so the same key in both would make ToDictionary
                     // throw; this cannot happen because each name is in only one of the two.
-                    Dictionary<string, string> attributesToCreate = attributes.Union(binaryAttributes).ToDictionary(pair => pair.Key, pair => pair.Value);
+                    Dictionary<string, string> attributesToCreate = attributes.Union(separateAttributes).ToDictionary(pair => pair.Key, pair => pair.Value);
                     if (!attributesToCreate.ContainsKey("typename"))
                     {
                         throw new Exception("Attribute \"typename\" is not defined. It's needed for creating new object.");
