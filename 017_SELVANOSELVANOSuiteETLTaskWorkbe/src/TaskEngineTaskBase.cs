@@ -78,7 +78,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench
                 this.headerProperties.Add(property.Attribute("name").Value, value);
                 headerPropertyLog.Add(property.Attribute("name").Value + "=\"" + value + "\"");
             }
-            // Logged at Details level, with each value rendered through its ToString.
+            // Logged at Verbose level, with each value rendered through its ToString.
             this.context.getLogger().writeLog("Headerproperties(" + String.Join(", ", headerPropertyLog) + ")", LogLevel.Verbose);
 
             //Store row property definitions
