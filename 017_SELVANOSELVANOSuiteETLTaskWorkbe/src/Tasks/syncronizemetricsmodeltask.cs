@@ -37,7 +37,7 @@ namespace SELVANO.SELVANOSuite.ETLTaskWorkbench.Tasks
                     {
                         foreach (ResultObject o in rs.ChildElements)
                         {
-                            string s = ((ResultObject)o).Id;
+                            string s = o.Id;
                             // The scorecard id is the text after the last dot of the returned id.
                             s = s.Substring(s.LastIndexOf(".") + 1);
                             context.getLogger().writeLog("Processing inheritance for scorecard id " + s, LogLevel.Verbose);
