@@ -66,11 +66,11 @@ namespace SELVANO.SELVANOSuite.QuaveFen
 				httpContext.Response.StatusCode = 200;
 				httpContext.Response.ContentType = "application/vnd.openxmlformats-officedocument.presentationml.presentation";
 
-				using (PowerPointReport report1 = new PowerPointReport(report, null, parameters, dynamicPPTReportsContext))
+				using (PowerPointReport powerPointReport = new PowerPointReport(report, null, parameters, dynamicPPTReportsContext))
 				{
-					byte[] contents = report1.getContentAsByteArray();
+					byte[] contents = powerPointReport.getContentAsByteArray();
 
-					httpContext.Response.AddHeader("Content-Disposition", report1.contentDispositionType + "; filename*=UTF-8''" + Uri.EscapeDataString(report1.reportName + "." + report1.fileExtension));
+					httpContext.Response.AddHeader("Content-Disposition", powerPointReport.contentDispositionType + "; filename*=UTF-8''" + Uri.EscapeDataString(powerPointReport.reportName + "." + powerPointReport.fileExtension));
 
 
 					if (!String.IsNullOrEmpty(readyCookie))

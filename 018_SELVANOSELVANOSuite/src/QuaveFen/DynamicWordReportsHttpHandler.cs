@@ -78,9 +78,9 @@ namespace SELVANO.SELVANOSuite.QuaveFen
 				//Template Request
 				httpContext.Response.StatusCode = 200;
 
-				using (WordReport report1 = new WordReport(report, selvanoTemplateId, null, parameters, dynamicWordReportsContext))
+				using (WordReport wordReport = new WordReport(report, selvanoTemplateId, null, parameters, dynamicWordReportsContext))
 				{
-					byte[] contents = report1.getContentAsByteArray();
+					byte[] contents = wordReport.getContentAsByteArray();
 
 					if (!String.IsNullOrEmpty(readyCookie))
 					{
@@ -98,14 +98,14 @@ namespace SELVANO.SELVANOSuite.QuaveFen
 						doc.Save(pdfStream, SaveFormat.Pdf);
 						byte[] pdfBytes = pdfStream.ToArray();
 
-						httpContext.Response.AddHeader("Content-Disposition", report1.contentDispositionType + "; filename*=UTF-8''" + Uri.EscapeDataString(report1.reportName + ".pdf"));
+						httpContext.Response.AddHeader("Content-Disposition", wordReport.contentDispositionType + "; filename*=UTF-8''" + Uri.EscapeDataString(wordReport.reportName + ".pdf"));
 
 						httpContext.Response.ContentType = "application/pdf";
 						httpContext.Response.BinaryWrite(pdfBytes);
 					}
 					else
 					{
-						httpContext.Response.AddHeader("Content-Disposition", report1.contentDispositionType + "; filename*=UTF-8''" + Uri.EscapeDataString(report1.reportName + "." + report1.wordFileExtension));
+						httpContext.Response.AddHeader("Content-Disposition", wordReport.contentDispositionType + "; filename*=UTF-8''" + Uri.EscapeDataString(wordReport.reportName + "." + wordReport.wordFileExtension));
 
 						httpContext.Response.ContentType = "application/vnd.openxmlformats-officedocument.wordprocessingml.document";
 						httpContext.Response.BinaryWrite(contents);

@@ -50,9 +50,9 @@ namespace SELVANO.SELVANOSuite.QuaveFen {
 			{
 				//produce the report
 				byte[] result;
-				using (DynamicWordReports.WordReport wb = new DynamicWordReports.WordReport(report,selvanoTemplateId,null,dictionary,context))
+				using (DynamicWordReports.WordReport wordReport = new DynamicWordReports.WordReport(report,selvanoTemplateId,null,dictionary,context))
 				{
-				  result = wb.getContentAsByteArray();
+				  result = wordReport.getContentAsByteArray();
 				}
 				context.Dispose();
 				return result;
