@@ -100,9 +100,8 @@ namespace SELVANO.SELVANOSuite.QuaveFen
 					variableValues.Add("value", result);
 					result2.javascriptValue = context.getExpressionEngine().evaluateExpression<object>("ToJavascript([value])", variableValues);
 				}
-				catch (Exception ex)
+				catch (Exception)
 				{
-					string bogus = ex.Message;
 				}
 
 
