@@ -90,15 +90,15 @@ namespace SELVANO.SELVANOSuite.QuaveFen
 					}
 				}
 
-				ExpressionCalculationResult result2 = new ExpressionCalculationResult();
-				result2.errorOccurred = false;
+				ExpressionCalculationResult calculationResult = new ExpressionCalculationResult();
+				calculationResult.errorOccurred = false;
 
 				//Calculate javascript value
 				try
 				{
 					variableValues = new Dictionary<string, object>();
 					variableValues.Add("value", result);
-					result2.javascriptValue = context.getExpressionEngine().evaluateExpression<object>("ToJavascript([value])", variableValues);
+					calculationResult.javascriptValue = context.getExpressionEngine().evaluateExpression<object>("ToJavascript([value])", variableValues);
 				}
 				catch (Exception)
 				{
@@ -107,63 +107,63 @@ namespace SELVANO.SELVANOSuite.QuaveFen
 
 				if (errorOccurred)
 				{
-					result2.errorOccurred = true;
-					result2.errorMessage = errorMessage;
+					calculationResult.errorOccurred = true;
+					calculationResult.errorMessage = errorMessage;
 				}
 				else if (result == null)
 				{
-					result2.value = "(null)";
+					calculationResult.value = "(null)";
 				}
 				else if (result is DataArray)
 				{
-					result2.arrayValue = ((DataArray)result).convertArrayToResultTable();
+					calculationResult.arrayValue = ((DataArray)result).convertArrayToResultTable();
 				}
 				else if (result is DataSet)
 				{
-					result2.datasetValue = ExpressionCalculationResult.convertDataSetToResultTable((DataSet) result);
+					calculationResult.datasetValue = ExpressionCalculationResult.convertDataSetToResultTable((DataSet) result);
 				}
 				else if (result is DataFile)
 				{
-					result2.arrayValue = ((DataFile)result).getDataAsObjectArray();
+					calculationResult.arrayValue = ((DataFile)result).getDataAsObjectArray();
 				}
 				else if (result is double)
 				{
-					result2.type = "double";
+					calculationResult.type = "double";
 					if (double.IsInfinity((double)result))
 					{
-						result2.value = "Infinity";
+						calculationResult.value = "Infinity";
 					}
 					else if (double.IsNaN((double)result))
 					{
-						result2.value = "NaN";
+						calculationResult.value = "NaN";
 					}
 					else
 					{
-						result2.value = result;
+						calculationResult.value = result;
 					}
 				}
 				else
 				{
-					result2.value = result.ToString();
+					calculationResult.value = result.ToString();
 				}
 
 				if (result == null)
 				{
-					result2.type = "null";
+					calculationResult.type = "null";
 				}
 				else
 				{
-					result2.type = result.GetType().Name;
-					if (result2.type == "Int32" || result2.type == "Int64" || result2.type == "Int")
+					calculationResult.type = result.GetType().Name;
+					if (calculationResult.type == "Int32" || calculationResult.type == "Int64" || calculationResult.type == "Int")
 					{
-						result2.type = "Integer";
+						calculationResult.type = "Integer";
 					}
 				}
 
 				
 				context.Dispose();
 			
-				return result2;
+				return calculationResult;
 
 			}
 			catch (Exception ex)
