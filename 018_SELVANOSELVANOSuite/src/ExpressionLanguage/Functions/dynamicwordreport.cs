@@ -60,8 +60,8 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
             try
             {
                 wordReportContext =
-                    new DynamicWordReportsContext(applicationSettings, (FileStore)null);
-                using (WordReport wr = new WordReport(templateName, (string)null, (byte[])null, dynamicContents, wordReportContext))
+                    new DynamicWordReportsContext(applicationSettings, null);
+                using (WordReport wr = new WordReport(templateName, null, null, dynamicContents, wordReportContext))
                 {
                     return wr.getContentAsByteArray();
                 }
