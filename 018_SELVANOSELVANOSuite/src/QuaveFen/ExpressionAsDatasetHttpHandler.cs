@@ -164,8 +164,7 @@ namespace SELVANO.SELVANOSuite.QuaveFen
 			{
 				using (var sr = new StreamReader(stream, request.ContentEncoding))
 				{
-					string content = sr.ReadToEnd();
-					return content;
+					return sr.ReadToEnd();
 				}
 			}
 		}
