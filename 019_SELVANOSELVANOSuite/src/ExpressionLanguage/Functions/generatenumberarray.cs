@@ -18,7 +18,7 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
 			int count = getMandatoryParameter<int>(2, false, true);
 			IList<object> returnValues = new List<object>();
 
-			for (int i = 0; i < count; i++) returnValues.Add((object)(start + i * increment));
+			for (int i = 0; i < count; i++) returnValues.Add(start + i * increment);
 			return new DataArray(returnValues.ToArray());
 		}
 	}
