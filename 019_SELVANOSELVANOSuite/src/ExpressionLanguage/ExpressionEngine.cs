@@ -84,9 +84,8 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage
                             parameterErrorStrings[i] = "(" + (i + 1) + "): " + QPRWSECommonFunctions.presentObjectAsString(parameterValues[i], "yyyy-MM-dd");
                         }
                     }
-                    catch (Exception e2)
+                    catch (Exception)
                     {
-                        string str = e2.Message;
                         // Activator wraps constructor exceptions in TargetInvocationException, so
                         // the inner exception is passed on when there is one.
                         throw new Exception("Error in function \"" + name + "\"", e.InnerException != null ? e.InnerException : e);
@@ -128,9 +127,8 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage
                         }
                     }
                 }
-                catch (Exception e2)
+                catch (Exception)
                 {
-                    string str = e2.Message;
                     expressionError = expression.getError();
                     throw new Exception("Error in expression \"" + inputString + "\"" + (string.IsNullOrEmpty(expressionError) ? "" : ". Description: " + expressionError), e);
                 }
@@ -168,9 +166,8 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage
                         }
                     }
 
-                } catch (Exception e2)
+                } catch (Exception)
                 {
-                    string str = e2.Message;
                     expressionError = expression.getError();
                     throw new Exception("Error in expression \"" + expression.getExpressionAsString() + "\"" + (string.IsNullOrEmpty(expressionError) ? "" : ". Description: " + expressionError), e);
                 }

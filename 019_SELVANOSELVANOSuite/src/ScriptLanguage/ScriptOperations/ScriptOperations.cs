@@ -207,9 +207,8 @@ namespace SELVANO.SELVANOSuite.ScriptLanguage.ScriptOperations
 			{
 				scriptFunction.executeSubBlock( xmlElement, null );
 			}
-			catch( UserException userException )
+			catch( UserException )
 			{
-				string message = userException.Message;
 				// The rest of the block after the throwing operation is skipped and execution
 				// continues after the try.
 				exceptionThrown = true;
@@ -263,19 +262,16 @@ namespace SELVANO.SELVANOSuite.ScriptLanguage.ScriptOperations
 				{
 					scriptFunction.executeSubBlock( xmlElement, null );
 				}
-				catch( BreakException breakException )
+				catch( BreakException )
 				{
-					string message = breakException.Message;
-
 					// A BreakException ends this loop only; it is not passed on to an enclosing
 					// loop.
 					break;
 				}
-				catch( ContinueException continueException )
+				catch( ContinueException )
 				{
 					// A ContinueException skips the rest of this pass and goes back to the
 					// condition check.
-					string message = continueException.Message;
 				}
 				catch( ValueReturnedException valueReturnedException )
 				{
