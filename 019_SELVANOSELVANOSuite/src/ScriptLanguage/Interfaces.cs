@@ -7,14 +7,14 @@ namespace SELVANO.SELVANOSuite.ScriptLanguage
 {
     public interface IScriptEngine
     {
-        object exucuteFunction(string functionName, object[] parameters);
+        object executeFunction(string functionName, object[] parameters);
         XmlNamespaceManager getNamespaceManager();
         Type findClass(string className);
     }
 
     public interface IScriptFunction
     {
-        object exucuteFunction(object[] parameters);
+        object executeFunction(object[] parameters);
         void executeSubBlock(XElement parentBlock, Dictionary<string, object> additionalVariables = null);
         void addStackLevel();
         void removeStackLevel();

@@ -42,14 +42,14 @@ namespace SELVANO.SELVANOSuite.ScriptLanguage
 			}
 		}
 
-		public object exucuteFunction( string functionName, object[] parameters )
+		public object executeFunction( string functionName, object[] parameters )
 		{
 			ScriptFunction function;
 			if( !functions.TryGetValue( functionName, out function ) )
 			{
 				throw new Exception( "Script function \"" + functionName + "\" was not found" );
 			}
-			return function.exucuteFunction( parameters );
+			return function.executeFunction( parameters );
 		}
 
 		public XmlNamespaceManager getNamespaceManager()

@@ -42,7 +42,7 @@ namespace SELVANO.SELVANOSuite.ScriptLanguage
 		/// Runs the function with its parameters as variables; returns the value of the return
 		/// operation that ends it, or null when it runs to its end.
 		/// </summary>
-		public object exucuteFunction( object[] parameters )
+		public object executeFunction( object[] parameters )
 		{
 			if( parameters.Length != parameterNames.Length )
 			{

@@ -28,8 +28,7 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
             for (int i = 2; i < getParametersCount(); i++) {
                 args[i - 2] = getMandatoryParameter(i, true);
             }
-            // The name exucuteFunction is spelled as the engine defines it.
-            return engine.exucuteFunction(functionName, args);
+            return engine.executeFunction(functionName, args);
         }
     }
 }
