@@ -18,7 +18,7 @@ namespace SELVANO.SELVANOSuite.WebServicesExtensions
         // purposefully so that context.something() will work in all current currently designed user-defined operations.
         protected IContextManager context;
 
-        protected WCFSecurityMode WSFSecurityMode;
+        protected WCFSecurityMode wcfSecurityMode;
 
         protected SELVANOAuthenticationMode selvanoAuthenticationMode;
 
@@ -30,10 +30,10 @@ namespace SELVANO.SELVANOSuite.WebServicesExtensions
 
         protected string webServiceEndpointName;
 
-        public WebServicesClient(IContextManager context, WCFSecurityMode WSFSecurityMode, SELVANOAuthenticationMode SELVANOAuthenticationMode, string sessionId, string webServiceAddress, string username, string password, string webServiceEndpointName)
+        public WebServicesClient(IContextManager context, WCFSecurityMode wcfSecurityMode, SELVANOAuthenticationMode SELVANOAuthenticationMode, string sessionId, string webServiceAddress, string username, string password, string webServiceEndpointName)
         {
             this.context = context;
-            this.WSFSecurityMode = WSFSecurityMode;
+            this.wcfSecurityMode = wcfSecurityMode;
             // The field name differs from the parameter only in case, so no this. prefix is needed
             // here.
             selvanoAuthenticationMode = SELVANOAuthenticationMode;

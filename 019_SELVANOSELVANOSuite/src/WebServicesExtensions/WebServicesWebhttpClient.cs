@@ -14,8 +14,8 @@ namespace SELVANO.SELVANOSuite.WebServicesExtensions
     /// </summary>
     public class WebServicesWebhttpClient : WebServicesWshttpClient
     {
-        public WebServicesWebhttpClient(IContextManager context, WCFSecurityMode WSFSecurityMode, SELVANOAuthenticationMode SELVANOAuthenticationMode, string sessionId, string webServiceAddress, string username, string password, string webServiceEndpointName)
-            : base(context, WSFSecurityMode, SELVANOAuthenticationMode, sessionId, webServiceAddress, username, password, webServiceEndpointName)
+        public WebServicesWebhttpClient(IContextManager context, WCFSecurityMode wcfSecurityMode, SELVANOAuthenticationMode SELVANOAuthenticationMode, string sessionId, string webServiceAddress, string username, string password, string webServiceEndpointName)
+            : base(context, wcfSecurityMode, SELVANOAuthenticationMode, sessionId, webServiceAddress, username, password, webServiceEndpointName)
         {
         }
 
@@ -27,7 +27,7 @@ namespace SELVANO.SELVANOSuite.WebServicesExtensions
         protected override Binding createBinding()
         {
             var binding = new WebHttpBinding(WebHttpSecurityMode.None) { MaxReceivedMessageSize = int.MaxValue, ReaderQuotas = XmlDictionaryReaderQuotas.Max };
-            switch (WSFSecurityMode)
+            switch (wcfSecurityMode)
             {
                 case WCFSecurityMode.message:
                     throw new Exception("wcfsecuritymode \"message\" is not available with the webhttp endpoint of SELVANO Web Services; use \"transport\" or an address ending in /wshttp.");

@@ -15,8 +15,8 @@ namespace SELVANO.SELVANOSuite.WebServicesExtensions
     {
         private ServiceClient serviceClient;
 
-        public WebServicesWshttpClient(IContextManager context, WCFSecurityMode WSFSecurityMode, SELVANOAuthenticationMode SELVANOAuthenticationMode, string sessionId, string webServiceAddress, string username, string password, string webServiceEndpointName)
-            : base(context, WSFSecurityMode, SELVANOAuthenticationMode, sessionId, webServiceAddress, username, password, webServiceEndpointName)
+        public WebServicesWshttpClient(IContextManager context, WCFSecurityMode wcfSecurityMode, SELVANOAuthenticationMode SELVANOAuthenticationMode, string sessionId, string webServiceAddress, string username, string password, string webServiceEndpointName)
+            : base(context, wcfSecurityMode, SELVANOAuthenticationMode, sessionId, webServiceAddress, username, password, webServiceEndpointName)
         {
         }
 
@@ -28,7 +28,7 @@ namespace SELVANO.SELVANOSuite.WebServicesExtensions
         {
             var binding = new WSHttpBinding(SecurityMode.None) { Name = webServiceEndpointName, MaxReceivedMessageSize = int.MaxValue, ReaderQuotas = XmlDictionaryReaderQuotas.Max };
             bool windows = selvanoAuthenticationMode == SELVANOAuthenticationMode.windows;
-            switch (WSFSecurityMode)
+            switch (wcfSecurityMode)
             {
                 case WCFSecurityMode.message:
                     binding.Security.Mode = SecurityMode.Message;
