@@ -4,8 +4,8 @@ using System.Runtime.InteropServices;
 namespace QualeVex.Core.Windows
 {
     /// <summary>
-    /// The GUID is the COM IMessageFilter interface id. Keep the member order as declared, because
-    /// COM calls by vtable slot.
+    /// The GUID is the COM IMessageFilter interface id. Keep the COM member order
+    /// (HandleInComingCall, RetryRejectedCall, MessagePending), because COM calls by vtable slot.
     /// </summary>
     [ComImport, System.Runtime.InteropServices.InterfaceType(ComInterfaceType.InterfaceIsIUnknown), Guid("00000016-0000-0000-C000-000000000046")]
     public interface IMessageFilter
@@ -18,10 +18,10 @@ namespace QualeVex.Core.Windows
         Int32 HandleInComingCall(Int32 dwCallType, IntPtr hTaskCaller, Int32 dwTickCount, IntPtr lpInterfaceInfo);
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
-        Int32 MessagePending(IntPtr hTaskCallee, Int32 dwTickCount, Int32 dwPendingType);
+        Int32 RetryRejectedCall(IntPtr hTaskCallee, Int32 dwTickCount, Int32 dwRejectType);
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
-        Int32 RetryRejectedCall(IntPtr hTaskCallee, Int32 dwTickCount, Int32 dwRejectType);
+        Int32 MessagePending(IntPtr hTaskCallee, Int32 dwTickCount, Int32 dwPendingType);
     }
     #region Enums
     public enum PENDINGMSG : Int32
