@@ -146,6 +146,20 @@ namespace SELVANO.SELVANOSuite.DynamicPowerPointReports.Tests
         }
 
         [Fact]
+        public void HiddenTagAloneInItsParagraphLeavesNoBlankLine()
+        {
+            List<TestSlide> slides = new List<TestSlide>
+            {
+                new TestSlide { body = new[] { new[] { "Sales" }, new[] { "<#exp value==\"1\" visible==\"false\">" }, new[] { "End" } } }
+            };
+
+            using (PowerPointReport report = fill("hidden", new Dictionary<string, object>(), slides))
+            {
+                Assert.Equal(new[] { "Sales", "End" }, read(report.getContentAsByteArray()).Single());
+            }
+        }
+
+        [Fact]
         public void ImageReplacesASharedPictureInAMacroEnabledTemplate()
         {
             byte[] placeholder = png(10, 10);

@@ -225,6 +225,8 @@ namespace SELVANO.SELVANOSuite.DynamicPowerPointReports
         {
             // Assumes the text element sits directly in a Run; any other parent fails the cast.
             Run runElement = (Run)textElement.Parent;
+            // Read before the run may be removed below, which leaves its Parent null.
+            Paragraph paragraphElement = (Paragraph)runElement.Parent;
 
             textElement.Remove();
 
@@ -233,12 +235,10 @@ namespace SELVANO.SELVANOSuite.DynamicPowerPointReports
             if (runElement.ChildElements.Count() == runElement.Elements<RunProperties>().Count())
                 runElement.Remove();
 
-            // If the run was removed above, Parent is null and the paragraph step is skipped.
-            Paragraph paragraphElement = (Paragraph)runElement.Parent;
-
             if (paragraphElement != null)
             {
-                TextBody txtBodyElem = (TextBody)paragraphElement.Parent;
+                // A shape's p:txBody or a table cell's a:txBody.
+                OpenXmlElement txtBodyElem = paragraphElement.Parent;
                 // An emptied paragraph is removed only when the text body still has another
                 // paragraph, since a text body needs at least one paragraph.
                 if (paragraphElement.ChildElements.Count() == paragraphElement.Elements<ParagraphProperties>().Count() + paragraphElement.Elements<EndParagraphRunProperties>().Count() && txtBodyElem.Elements<Paragraph>().Count() > 1)
