@@ -18,10 +18,10 @@ namespace SELVANO.SELVANOSuite.DynamicWebViews {
 			mandatoryParameters = new string[] { };
 			mandatoryNonEmptyParameters = new string[] { };
 			optionalParameters = new string[] { "dateformat", "contenttype" };
-			// Defaults pair with optionalParameters by position: "yy-MM-dd" belongs to
+			// Defaults pair with optionalParameters by position: "yyyy-MM-dd" belongs to
 			// "dateformat" and "text/html" to "contenttype", so reordering one array means
 			// reordering the other.
-			optionalParametersDefaultValues = new string[] { "yy-MM-dd", "text/html" };
+			optionalParametersDefaultValues = new string[] { "yyyy-MM-dd", "text/html" };
 		}
 
 		/// <summary>
