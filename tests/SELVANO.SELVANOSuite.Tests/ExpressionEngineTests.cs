@@ -47,6 +47,7 @@ namespace SELVANO.SELVANOSuite.Tests
             Assert.Equal(6.0, Convert.ToDouble(eval<object>("Sum(Array(1, 2, 3))")));
             DataArray result = eval<DataArray>("ArraySort(ArrayWhere(Array(5, 1, 4, 2), '[item] > 1'))");
             Assert.Equal(new object[] { 2, 4, 5 }, result.getData().ToArray());
+            Assert.Null(eval<object>("ArrayExcept([none], Array(1, 2))", new Dictionary<string, object> { { "none", null } }));
         }
 
         [Fact]

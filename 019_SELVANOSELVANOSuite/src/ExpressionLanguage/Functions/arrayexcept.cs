@@ -15,10 +15,11 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
             DataArray arr1 = getMandatoryArrayParameter(0, true);
             DataArray arr2 = getMandatoryArrayParameter(1, true);
 
-            // A null on one side gives back the other array unchanged; both null gives null.
+            // A null first array gives null, as nothing is left to take from; a null second array
+            // gives back the first unchanged.
             if (arr1 == null)
             {
-                return arr2;
+                return null;
             }
             if (arr2 == null)
             {
