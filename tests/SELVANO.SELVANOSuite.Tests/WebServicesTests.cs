@@ -79,6 +79,10 @@ namespace SELVANO.SELVANOSuite.Tests
             string search = "<executesearch xmlns=\"http://www.selvano.com/SELVANOSuite/ExecuteSearch\"><scopepart query=\"[PG.1].subobjects\"><attribute name=\"name\"/>" +
                 "<criteria type=\"not\"><criteria type=\"comparison\" attribute=\"cost\" comparisontype=\"&gt;\" number=\"100\"/></criteria></scopepart></executesearch>";
             Assert.Equal(new object[] { "PG.1.11", "PG.1.20", "PG.1.21" }, eval<DataArray>(wshttp, "ExecuteSearch(XmlDocument('" + search + "'))").getData().ToArray());
+            // scope parts combined with not: the second part's objects leave the first part's
+            string notSales = search.Replace("<executesearch ", "<executesearch scopecombining=\"not\" ").Replace("</scopepart>", "</scopepart><scopepart query=\"[PG.1].subobjects\">" +
+                "<attribute name=\"name\"/><criteria type=\"comparison\" attribute=\"name\" comparisontype=\"is\" matchcase=\"true\" text=\"Sales\"/></scopepart>");
+            Assert.Equal(new object[] { "PG.1.11", "PG.1.21" }, eval<DataArray>(wshttp, "ExecuteSearch(XmlDocument('" + notSales + "'))").getData().ToArray());
 
             DataSet steps = eval<DataSet>(wshttp, "SubAttributesAsDataSet('PG.1.10', 'steps', Array('name', 'input_kind'))");
             Assert.Equal("Open mail", steps.getCell("name", 0));

@@ -98,9 +98,10 @@ namespace SELVANO.SELVANOSuite.ExpressionLanguage.Functions
                 // Default -> combine with OR
                 if (i == 0 || String.IsNullOrEmpty(combinationMethod) || combinationMethod == "or")
                     methodName = "ArrayUnion";
+                else if (combinationMethod == "not")
+                    // Not keeps the objects found so far that this part does not find
+                    methodName = "ArrayExcept";
                 else
-                    // For and and not, use intersect of results as first step, because not means that all objects
-                    // not found from the first part are ignored in the final result
                     methodName = "ArrayIntersect";
 
 
