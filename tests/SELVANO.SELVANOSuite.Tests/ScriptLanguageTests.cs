@@ -29,9 +29,17 @@ namespace SELVANO.SELVANOSuite.Tests
             "    <elseif condition='points &gt;= 50'><return value=\"'B'\"/></elseif>" +
             "    <else><return value=\"'C'\"/></else>" +
             "  </function>" +
+            "  <function name='size' parameters='n'>" +
+            "    <variable name='result' value=\"''\"/>" +
+            "    <if condition='n &gt;= 10'><variable name='result' value=\"result + 'big'\"/></if>" +
+            "    <elseif condition='n &gt;= 5'><variable name='result' value=\"result + 'mid'\"/></elseif>" +
+            "    <else><variable name='result' value=\"result + 'small'\"/></else>" +
+            "    <return value='result'/>" +
+            "  </function>" +
             "  <function name='guarded'>" +
             "    <variable name='result' value=\"'before'\"/>" +
             "    <try><throw message='inner'/><variable name='result' value=\"'skipped'\"/></try>" +
+            "    <try><while condition='true'><throw message='in loop'/></while><variable name='result' value=\"'skipped'\"/></try>" +
             "    <return value='result'/>" +
             "  </function>" +
             "  <function name='sumodd' parameters='limit'>" +
@@ -69,6 +77,7 @@ namespace SELVANO.SELVANOSuite.Tests
             Assert.Equal(111, eval("RunScript(InitializeScriptEngine([script]), 'collatz', 27)", withScript()));
             Assert.Equal("B", eval("RunScript(InitializeScriptEngine([script]), 'grade', 75)", withScript()));
             Assert.Equal("C", eval("RunScript(InitializeScriptEngine([script]), 'grade', 10)", withScript()));
+            Assert.Equal("big", eval("RunScript(InitializeScriptEngine([script]), 'size', 12)", withScript()));
             Assert.Equal("before", eval("RunScript(InitializeScriptEngine([script]), 'guarded')", withScript()));
             Assert.Equal(25, eval("RunScript(InitializeScriptEngine([script]), 'sumodd', 9)", withScript()));
         }

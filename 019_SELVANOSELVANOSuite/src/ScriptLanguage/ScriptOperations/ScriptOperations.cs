@@ -75,6 +75,8 @@ namespace SELVANO.SELVANOSuite.ScriptLanguage.ScriptOperations
 			{
 				if( ( ( @if )previousScriptOperation ).conditionResult )
 				{
+					// Passed on, so that later elseif and else siblings also skip.
+					this.conditionResult = true;
 					return;
 				}
 			}
@@ -279,10 +281,15 @@ namespace SELVANO.SELVANOSuite.ScriptLanguage.ScriptOperations
 					// loop still reaches the function and is not wrapped by the catch-all below.
 					throw new ValueReturnedException( valueReturnedException );
 				}
+				catch( UserException )
+				{
+					// A script throw passes on unwrapped, so an enclosing try catches it.
+					throw;
+				}
 				catch( Exception exception )
 				{
-					// Any other failure, including a UserException, is wrapped with the message
-					// "while" and the original as InnerException.
+					// Any other failure is wrapped with the message "while" and the original as
+					// InnerException.
 					throw new Exception( "while", exception );
 				}
 			}
