@@ -118,14 +118,6 @@ namespace SELVANO.SELVANOSuite.DynamicWebViews
                     }
                     expressionArguments["loopindex"] = loopIndex;
                     dataToPassToLoop["loopindex"] = loopIndex;
-                    string[] valuesDataArray = new string[attributes.Length];
-                    for (int i = 0; i < attributes.Length; i++)
-                    {
-                        // Filled right after attributes are reset to empty, so this array always
-                        // holds empty strings.
-                        valuesDataArray[i] = (string)dataToPassToLoop[attributes[i]];
-                    }
-                    dataToPassToLoop["attributesasarray"] = valuesDataArray;
                     foreach (string paramName in parameters.Keys)
                     {
                         // Raw parameter values are copied over each iteration and overwrite any
@@ -150,6 +142,14 @@ namespace SELVANO.SELVANOSuite.DynamicWebViews
                             dataToPassToLoop[valueElement.Name] = valueElement.Value;
                         }
                     }
+                    string[] valuesDataArray = new string[attributes.Length];
+                    for (int i = 0; i < attributes.Length; i++)
+                    {
+                        // Filled after the object's values are written, so it holds them in the
+                        // order of the queried attributes.
+                        valuesDataArray[i] = (string)dataToPassToLoop[attributes[i]];
+                    }
+                    dataToPassToLoop["attributesasarray"] = valuesDataArray;
                     // The filter must yield a boolean. Rejected objects do not advance loopindex,
                     // so the index counts only rendered objects.
                     if (tmpFilter != null)

@@ -56,12 +56,18 @@ namespace SELVANO.SELVANOSuite.DynamicWebViews.Tests
             File.WriteAllText(Path.Combine(root, name + ".tpl"), contents);
         }
 
-        private TemplateFile render(string tpl, Dictionary<string, object> parameters)
+        private TemplateFile render(string tpl, Dictionary<string, object> parameters, string webServicesAddress = null)
         {
             Dictionary<string, string> applicationSettings = new Dictionary<string, string>();
             applicationSettings["dwvtemplatesphysicalpath"] = root;
             applicationSettings["templatecaching"] = "true";
             applicationSettings["sessionid"] = "5e55-10n";
+            if (webServicesAddress != null)
+            {
+                // the SELVANO Web Services stand-in and the session its data lists
+                applicationSettings["qprwebserviceaddress"] = webServicesAddress;
+                applicationSettings["sessionid"] = "test-session-1";
+            }
             FileStore fileStore = new FileStore(root, new List<string> { "tpl", "" }, FileStoreMode.Cache, false);
             DynamicWebViewsContext context = new DynamicWebViewsContext(applicationSettings, fileStore);
             using (TemplateFile templateFile = new TemplateFile(tpl, null, parameters, context))
@@ -109,6 +115,22 @@ namespace SELVANO.SELVANOSuite.DynamicWebViews.Tests
                 "</menu:reportsmenu>";
             TemplateFile page = render("withmenu", new Dictionary<string, object> { { "menu", menu }, { "tab", "overview" } });
             Assert.Equal("<nav><a href=\"sales.html?tab=overview&xsession=5e55-10n\">Sales</a><a href=\"costs.html?a=1&tab=overview\">Costs of overview</a></nav>", page.getContents());
+        }
+
+        [Fact]
+        public void LoopOverAQueryPassesEachObjectsAttributesAsAnArray()
+        {
+            write("processes", "<#loop query=\"[PG.1].subobjects\" criteria=\"typename=\\\"Process\\\"\" sortby=\"name\" attributes=\"name, cost\" tpl=\"views/process\">");
+            write("views/process", "<#templatesettings allinputdataasparameters=\"true\">\r\n<#exp value=\"{attributesasarray}\">;");
+            System.ServiceModel.ServiceHost host = SelvanoWebServices.Program.Start(0, null);
+            try
+            {
+                Assert.Equal("Check credit,80;Receive order,120;Ship goods,200.5;", render("processes", null, host.BaseAddresses[0] + "wshttp").getContents());
+            }
+            finally
+            {
+                host.Close();
+            }
         }
 
         [Fact]
