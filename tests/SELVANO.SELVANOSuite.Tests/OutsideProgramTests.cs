@@ -163,11 +163,12 @@ namespace SELVANO.SELVANOSuite.Tests
             using (QuaveFenContext context = newContext(new Dictionary<string, string> { { "username", "etl" } }, ContextService.MetricsClient, ContextService.Logger))
             {
                 IMetricsClient client = context.getMetricsClient();
+                Assert.Equal(0, client.getModelIdByName("Scorecards"));
                 client.applyInheritanceProperties(5, 12, "APPLY_TO_ATTACHEDSCORECARDS", 1);
                 client.refreshDrillDown(0, 0);
                 client.recalculate(5, 0, null);
                 Assert.Equal(new[] {
-                    "Connecting to server (0)", "Authenticating to server (0)", "Opening model by id (0)",
+                    "Connecting to server (0)", "Authenticating to server (0)", "Getting models (0)", "Opening model by id (0)",
                     "ApplyInheritanceProperties (scorecardId=\"12\", applyParameter=\"APPLY_TO_ATTACHEDSCORECARDS\", applyWholeChain=\"1\") (0)",
                     "RefreshDrillDown (targetObjectId=\"0\") (0)", "Recalculate (periodId=\"0\", date=\"\") (0)" }, context.getLogger().getLog(null));
             }

@@ -245,12 +245,12 @@ namespace SELVANO.SELVANOSuite.WebServicesExtensions
         }
 
         /// <summary>
-        /// Never uses modelName and always returns 0 on success. It still queries the server so a
-        /// connection error surfaces. It assumes the client is already opened, because
-        /// checkClientOpened is not called.
+        /// Never uses modelName and always returns 0 on success. It still opens the client and
+        /// queries the server so a connection error surfaces.
         /// </summary>
         public int getModelIdByName(string modelName)
         {
+            checkClientOpened();
             //Get model ID from server by name. This is not needed in Metrics, return 0 always.
             Object models;
 
