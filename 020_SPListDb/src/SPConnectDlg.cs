@@ -214,6 +214,8 @@ namespace SPListDb
         internal void ShowListsPreview(ICredentials creds)
         {
             this.ShowPleaseWait();
+            // A stopped request may still hold the executor: let it go so that this one's is captured.
+            m_requestExecutor = null;
 
             GetSPListsCaller getListsCaller = Utils.GetSPLists;
             getListsCaller.BeginInvoke(this.Address.Text, creds, 
@@ -222,12 +224,18 @@ namespace SPListDb
                     if (m_requestExecutor == null)
                         m_requestExecutor = ea.WebRequestExecutor;
 
-                }, out m_clientCtx, SPConnectDlg.ShowListsPreviewCallback, this);
+                }, out m_clientCtx, SPConnectDlg.ShowListsPreviewCallback, Tuple.Create(this, m_waitDlg));
         }
         private static void ShowListsPreviewCallback(IAsyncResult ar)
         {
             System.Runtime.Remoting.Messaging.AsyncResult asyncResult = (System.Runtime.Remoting.Messaging.AsyncResult)ar;
-            SPConnectDlg dlg = (SPConnectDlg)asyncResult.AsyncState;
+            Tuple<SPConnectDlg, SPPleaseWaitDlg> state = (Tuple<SPConnectDlg, SPPleaseWaitDlg>)asyncResult.AsyncState;
+            SPConnectDlg dlg = state.Item1;
+
+            // A request stopped before another began finds another wait dialog here, and ends
+            // without touching the new request's executor.
+            if (state.Item2 != dlg.m_waitDlg)
+                return;
 
             try
             {
@@ -343,7 +351,13 @@ namespace SPListDb
         private static void UpdateListDataCallback(IAsyncResult ar)
         {
             System.Runtime.Remoting.Messaging.AsyncResult asyncResult = (System.Runtime.Remoting.Messaging.AsyncResult)ar;
-            SPConnectDlg dlg = (SPConnectDlg)asyncResult.AsyncState;
+            Tuple<SPConnectDlg, SPPleaseWaitDlg> state = (Tuple<SPConnectDlg, SPPleaseWaitDlg>)asyncResult.AsyncState;
+            SPConnectDlg dlg = state.Item1;
+
+            // A request stopped before another began finds another wait dialog here, and ends
+            // without touching the new request's executor.
+            if (state.Item2 != dlg.m_waitDlg)
+                return;
 
             try
             {
@@ -375,6 +389,8 @@ namespace SPListDb
         internal void UpdateListData(ICredentials creds)
         {
             this.ShowPleaseWait();
+            // A stopped request may still hold the executor: let it go so that this one's is captured.
+            m_requestExecutor = null;
 
             try
             {
@@ -384,7 +400,7 @@ namespace SPListDb
                     if (m_requestExecutor == null)
                         m_requestExecutor = ea.WebRequestExecutor;
 
-                }, out m_clientCtx, SPConnectDlg.UpdateListDataCallback, this);
+                }, out m_clientCtx, SPConnectDlg.UpdateListDataCallback, Tuple.Create(this, m_waitDlg));
             }
             catch (Exception e)
             {

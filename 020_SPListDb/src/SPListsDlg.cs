@@ -192,10 +192,13 @@ namespace SPListDb
 					// The wait dialog disables this form until it closes, so the selection cannot
 					// change during the download.
 					ShowPleaseWait();
+					// A stopped download may still hold the executor: let it go so that this
+					// request's is captured.
+					m_requestExecutor = null;
 					Func<ListViewItem, DataTable> getDataTable = item => Utils.GetDataTableFromSPList(((Tuple<Microsoft.SharePoint.Client.List, DataTable>)item.Tag).Item1);
-					// Runs the download on a pool thread. The finally below re-enables the
-					// controls right away.
-					getDataTable.BeginInvoke(lvi, OnSelectedIndexChangedCallback, this);
+					// Runs the download on a pool thread, with its wait dialog as the state. The
+					// finally below re-enables the controls right away.
+					getDataTable.BeginInvoke(lvi, OnSelectedIndexChangedCallback, m_waitDlg);
 				}
 				else
 				{
@@ -218,7 +221,11 @@ namespace SPListDb
 		void OnSelectedIndexChangedCallback(IAsyncResult ar)
 		{
 			var asyncResult = (System.Runtime.Remoting.Messaging.AsyncResult)ar;
-			var dlg = (SPListsDlg)asyncResult.AsyncState;
+			var dlg = this;
+			// A download stopped before another began finds another wait dialog here, and ends
+			// without touching the new download's executor.
+			if (asyncResult.AsyncState != dlg.m_waitDlg)
+				return;
 			// Runs on a pool thread. Read the flag before clearing the executor so the next
 			// request's executor is captured.
 			var keepAlive = dlg.m_requestExecutor.RequestKeepAlive;
